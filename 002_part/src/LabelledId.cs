@@ -1,0 +1,18 @@
+using System;
+
+public class LabelledId
+{
+    public string Label { get; set; }
+    public Guid? Identifier { get; set; }
+    public bool IsHidden { get; set; }
+
+    public override string ToString()
+    {
+        return Concatenate(Label, IsHidden ? "" : " (Output)");
+    }
+
+    internal static string Concatenate(string first, string second)
+    {
+        return first + second;
+    }
+}

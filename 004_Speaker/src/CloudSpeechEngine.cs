@@ -1,0 +1,128 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using NAudio.Wave;
+using Speaker.Enums;
+
+internal class CloudSpeechEngine : SpeechPlayer
+{
+    private readonly string _apiKey;
+
+    private readonly string _region;
+
+    private readonly VoiceApiClient _cereVoiceCloudManager;
+
+    public CloudSpeechEngine(string apiKey, string region)
+    {
+        _apiKey = apiKey;
+        _region = region;
+        CurrentVoice = VoiceType.CereVoiceCloud;
+        _cereVoiceCloudManager = new VoiceApiClient();
+    }
+
+    public async Task<bool> ValidateCredentialsAsync()
+    {
+        return await _cereVoiceCloudManager.ValidateAsync(_apiKey, _region);
+    }
+
+    public async Task ConnectAsync()
+    {
+        await _cereVoiceCloudManager.ConnectAsync();
+    }
+
+    public override async Task<List<VoiceDescriptor>> GetVoicesAsync()
+    {
+        var voiceList = await _cereVoiceCloudManager.GetVoicesAsync().ConfigureAwait(false);
+
+        var details = new List<VoiceDescriptor>();
+
+        var sorted = voiceList.Select(v => new VoiceDescriptor(v)).OrderBy(v => v.Name);
+        details.AddRange(sorted);
+
+        return details;
+    }
+
+    public override void Speak(SpeechItem input)
+    {
+        SpeakAsync(input).Wait();
+    }
+
+    internal async Task SpeakAsync(SpeechItem input)
+    {
+        var voice = input.VoiceSource as CloudVoice;
+        string text = TextExtensions.LastWord(input.Text);
+
+        var list = new List<string>();
+
+        double pitch = 100d + input.Pitch * 5d;
+
+        if (pitch != 100d)
+        {
+            if (pitch < -190d)
+            {
+                pitch = -190d;
+            }
+            else if (pitch > 200d)
+            {
+                pitch = 200d;
+            }
+
+            list.Add(Module.r<string>(-491597506) + pitch.ToString(Module.s<string>(-1129381000)) + Module.q<string>(1708715005));
+        }
+
+        double rate = (1d - input.Rate) * 5d * -1d;
+
+        if (rate != 0d)
+        {
+            if (rate < -100d)
+            {
+                rate = -100d;
+            }
+            else if (rate > 100d)
+            {
+                rate = 100d;
+            }
+
+            list.Add(Module.o<string>(-798113426) + rate.ToString(Module.o<string>(409728535)) + Module.s<string>(-1727365775));
+        }
+
+        var contents = new StringBuilder();
+        contents.Append(Module.o<string>(-1951939041));
+
+        if (list.Count > 0)
+        {
+            string @string = string.Join(Module.p<string>(736981367), list);
+            contents.Append(Module.q<string>(1780494725) + @string + Module.r<string>(-395218195));
+            contents.Append(text);
+            contents.Append(Module.p<string>(-1879982000));
+        }
+        else
+        {
+            contents.Append(text);
+        }
+
+        contents.Append(Module.s<string>(-1449850559));
+
+        input.Label        = contents.ToString();
+        input.Priority     = input.Text.Length;
+        input.MarkupLength = contents.Length;
+
+        MemoryStream buffer = await _cereVoiceCloudManager.SynthesizeAsync(voice, input.Label);
+        var bytes = buffer.GetBuffer();
+        input.AudioData = bytes;
+
+        WaveFormat waveFormat  = new WaveFormat(voice.GetSampleRate(), 16, 1);
+        var        waveProvide = new BufferedWaveProvider(waveFormat);
+        input.AudioFormat = waveFormat;
+
+        waveProvide.BufferLength = bytes.Length;
+        waveProvide.ReadFully    = false;
+
+        waveProvide.AddSamples(buffer.GetBuffer(), 0, (int) buffer.Length);
+
+        Speak(waveProvide, VoiceType.CereVoiceCloud, input.GroupId, input.Volume);
+        buffer.Dispose();
+    }
+}

@@ -1,0 +1,7 @@
+#nullable disable
+namespace Speaker.Models
+{
+  public partial class VoiceSpeaker
+  {
+  }
+}

@@ -1,0 +1,57 @@
+using Speaker.Enums;
+using System;
+using static RuntimeAccelerator;
+
+// Ignore Spelling: nullable
+
+public class SpeechItem
+{
+    private readonly VoiceDescriptor Voice_;
+
+    public DateTime CreatedAt { get; private set; }
+    public Guid Id { get; private set; }
+    public Guid? GroupId { get; set; }
+    public string Text { get; set; }
+    public string Label { get; set; }
+    public string VoiceName => Voice_.Name;
+    public VoiceType Provider => Voice_.Provider;
+    internal object VoiceSource => Voice_.Source;
+    public double Rate { get; set; }
+    public float Volume { get; set; }
+    public double Pitch { get; set; }
+    public bool IsEnabled { get; set; }
+    public string Filename { get; set; }
+    public object TranscriptionsStream { get; set; }
+    public int Priority { get; set; }
+    public int MaximumWaitingStreamQueueCount { get; set; }
+    internal bool IsCached { get; set; }
+    public NAudio.Wave.WaveFormat AudioFormat { get; set; }
+    public byte[] AudioData { get; set; }
+
+    public SpeechItem(
+        string text, bool isEnabled, VoiceDescriptor voice, double rate = 1.0, float volume = 1.0f, double pitch = 1.0, Guid? groupId = null, object transcriptionsStream = null)
+    {
+        Text = text;
+        Id = Guid.NewGuid();
+        GroupId = groupId;
+        IsEnabled = isEnabled;
+        Voice_ = voice;
+        Rate = rate;
+        Volume = volume;
+        Pitch = pitch;
+        CreatedAt = DateTime.UtcNow;
+        TranscriptionsStream = transcriptionsStream;
+    }
+
+    public override string ToString()
+    {
+        return String.Format(Methods.Constant(StringConstant.SPEAKER_REQUEST_FORMAT),
+            string.IsNullOrEmpty(Label) ? "" : Label,
+            VoiceName,
+            Provider.ToString(),
+            Rate,
+            Volume,
+            Pitch,
+            IsEnabled ? Methods.Constant(StringConstant.TEXT_TRUE) : "");
+    }
+}

@@ -1,0 +1,70 @@
+using NAudio.Wave;
+using Speaker.Enums;
+
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+
+internal class UberDuckProvider : SpeechPlayer
+{
+    private string apiKey;
+
+    private string apiSecret;
+
+    private readonly UberDuckClient proto;
+
+    private List<ModelVoice> voices;
+
+    private int speakPriority = 85;
+
+    public UberDuckProvider(string UberDuck_KEY_ID, string UberDuck_KEY_SECRET, int priority = 85)
+    {
+        this.apiKey = UberDuck_KEY_ID;
+        this.apiSecret = UberDuck_KEY_SECRET;
+        this.proto = CreateClient(apiKey, apiSecret);
+        this.speakPriority = priority;
+        this.CurrentVoice = VoiceType.UberDuck;
+    }
+
+    public override async Task<List<VoiceDescriptor>> GetVoicesAsync()
+    {
+        voices = await proto.ListVoices(0).ConfigureAwait(false);
+        List<VoiceDescriptor> result = new List<VoiceDescriptor>();
+        result.AddRange(voices
+            .Where(IsOkToSpeak)
+            .Select(v => new VoiceDescriptor(v))
+            .OrderBy(v => v.Name));
+        return result;
+    }
+
+    public override void Speak(SpeechItem dto)
+    {
+        Task.WaitAll(SynthesizeAsync(dto));
+    }
+
+    internal async Task SynthesizeAsync(SpeechItem dto)
+    {
+        dto.Priority = dto.Text.Length;
+        ModelVoice voice = dto.VoiceSource as ModelVoice;
+        MemoryStream stream = await proto.Speak(voice, dto.Text);
+        var di = stream.GetBuffer();
+        WaveFormat waveFormat = new WaveFormat(22050, 16, 1);
+        BufferedWaveProvider bufferedWaveProvider = new BufferedWaveProvider(waveFormat);
+        bufferedWaveProvider.BufferLength = di.Length;
+        bufferedWaveProvider.ReadFully = false;
+        bufferedWaveProvider.AddSamples(di, 0, (int)stream.Length);
+        dto.AudioFormat = waveFormat;
+        dto.AudioData = di;
+        base.Play(bufferedWaveProvider, VoiceType.UberDuck, dto.GroupId, dto.Volume);
+        stream.Dispose();
+    }
+
+    private bool IsOkToSpeak(ModelVoice v) => v.GetSpeakPriority() >= speakPriority;
+
+    internal static UberDuckClient CreateClient(string keyId, string keySecret)
+    {
+        return new UberDuckClient(keyId, keySecret);
+    }
+}

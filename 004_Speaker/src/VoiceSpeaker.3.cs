@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Speaker.Enums;
+
+public partial class VoiceSpeaker
+{
+    public ItemScale GetRandomProfile(double volume = 1d, double speed = 1d)
+    {
+        VoiceDescriptor voice = FindVoice(string.Empty, true);
+
+        RandomizeParameters(true, voice.Provider, ref volume, ref speed);
+
+        return new ItemScale(voice, volume, 1d, speed);
+    }
+
+    public void Speak(string text, string voiceName, double volume = 1d, float pitch = 1f, double speed = 1d, Guid? callbackId = null, object userSpeakData = null)
+    {
+        bool isSsml = string.Equals("SSML", voiceName, StringComparison.OrdinalIgnoreCase);
+        VoiceDescriptor voice = FindVoice(voiceName, isSsml);
+        if (isSsml)
+            RandomizeParameters(isSsml, voice.Provider, ref volume, ref speed);
+        text = text.Replace("\"", "");
+        text = text.Replace("'", "");
+        SpeechItem speechItem = new SpeechItem(text, isSsml, voice, volume, pitch, speed, callbackId, userSpeakData);
+
+        EnqueueRequest(speechItem);
+    }
+
+    public List<SpeechItem> GetPendingUtterances()
+    {
+        return pending.ToList();
+    }
+
+    public State GetState()
+    {
+        return state;
+    }
+
+    public void ClearPending()
+    {
+        SpeechItem speechItem;
+        do
+        {
+        } while (pending.TryDequeue(out speechItem));
+    }
+
+    public void Pause()
+    {
+        idleSignal.Set();
+        if (!IsIdle)
+        {
+            UpdateCurrentState(State.Paused);
+        }
+    }
+
+    public void Resume()
+    {
+        if (!idleSignal.IsSet) return;
+        idleSignal.Reset();
+        UpdateCurrentState(State.Waiting);
+    }
+
+    public void StopAllVoices()
+    {
+        foreach (KeyValuePair<VoiceType, ISpeechEngine> entry in activeVoices)
+        {
+            if (entry.Value.IsSpeaking)
+                entry.Value.Stop();
+        }
+    }
+
+    public bool TryCancelCurrent(Func<SpeechItem, bool> predicate)
+    {
+        if (predicate(currentRequest))
+        {
+            StopAllVoices();
+            return true;
+        }
+
+        return false;
+    }
+
+    public StatusFlags RemoveMatching(Func<SpeechItem, bool> predicate)
+    {
+        StatusFlags result = new StatusFlags();
+        bool pausePrior = idleSignal.IsSet;
+        if (!pausePrior) Pause();
+
+        foreach (var speechItem in pending)
+        {
+            if (predicate(speechItem))
+            {
+                speechItem.IsCached = true;
+                result.IsActive = true;
+                result.Priority++;
+            }
+        }
+
+        if (predicate(currentRequest))
+        {
+            StopAllVoices();
+            result.IsReady = true;
+        }
+
+        if (!pausePrior) Resume();
+        return result;
+    }
+
+    private VoiceDescriptor FindVoice(string voiceName, bool pickRandom)
+    {
+        VoiceDescriptor retVoice;
+        VoiceNameMatcher matcher = new VoiceNameMatcher();
+        matcher.VoiceName = voiceName;
+        if (pickRandom)
+        {
+            retVoice = SelectAvailableVoice();
+        }
+        else
+        {
+            retVoice = voices.FirstOrDefault(matcher.MatchesVoiceName)
+                       ??
+                       throw new DetailedException(matcher.VoiceName);
+        }
+
+        return retVoice;
+    }
+
+    private VoiceDescriptor SelectAvailableVoice()
+    {
+        return ListExtensions.RandomElement(voices.Where(x => !x.IsDefault));
+    }
+
+    private void RandomizeParameters(bool isSsml, VoiceType voiceType, ref double volume, ref double speed)
+    {
+        if (isSsml)
+        {
+            if (volume == 1d)
+                volume = random.Next(-2, 3);
+            else
+                volume = 1d;
+
+            if (speed == 1d)
+                speed = random.Next(-10, 11);
+            else
+                speed = 0d;
+        }
+    }
+
+    private async void ProcessQueueAsync()
+    {
+        await RunQueueAsync(cancellationSource);
+    }
+
+    private sealed partial class VoiceNameMatcher
+    {
+        public string VoiceName;
+    }
+}

@@ -1,0 +1,84 @@
+using System;
+using System.Threading.Tasks;
+using Amazon.Polly;
+using Serilog;
+using Speaker.Enums;
+
+public partial class VoiceSpeaker
+{
+	private async Task<bool> SetupAmazonPollyAsync(string accessKeyId, string secretAccessKey)
+	{
+		if (this.activeVoices.ContainsKey(VoiceType.AmazonPolly))
+		{
+			throw new InvalidVoiceException(VoiceType.AmazonPolly);
+		}
+		PollySpeechService amazonPolly = new PollySpeechService(accessKeyId, secretAccessKey);
+		amazonPolly.VoiceStopped += new EventHandler<VoiceType>(this.OnVoiceStopped);
+		amazonPolly.VoiceUpdated += new EventHandler<VoiceType>(this.OnVoiceUpdated);
+		this.activeVoices.Add(VoiceType.AmazonPolly, amazonPolly);
+		try
+		{
+			await this.RefreshVoicesAsync();
+		}
+		catch (AmazonPollyException ex)
+		{
+			Log.Error(ex, Module.s<string>(-812287468));
+			this.activeVoices.Remove(VoiceType.AmazonPolly);
+			amazonPolly.VoiceStopped -= new EventHandler<VoiceType>(this.OnVoiceStopped);
+			amazonPolly.VoiceUpdated -= new EventHandler<VoiceType>(this.OnVoiceUpdated);
+			return false;
+		}
+		return true;
+	}
+	private async Task<bool> SetupWelderiaCloudAsync(string apiUser, string apiKey)
+	{
+		
+		if (activeVoices.ContainsKey(VoiceType.WelderiaCloud))
+		{
+			throw new InvalidVoiceException(VoiceType.WelderiaCloud);
+		}
+		WelderiaCloudSpeaker welderiaCloudSpeaker = new WelderiaCloudSpeaker(apiUser, apiKey);
+		await welderiaCloudSpeaker.Authenticate();
+		welderiaCloudSpeaker.VoiceStopped += new EventHandler<VoiceType>(this.OnVoiceStopped);
+		welderiaCloudSpeaker.VoiceUpdated += new EventHandler<VoiceType>(this.OnVoiceUpdated);
+		activeVoices.Add(VoiceType.WelderiaCloud, welderiaCloudSpeaker);
+		try
+		{
+			await RefreshVoicesAsync();
+		}
+		catch (Exception ex)
+		{
+			Log.Error(ex, Module.o<string>(1273990071));
+			activeVoices.Remove(VoiceType.WelderiaCloud);
+			welderiaCloudSpeaker.VoiceStopped -= new EventHandler<VoiceType>(this.OnVoiceStopped);
+			welderiaCloudSpeaker.VoiceUpdated -= new EventHandler<VoiceType>(this.OnVoiceUpdated);
+			return false;
+		}
+		return true;
+	}
+	private async Task<bool> SetupCereVoiceCloudAsync(string apiUser, string apiKey)
+	{
+		if (activeVoices.ContainsKey(VoiceType.CereVoiceCloud))
+		{
+			throw new InvalidVoiceException(VoiceType.CereVoiceCloud);
+		}
+		CloudSpeechEngine cloudSpeechEngine = new CloudSpeechEngine(apiUser, apiKey);
+		await cloudSpeechEngine.ValidateCredentialsAsync();
+		cloudSpeechEngine.VoiceStopped += new EventHandler<VoiceType>(this.OnVoiceStopped);
+		cloudSpeechEngine.VoiceUpdated += new EventHandler<VoiceType>(this.OnVoiceUpdated);
+		activeVoices.Add(VoiceType.CereVoiceCloud, cloudSpeechEngine);
+		try
+		{
+			await this.RefreshVoicesAsync();
+		}
+		catch (Exception ex)
+		{
+			Log.Error(ex, Module.o<string>(-497260611));
+			activeVoices.Remove(VoiceType.CereVoiceCloud);
+			cloudSpeechEngine.VoiceStopped -= new EventHandler<VoiceType>(this.OnVoiceStopped);
+			cloudSpeechEngine.VoiceUpdated -= new EventHandler<VoiceType>(this.OnVoiceUpdated);
+			return false;
+		}
+		return true;
+	}
+}

@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Serilog;
+using Speaker.Enums;
+
+public partial class VoiceSpeaker
+{
+	public async Task<bool> AddTtsMonsterAsync(string? endpoint, string? apiKey)
+	{
+		if (activeVoices.ContainsKey(Speaker.Enums.VoiceType.TtsMonster))
+		{
+			throw new InvalidVoiceException(Speaker.Enums.VoiceType.TtsMonster);
+		}
+		TtsMonsterSpeaker engine = new TtsMonsterSpeaker(endpoint, apiKey);
+		engine.VoiceFinished += OnVoiceFinished;
+		engine.VoiceUpdated += OnVoiceUpdated;
+		activeVoices.Add(Speaker.Enums.VoiceType.TtsMonster, engine);
+		try
+		{
+			await RefreshVoicesAsync();
+		}
+		catch (Exception ex)
+		{
+			Log.Error(ex, Module.s<string>(1774634189));
+			activeVoices.Remove(Speaker.Enums.VoiceType.TtsMonster);
+			engine.VoiceFinished -= OnVoiceFinished;
+			engine.VoiceUpdated -= OnVoiceUpdated;
+			return false;
+		}
+		return true;
+	}
+
+	public async Task<bool> AddUberDuckAsync(string? endpoint, string? apiKey, int timeout)
+	{
+		if (activeVoices.ContainsKey(Speaker.Enums.VoiceType.UberDuck))
+		{
+			throw new InvalidVoiceException(Speaker.Enums.VoiceType.UberDuck);
+		}
+		UberDuckProvider engine = new UberDuckProvider(endpoint, apiKey, timeout);
+		engine.VoiceFinished += OnVoiceFinished;
+		engine.VoiceUpdated += OnVoiceUpdated;
+		activeVoices.Add(Speaker.Enums.VoiceType.UberDuck, engine);
+		try
+		{
+			await RefreshVoicesAsync();
+		}
+		catch (Exception ex)
+		{
+			Log.Error(ex, Module.r<string>(1872968330));
+			activeVoices.Remove(Speaker.Enums.VoiceType.UberDuck);
+			engine.VoiceFinished -= OnVoiceFinished;
+			engine.VoiceUpdated -= OnVoiceUpdated;
+			return false;
+		}
+		return true;
+	}
+
+	public async Task<bool> AddWatsonAsync(string? apiKey)
+	{
+		if (activeVoices.ContainsKey(Speaker.Enums.VoiceType.Watson))
+		{
+			throw new InvalidVoiceException(Speaker.Enums.VoiceType.Watson);
+		}
+		WatsonSpeechEngine engine = new WatsonSpeechEngine(apiKey);
+		engine.VoiceFinished += OnVoiceFinished;
+		engine.VoiceUpdated += OnVoiceUpdated;
+		activeVoices.Add(Speaker.Enums.VoiceType.Watson, engine);
+		try
+		{
+			await RefreshVoicesAsync();
+		}
+		catch (Exception ex)
+		{
+			Log.Error(ex, Module.q<string>(919138085));
+			activeVoices.Remove(Speaker.Enums.VoiceType.Watson);
+			engine.VoiceFinished -= OnVoiceFinished;
+			engine.VoiceUpdated -= OnVoiceUpdated;
+			return false;
+		}
+		return true;
+	}
+}

@@ -1,0 +1,76 @@
+using System;
+using System.Threading.Tasks;
+using Speaker.Enums;
+
+public partial class VoiceSpeaker
+{
+    public async Task RefreshVoicesAsync()
+    {
+        voices.Clear();
+        foreach (var kvp in activeVoices)
+        {
+            voices.AddRange(await kvp.Value.GetVoicesAsync().ConfigureAwait(false));
+        }
+    }
+    public async Task RemoveVoiceAsync(VoiceType voice)
+    {
+        if (activeVoices.ContainsKey(voice))
+        {
+            activeVoices.Remove(voice);
+            await _Y96RoqdAfRZj866Pf5kfQ6HJwPs();
+        }
+        else
+        {
+            throw new ArgumentException($"{voice} does not exist in the engine.");
+        }
+    }
+    public async Task StopVoicesAsync()
+    {
+        foreach (var kvp in activeVoices)
+        {
+            var engine = kvp.Value;
+            switch (engine)
+            {
+                case WelderiaCloudSpeaker welderia:
+                    await welderia.Connect();
+                    break;
+                case CloudSpeechEngine cloud:
+                    await cloud.ConnectAsync();
+                    break;
+                default:
+                    break;
+            }
+        }
+        cancellationSource.Cancel();
+        worker.Join();
+    }
+    async Task PlayVoiceAsync(SpeechItem item)
+    {
+        if (item.IsCached)
+        {
+            cancelledHandler?.Invoke(this, item);
+            return;
+        }
+        currentRequest = item;
+        if (activeVoices.ContainsKey(item.Provider))
+        {
+            try
+            {
+                activeVoices[item.Provider].Speak(item);
+            }
+            catch (Exception ex)
+            {
+                currentRequest._H42C4k4EhDaAwEbjul2Me08xsyBb = ex.Message; 
+                Console.WriteLine(currentRequest.Provider.ToString() + "ex.Message" + ex.Message);
+                Serilog.Log.Error(ex, currentRequest.Provider.ToString() + " - " + "Speak() error");
+                // Couldn't determine state, but error experienced while processing, so fire error event
+                completedHandler?.Invoke(this, currentRequest);
+                _ONTuMYdXc1EDNv03ncV7WIVj0lO(State.Error);
+            }
+        }
+        else
+        {
+            throw new ArgumentException($"Voice profile {item.Provider} not found.");
+        }
+    }
+}

@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using NAudio.Wave;
+using Speaker.Enums;
+
+/// <summary>
+///     Welderia voice.
+/// </summary>
+internal class WelderiaCloudSpeaker : SpeechPlayer
+{
+    private readonly string _credentialId;
+    private readonly string _credentialSecret;
+    private readonly WelderiaClient _client;
+
+    public WelderiaCloudSpeaker(string credentialId, string credentialSecret)
+    {
+        _credentialId = credentialId;
+        _credentialSecret = credentialSecret;
+        _client = CreateClient();
+
+        CurrentVoice = VoiceType.WelderiaCloud;
+    }
+
+    public async Task<bool> Authenticate()
+    {
+        return await _client.LoginAsync(_credentialId, _credentialSecret);
+    }
+
+    public async Task Connect()
+    {
+        await _client.ConnectAsync();
+    }
+
+    public override async Task<List<VoiceDescriptor>> GetVoicesAsync()
+    {
+        var allVoices = await _client.GetVoicesAsync().ConfigureAwait(false);
+        var voices = new List<VoiceDescriptor>();
+        var sorted = allVoices
+            .Select(voice => new VoiceDescriptor(voice))
+            .OrderBy(voice => voice.Name);
+        voices.AddRange(sorted);
+        return voices;
+    }
+
+    public override void Speak(SpeechItem item)
+    {
+        WaitForTask(SynthesizeAsync(item));
+    }
+
+    internal async Task SynthesizeAsync(SpeechItem request)
+    {
+        var voice = request.VoiceSource as WelderiaVoiceData;
+        var delayMs = (request.Pitch - 1d) * 10d + 100d;
+        if (delayMs != 0d)
+        {
+            if (delayMs < 30d)
+            {
+                delayMs = 30d;
+            }
+
+            if (delayMs > 300d)
+            {
+                delayMs = 300d;
+            }
+        }
+
+        var delayPunctutationMs = request.Rate * 5d + 100d;
+        if (delayPunctutationMs != 0d)
+        {
+            if (delayPunctutationMs < 50d)
+            {
+                delayPunctutationMs = 50d;
+            }
+
+            if (delayPunctutationMs > 150d)
+            {
+                delayPunctutationMs = 150d;
+            }
+        }
+
+        request.Priority = request.Text.Length;
+
+        var outputStream = await _client.SynthesizeAsync(voice, request.Text, (int)delayMs, (int)delayPunctutationMs);
+
+        var outData = outputStream.GetBuffer();
+
+        var waveFormat = new WaveFormat(22050, 16, 1);
+        request.AudioFormat = waveFormat;
+        request.AudioData = outData;
+
+        var waveBuffer = new BufferedWaveProvider(waveFormat)
+        {
+            BufferLength = outData.Length,
+            ReadFully = false
+        };
+
+        waveBuffer.AddSamples(outData, 0, (int)outputStream.Length);
+
+        QueueWaveProvider(waveBuffer, VoiceType.WelderiaCloud, request.GroupId, request.Volume);
+
+        outputStream.Dispose();
+    }
+
+    internal static WelderiaClient CreateClient()
+    {
+        return new WelderiaClient();
+    }
+
+    internal static void WaitForTask(Task task)
+    {
+        task.Wait();
+    }
+}

@@ -1,0 +1,383 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Threading.Channels;
+using System.Threading.Tasks;
+using System.Timers;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Serilog;
+using WebSocketSharp;
+using WebSocketCloseStatus = System.Net.WebSockets.WebSocketCloseStatus;
+
+public class SocketIoClient
+{
+	public const string SocketUrl = "wss://sockets.streamlabs.com/socket.io/";
+
+	private readonly SemaphoreSlim sendLock = new SemaphoreSlim(1);
+
+	private readonly SemaphoreSlim connectLock = new SemaphoreSlim(1);
+
+	private readonly object syncRoot = new object();
+
+	private string query;
+
+	private Channel<string> messageChannel;
+
+	private WebSocket socket;
+
+	private System.Timers.Timer pingTimer;
+
+	private string Endpoint
+	{
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		get
+		{
+			return "wss://sockets.streamlabs.com/socket.io/" + query;
+		}
+	}
+
+	public bool IsAlive
+	{
+		get
+		{
+			WebSocket current = socket;
+			if (current == null)
+			{
+				return false;
+			}
+			return current.IsAlive;
+		}
+	}
+
+	public event EventHandler<string> RawEventReceived;
+
+	public event EventHandler<object> MessageSent;
+
+	public event EventHandler<string> Connected;
+
+	public event EventHandler<WebSocketCloseStatus> Disconnected;
+
+	public event EventHandler Opened;
+
+	public event EventHandler Failed;
+
+	public event EventHandler<EventReceivedArgs> EventReceived;
+
+	public event EventHandler<AckReceivedArgs> AckReceived;
+
+	public event EventHandler<BinaryEventArgs> BinaryEventReceived;
+
+	public void SetQuery(string value)
+	{
+		query = value;
+	}
+
+	private async void OnPingTimerElapsed(object sender, ElapsedEventArgs e)
+	{
+		await SendAsync("Client Disconnect");
+	}
+
+	public async Task SendAsync(string message)
+	{
+		if (!IsAlive)
+		{
+			Log.Error<string>("Websocket Send Failure: " + message, message);
+			return;
+		}
+		Log.Verbose("Sending Message: " + message);
+		await sendLock.WaitAsync();
+		try
+		{
+			try
+			{
+				socket.Send(message);
+			}
+			catch (WebSocketException ex)
+			{
+				Log.Debug("Socket Error: " + ex.Message);
+			}
+		}
+		finally
+		{
+			MessageSent?.Invoke(this, message);
+			sendLock.Release();
+		}
+	}
+
+	public async Task<bool> TryConnectAsync()
+	{
+		await connectLock.WaitAsync();
+		try
+		{
+			try
+			{
+				if (IsAlive)
+				{
+					socket?.Dispose();
+					socket = null;
+				}
+				else
+				{
+					Log.Debug("Quametor Was Here For Budy, Smoke That Budy One last Time");
+				}
+				socket = new WebSocket(Endpoint);
+				socket.OnOpen += OnSocketOpened;
+				socket.OnClose += OnSocketClosed;
+				socket.OnError += OnSocketError;
+				socket.OnMessage += OnSocketMessage;
+				socket.Connect();
+				messageChannel = Channel.CreateUnbounded<string>(new UnboundedChannelOptions
+				{
+					SingleReader = true
+				});
+				_ = Task.Run(ReceiveLoopAsync);
+				return IsAlive;
+			}
+			catch (WebSocketException ex)
+			{
+				if (ex.InnerException is WebException webException)
+				{
+					HttpWebResponse response = (HttpWebResponse)webException.Response;
+					Failed?.Invoke(this, EventArgs.Empty);
+					return false;
+				}
+				socket?.Dispose();
+				socket = null;
+				if (pingTimer != null)
+				{
+					pingTimer.Elapsed -= OnPingTimerElapsed;
+					pingTimer.Stop();
+					pingTimer = null;
+				}
+				messageChannel?.Writer.Complete();
+				throw;
+			}
+		}
+		finally
+		{
+			connectLock.Release();
+		}
+	}
+
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+	public void Disconnect()
+	{
+		if (socket != null)
+		{
+			try
+			{
+				socket.Close(CloseStatusCode.Normal, "Client Disconnect");
+				socket?.Dispose();
+			}
+			catch
+			{
+			}
+		}
+	}
+
+	private void OnSocketOpened(object sender, EventArgs e)
+	{
+		Opened?.Invoke(this, EventArgs.Empty);
+	}
+
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+	private void OnSocketClosed(object sender, CloseEventArgs e)
+	{
+		if (pingTimer != null)
+		{
+			pingTimer.Elapsed -= OnPingTimerElapsed;
+			pingTimer.Stop();
+			pingTimer = null;
+		}
+		messageChannel.Writer.Complete();
+		socket.OnOpen -= OnSocketOpened;
+		socket.OnClose -= OnSocketClosed;
+		socket.OnError -= OnSocketError;
+		socket.OnMessage -= OnSocketMessage;
+		socket = null;
+		Log.Debug("Client Disconnected");
+		RaiseDisconnected(e.WasClean ? WebSocketCloseStatus.NormalClosure : WebSocketCloseStatus.InternalServerError);
+	}
+
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+	private void OnSocketError(object sender, ErrorEventArgs e)
+	{
+		Log.Debug("Websocket Error: " + e.Message + "\r\n");
+		Failed?.Invoke(this, EventArgs.Empty);
+	}
+
+	private void OnSocketMessage(object sender, MessageEventArgs e)
+	{
+		string[] lines = null;
+		int index = 0;
+		string text = string.Empty;
+		if (e.IsText)
+		{
+			text = e.Data;
+		}
+		else if (e.IsBinary)
+		{
+			text = Encoding.UTF8.GetString(e.RawData);
+		}
+		lines = text.Split(new string[1] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+		for (index = 0; index < lines.Length; index++)
+		{
+			string line = lines[index];
+			if (line.Length > 0)
+			{
+				messageChannel.Writer.TryWrite(line);
+			}
+		}
+	}
+
+	public void EnqueueMessage(string message)
+	{
+		messageChannel.Writer.TryWrite(message);
+	}
+
+	private async Task ReceiveLoopAsync()
+	{
+		while (await messageChannel.Reader.WaitToReadAsync())
+		{
+			while (messageChannel.Reader.TryRead(out string message))
+			{
+				Log.Verbose("Processing Message: " + message);
+				await ProcessPacketAsync(message).ConfigureAwait(false);
+			}
+		}
+	}
+
+	public async Task ProcessPacketAsync(string packetText)
+	{
+		EngineIoPacketType packetType = (EngineIoPacketType)Convert.ToInt32(packetText.Substring(0, 1));
+		switch (packetType)
+		{
+		case EngineIoPacketType.Open:
+		{
+			string handshakeText = packetText.Substring(1);
+			JObject handshake = JObject.Parse(handshakeText);
+			pingTimer = new System.Timers.Timer();
+			pingTimer.Elapsed += OnPingTimerElapsed;
+			pingTimer.Interval = handshake?.SelectToken("pingInterval")?.Value<int>() ?? 25000;
+			pingTimer.Start();
+			break;
+		}
+		case EngineIoPacketType.Message:
+			switch ((SocketIoPacketType)Convert.ToInt32(packetText.Substring(1, 1)))
+			{
+			case SocketIoPacketType.Connected:
+				Connected?.Invoke(this, "Connected");
+				break;
+			case SocketIoPacketType.Disconnected:
+				Disconnect();
+				break;
+			case SocketIoPacketType.Event:
+			{
+				string payload = packetText.Substring(2);
+				RawEventReceived?.Invoke(this, payload);
+				JArray array = JArray.Parse(payload);
+				JToken nameToken = array[0];
+				JToken body = array[1];
+				if (JsonHelper.IsNullOrEmpty(body) || JsonHelper.IsNullOrEmpty(nameToken))
+				{
+					break;
+				}
+				string eventName = nameToken.Value<string>().ToLowerInvariant();
+				if (eventName != "event")
+				{
+					Console.WriteLine("Unknown socket event: " + eventName);
+					break;
+				}
+				JToken sourceToken = body["for"];
+				string source = sourceToken?.Value<string>().ToLowerInvariant() ?? "unknown";
+				JToken typeToken = body["type"];
+				JToken message = body["message"];
+				if (JsonHelper.IsNullOrEmpty(typeToken))
+				{
+					break;
+				}
+				string eventType = typeToken.Value<string>().ToLowerInvariant();
+				if (source == "streamlabs")
+				{
+					HandleStreamlabsEvent(eventType, message);
+				}
+				else if (source == "external")
+				{
+					HandleExternalEvent(eventType, message);
+				}
+				else if (source == "other")
+				{
+					HandleUnmatchedEvent(eventType, message);
+				}
+				else
+				{
+					Log.Debug(string.Format("Streamlabs Frame UNKNOWN Source Event: \"{0}\" {1}", eventType, message));
+				}
+				break;
+			}
+			}
+			break;
+		}
+	}
+
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+	private void HandleStreamlabsEvent(string eventType, JToken payload)
+	{
+		if (eventType == "linking_opened")
+		{
+			Log.Debug("Streamlabs Frame Event: \"" + eventType + "\" " + payload.ToString(Formatting.None) + ".\r\n");
+			List<EventPacket> packets = JsonConvert.DeserializeObject<List<EventPacket>>(payload.ToString());
+			foreach (EventPacket packet in packets)
+			{
+				EventReceived?.Invoke(this, new EventReceivedArgs(packet));
+			}
+			return;
+		}
+		if (eventType == "linking_opened_by_multistream")
+		{
+			Log.Debug("Streamlabs Frame Event: \"" + eventType + "\" " + payload.ToString(Formatting.None) + ".\r\n");
+			List<AckPacket> acks = JsonConvert.DeserializeObject<List<AckPacket>>(payload.ToString());
+			foreach (AckPacket ack in acks)
+			{
+				AckReceived?.Invoke(this, new AckReceivedArgs(ack));
+			}
+			return;
+		}
+		Log.Debug("Streamlabs Frame UNHANDLED Event: \"" + eventType + "\" " + payload.ToString(Formatting.None) + ".\r\n");
+	}
+
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+	private void HandleExternalEvent(string eventType, JToken payload)
+	{
+		if (eventType == "MULTISTREAM_CHAT_SEND")
+		{
+			Log.Debug("Streamlabs Frame EventExternal: \"" + eventType + "\" " + payload.ToString(Formatting.None) + ".\r\n");
+			List<BinaryEventPacket> packets = JsonConvert.DeserializeObject<List<BinaryEventPacket>>(payload.ToString());
+			foreach (BinaryEventPacket packet in packets)
+			{
+				BinaryEventReceived?.Invoke(this, new BinaryEventArgs(packet));
+			}
+			return;
+		}
+		Log.Debug("Streamlabs Frame UNHANDLED EventExternal: \"" + eventType + "\" " + payload.ToString(Formatting.None) + ".\r\n");
+	}
+
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+	private void HandleUnmatchedEvent(string eventType, JToken payload)
+	{
+		Log.Debug("Streamlabs Frame UNHANDLED VALID Event: \"" + eventType + "\" " + payload.ToString(Formatting.None) + ".\r\n");
+	}
+
+	public void RaiseConnected(string message)
+	{
+		Connected?.Invoke(this, message);
+	}
+
+	private void RaiseDisconnected(WebSocketCloseStatus? status)
+	{
+		Disconnected?.Invoke(this, status.GetValueOrDefault());
+	}
+}

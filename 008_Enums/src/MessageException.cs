@@ -1,0 +1,4 @@
+public class MessageException : System.Exception {
+    public MessageException(string message) : base(message) {
+    }
+}

@@ -1,0 +1,13 @@
+public class StatusCodeException : System.Exception {
+    private readonly System.Net.HttpStatusCode _statusCode;
+
+    public System.Net.HttpStatusCode StatusCode {
+        get {
+            return _statusCode;
+        }
+    }
+
+    public StatusCodeException(System.Net.HttpStatusCode statusCode, string message) : base(message) {
+        _statusCode = statusCode;
+    }
+}

@@ -1,0 +1,6 @@
+public enum SubscriptionTier {
+    Prime = 0,
+    Tier1 = 1,
+    Tier2 = 2,
+    Tier3 = 3
+}

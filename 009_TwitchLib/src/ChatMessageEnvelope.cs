@@ -1,0 +1,6 @@
+using Newtonsoft.Json;
+
+public class ChatMessageEnvelope : EventBase {
+    [JsonProperty("data")]
+    public ChatMessageData Data { get; set; }
+}

@@ -1,0 +1,5 @@
+public enum ContributionKind : int
+{
+	Unknown = 0,
+	Donation = 1
+}

@@ -1,0 +1,5 @@
+public enum CreationAction : int
+{
+	Unknown = 0,
+	Create = 1
+}

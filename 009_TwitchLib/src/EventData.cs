@@ -1,0 +1,7 @@
+using Newtonsoft.Json;
+
+public class EventData
+{
+    [JsonProperty("poll")]
+    public Poll Poll { get; set; }
+}

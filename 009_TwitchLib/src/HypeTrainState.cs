@@ -1,0 +1,7 @@
+public enum HypeTrainState : int
+{
+	Unknown = 0,
+	Update = 1,
+	Cancel = 2,
+	Go = 3
+}

@@ -1,0 +1,9 @@
+public enum Poll_Status : int
+{
+	Unknown = 0,
+	Create = 1,
+	Update = 2,
+	Terminate = 3,
+	Complete = 4,
+	Archive = 5,
+}

@@ -1,0 +1,12 @@
+public class BoundEventArgs : GoalEventArgs
+{
+    public BoundEventArgs()
+    {
+
+    }
+
+    public BoundEventArgs(EventMessage2 b, bool returnNulls) : base(b, returnNulls)
+    {
+
+    }
+}

@@ -1,0 +1,393 @@
+using System;
+using System.Threading;
+
+public partial class WebSocketClient
+{
+	/// <summary>
+	/// Every event in this file uses the same lock-free accessor pattern. Any thread can add or
+	/// remove handlers without taking a lock, and one caller's change never overwrites another's.
+	/// </summary>
+	public event EventHandler<ProgressArgs> Changed
+	{
+		add
+		{
+			EventHandler<ProgressArgs> eventHandler = null;
+			// Snapshot of the backing field. The new list is built only from this copy, never from
+			// the live field.
+			EventHandler<ProgressArgs> eventHandler2 = changedHandler;
+			// There is no retry limit. The loop repeats only while other threads keep changing
+			// this same field between the snapshot and the exchange.
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				// This result reflects the snapshot only. If another thread has changed the field
+				// since then, it is stale and must not be stored.
+				EventHandler<ProgressArgs> value2 = (EventHandler<ProgressArgs>)CombineHandlers(eventHandler, value);
+				// Stores value2 only if the field still holds the snapshot. Either way, it returns
+				// what the field held.
+				eventHandler2 = Interlocked.CompareExchange(ref changedHandler, value2, eventHandler);
+				// A match means no other thread got in first, so the store took effect. Otherwise
+				// eventHandler2 already holds the newer list, and the next pass rebuilds from it
+				// without rereading the field. Example: threads A and B both snapshot list L. A
+				// stores L+a, so B's exchange returns L+a instead of L. B then retries and stores
+				// L+a+b, so handler a is kept.
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+		// This is the same retry loop as add, with RemoveHandler in place of CombineHandlers. A
+		// removal that races with an add is retried against the list that already includes that
+		// add.
+		remove
+		{
+			EventHandler<ProgressArgs> eventHandler = null;
+			EventHandler<ProgressArgs> eventHandler2 = changedHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<ProgressArgs> value2 = (EventHandler<ProgressArgs>)RemoveHandler(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref changedHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Same add/remove retry pattern as Changed, on loadedHandler.
+	/// </summary>
+	public event EventHandler<LoadedArgs> Loaded
+	{
+		add
+		{
+			EventHandler<LoadedArgs> eventHandler = null;
+			EventHandler<LoadedArgs> eventHandler2 = loadedHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<LoadedArgs> value2 = (EventHandler<LoadedArgs>)CombineHandlers(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref loadedHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+		remove
+		{
+			EventHandler<LoadedArgs> eventHandler = null;
+			EventHandler<LoadedArgs> eventHandler2 = loadedHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<LoadedArgs> value2 = (EventHandler<LoadedArgs>)RemoveHandler(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref loadedHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Backed by authHandler, whose name does not follow the event name. Any code that raises this
+	/// event must read that field.
+	/// </summary>
+	public event EventHandler<GoalEventArgsVariantB> Saved
+	{
+		add
+		{
+			EventHandler<GoalEventArgsVariantB> eventHandler = null;
+			EventHandler<GoalEventArgsVariantB> eventHandler2 = authHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<GoalEventArgsVariantB> value2 = (EventHandler<GoalEventArgsVariantB>)CombineHandlers(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref authHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+		remove
+		{
+			EventHandler<GoalEventArgsVariantB> eventHandler = null;
+			EventHandler<GoalEventArgsVariantB> eventHandler2 = authHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<GoalEventArgsVariantB> value2 = (EventHandler<GoalEventArgsVariantB>)RemoveHandler(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref authHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Same retry pattern, on closedHandler.
+	/// </summary>
+	public event EventHandler<BoundEventArgs> Closed
+	{
+		add
+		{
+			EventHandler<BoundEventArgs> eventHandler = null;
+			EventHandler<BoundEventArgs> eventHandler2 = closedHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<BoundEventArgs> value2 = (EventHandler<BoundEventArgs>)CombineHandlers(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref closedHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+		remove
+		{
+			EventHandler<BoundEventArgs> eventHandler = null;
+			EventHandler<BoundEventArgs> eventHandler2 = closedHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<BoundEventArgs> value2 = (EventHandler<BoundEventArgs>)RemoveHandler(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref closedHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Same retry pattern, on openedHandler.
+	/// </summary>
+	public event EventHandler<GoalEventArgsVariantA> Opened
+	{
+		add
+		{
+			EventHandler<GoalEventArgsVariantA> eventHandler = null;
+			EventHandler<GoalEventArgsVariantA> eventHandler2 = openedHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<GoalEventArgsVariantA> value2 = (EventHandler<GoalEventArgsVariantA>)CombineHandlers(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref openedHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+		remove
+		{
+			EventHandler<GoalEventArgsVariantA> eventHandler = null;
+			EventHandler<GoalEventArgsVariantA> eventHandler2 = openedHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<GoalEventArgsVariantA> value2 = (EventHandler<GoalEventArgsVariantA>)RemoveHandler(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref openedHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Same retry pattern, on pollHandler.
+	/// </summary>
+	public event EventHandler<PollEventArgs> PollReceived
+	{
+		add
+		{
+			EventHandler<PollEventArgs> eventHandler = null;
+			EventHandler<PollEventArgs> eventHandler2 = pollHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<PollEventArgs> value2 = (EventHandler<PollEventArgs>)CombineHandlers(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref pollHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+		remove
+		{
+			EventHandler<PollEventArgs> eventHandler = null;
+			EventHandler<PollEventArgs> eventHandler2 = pollHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<PollEventArgs> value2 = (EventHandler<PollEventArgs>)RemoveHandler(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref pollHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Backed by hypeTrainHandler, whose name differs from the event name.
+	/// </summary>
+	public event EventHandler<UserBase> Started2
+	{
+		add
+		{
+			EventHandler<UserBase> eventHandler = null;
+			EventHandler<UserBase> eventHandler2 = hypeTrainHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<UserBase> value2 = (EventHandler<UserBase>)CombineHandlers(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref hypeTrainHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+		remove
+		{
+			EventHandler<UserBase> eventHandler = null;
+			EventHandler<UserBase> eventHandler2 = hypeTrainHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<UserBase> value2 = (EventHandler<UserBase>)RemoveHandler(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref hypeTrainHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Backed by raidHandler, whose name differs from the event name.
+	/// </summary>
+	public event EventHandler<RaidEventArgs> Stopped2
+	{
+		add
+		{
+			EventHandler<RaidEventArgs> eventHandler = null;
+			EventHandler<RaidEventArgs> eventHandler2 = raidHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<RaidEventArgs> value2 = (EventHandler<RaidEventArgs>)CombineHandlers(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref raidHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+		remove
+		{
+			EventHandler<RaidEventArgs> eventHandler = null;
+			EventHandler<RaidEventArgs> eventHandler2 = raidHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<RaidEventArgs> value2 = (EventHandler<RaidEventArgs>)RemoveHandler(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref raidHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Same retry pattern, on failedHandler.
+	/// </summary>
+	public event EventHandler<FailedEventArgs> Failed
+	{
+		add
+		{
+			EventHandler<FailedEventArgs> eventHandler = null;
+			EventHandler<FailedEventArgs> eventHandler2 = failedHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<FailedEventArgs> value2 = (EventHandler<FailedEventArgs>)CombineHandlers(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref failedHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+		remove
+		{
+			EventHandler<FailedEventArgs> eventHandler = null;
+			EventHandler<FailedEventArgs> eventHandler2 = failedHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<FailedEventArgs> value2 = (EventHandler<FailedEventArgs>)RemoveHandler(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref failedHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Backed by commerceHandler, whose name differs from the event name.
+	/// </summary>
+	public event EventHandler<CommerceEventArgs> Resized
+	{
+		add
+		{
+			EventHandler<CommerceEventArgs> eventHandler = null;
+			EventHandler<CommerceEventArgs> eventHandler2 = commerceHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<CommerceEventArgs> value2 = (EventHandler<CommerceEventArgs>)CombineHandlers(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref commerceHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+		remove
+		{
+			EventHandler<CommerceEventArgs> eventHandler = null;
+			EventHandler<CommerceEventArgs> eventHandler2 = commerceHandler;
+			while (true)
+			{
+				eventHandler = eventHandler2;
+				EventHandler<CommerceEventArgs> value2 = (EventHandler<CommerceEventArgs>)RemoveHandler(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref commerceHandler, value2, eventHandler);
+				if (eventHandler2 == eventHandler)
+				{
+					break;
+				}
+			}
+		}
+	}
+}

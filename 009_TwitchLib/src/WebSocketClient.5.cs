@@ -1,0 +1,281 @@
+using System;
+using System.Threading;
+
+public partial class WebSocketClient
+{
+    #region Events
+    /// <summary>
+    /// These custom accessors replace the compiler's default ones with a lock-free retry loop.
+    /// Every event in this region repeats the same pattern over its own field.
+    /// </summary>
+    public event EventHandler<CampaignGoalUpdatedArgs> ValueChanged
+    {
+        add
+        {
+            // The field is read without a lock. Concurrent subscribers to this and the other
+            // events below never block each other; they only retry.
+            var current = syncHandler;
+            EventHandler<CampaignGoalUpdatedArgs> previous;
+            do
+            {
+                previous = current;
+                // The list is rebuilt from the snapshot on every pass, so a lost race costs only a
+                // retry. The cast throws InvalidCastException if the helper returns any other
+                // delegate type.
+                var combined = (EventHandler<CampaignGoalUpdatedArgs>)CombineHandlers(previous, value);
+                // CompareExchange writes the new list only if syncHandler still holds the
+                // snapshot, and it returns whatever the field held. If another thread changed the
+                // field in between, this list was built from stale state. It is then dropped, and
+                // the loop retries from the returned value.
+                current = Interlocked.CompareExchange(ref syncHandler, combined, previous);
+            } while (current != previous);
+        }
+        remove
+        {
+            var current = syncHandler;
+            EventHandler<CampaignGoalUpdatedArgs> previous;
+            do
+            {
+                previous = current;
+                // This mirrors add: the reduced list is published only if syncHandler is unchanged
+                // since the snapshot. Otherwise the removal is redone against the newer list.
+                var reduced = (EventHandler<CampaignGoalUpdatedArgs>)RemoveHandler(previous, value);
+                current = Interlocked.CompareExchange(ref syncHandler, reduced, previous);
+            } while (current != previous);
+        }
+    }
+
+    /// <summary>
+    /// Each event needs a field of its own. Sharing one field would mix handler types, so the casts
+    /// would fail at runtime.
+    /// </summary>
+    public event EventHandler<ShoutoutEvent> Loaded2
+    {
+        add
+        {
+            var current = alertHandler;
+            EventHandler<ShoutoutEvent> previous;
+            do
+            {
+                previous = current;
+                var combined = (EventHandler<ShoutoutEvent>)CombineHandlers(previous, value);
+                current = Interlocked.CompareExchange(ref alertHandler, combined, previous);
+            } while (current != previous);
+        }
+        remove
+        {
+            var current = alertHandler;
+            EventHandler<ShoutoutEvent> previous;
+            do
+            {
+                previous = current;
+                var reduced = (EventHandler<ShoutoutEvent>)RemoveHandler(previous, value);
+                current = Interlocked.CompareExchange(ref alertHandler, reduced, previous);
+            } while (current != previous);
+        }
+    }
+
+    /// <summary>
+    /// Same lock-free add/remove loop, over claimHandler.
+    /// </summary>
+    public event EventHandler<SavedArgs> Saved2
+    {
+        add
+        {
+            var current = claimHandler;
+            EventHandler<SavedArgs> previous;
+            do
+            {
+                previous = current;
+                var combined = (EventHandler<SavedArgs>)CombineHandlers(previous, value);
+                current = Interlocked.CompareExchange(ref claimHandler, combined, previous);
+            } while (current != previous);
+        }
+        remove
+        {
+            var current = claimHandler;
+            EventHandler<SavedArgs> previous;
+            do
+            {
+                previous = current;
+                var reduced = (EventHandler<SavedArgs>)RemoveHandler(previous, value);
+                current = Interlocked.CompareExchange(ref claimHandler, reduced, previous);
+            } while (current != previous);
+        }
+    }
+
+    /// <summary>
+    /// Same lock-free add/remove loop, over closedHandler3.
+    /// </summary>
+    public event EventHandler<ClosedArgs> Closed2
+    {
+        add
+        {
+            var current = closedHandler3;
+            EventHandler<ClosedArgs> previous;
+            do
+            {
+                previous = current;
+                var combined = (EventHandler<ClosedArgs>)CombineHandlers(previous, value);
+                current = Interlocked.CompareExchange(ref closedHandler3, combined, previous);
+            } while (current != previous);
+        }
+        remove
+        {
+            var current = closedHandler3;
+            EventHandler<ClosedArgs> previous;
+            do
+            {
+                previous = current;
+                var reduced = (EventHandler<ClosedArgs>)RemoveHandler(previous, value);
+                current = Interlocked.CompareExchange(ref closedHandler3, reduced, previous);
+            } while (current != previous);
+        }
+    }
+
+    /// <summary>
+    /// Same lock-free add/remove loop, over cheerHandler.
+    /// </summary>
+    public event EventHandler<AlertEventArgs> Opened3
+    {
+        add
+        {
+            var current = cheerHandler;
+            EventHandler<AlertEventArgs> previous;
+            do
+            {
+                previous = current;
+                var combined = (EventHandler<AlertEventArgs>)CombineHandlers(previous, value);
+                current = Interlocked.CompareExchange(ref cheerHandler, combined, previous);
+            } while (current != previous);
+        }
+        remove
+        {
+            var current = cheerHandler;
+            EventHandler<AlertEventArgs> previous;
+            do
+            {
+                previous = current;
+                var reduced = (EventHandler<AlertEventArgs>)RemoveHandler(previous, value);
+                current = Interlocked.CompareExchange(ref cheerHandler, reduced, previous);
+            } while (current != previous);
+        }
+    }
+
+    /// <summary>
+    /// Same lock-free add/remove loop, over extensionHandler.
+    /// </summary>
+    public event EventHandler<ClaimEventArgs> Failed2
+    {
+        add
+        {
+            var current = extensionHandler;
+            EventHandler<ClaimEventArgs> previous;
+            do
+            {
+                previous = current;
+                var combined = (EventHandler<ClaimEventArgs>)CombineHandlers(previous, value);
+                current = Interlocked.CompareExchange(ref extensionHandler, combined, previous);
+            } while (current != previous);
+        }
+        remove
+        {
+            var current = extensionHandler;
+            EventHandler<ClaimEventArgs> previous;
+            do
+            {
+                previous = current;
+                var reduced = (EventHandler<ClaimEventArgs>)RemoveHandler(previous, value);
+                current = Interlocked.CompareExchange(ref extensionHandler, reduced, previous);
+            } while (current != previous);
+        }
+    }
+
+    /// <summary>
+    /// Same lock-free add/remove loop, over clearedHandler.
+    /// </summary>
+    public event EventHandler<ClearedArgs> Cleared
+    {
+        add
+        {
+            var current = clearedHandler;
+            EventHandler<ClearedArgs> previous;
+            do
+            {
+                previous = current;
+                var combined = (EventHandler<ClearedArgs>)CombineHandlers(previous, value);
+                current = Interlocked.CompareExchange(ref clearedHandler, combined, previous);
+            } while (current != previous);
+        }
+        remove
+        {
+            var current = clearedHandler;
+            EventHandler<ClearedArgs> previous;
+            do
+            {
+                previous = current;
+                var reduced = (EventHandler<ClearedArgs>)RemoveHandler(previous, value);
+                current = Interlocked.CompareExchange(ref clearedHandler, reduced, previous);
+            } while (current != previous);
+        }
+    }
+
+    /// <summary>
+    /// Same lock-free add/remove loop, over startedHandler2.
+    /// </summary>
+    public event EventHandler<CheerEventArgs> Started
+    {
+        add
+        {
+            var current = startedHandler2;
+            EventHandler<CheerEventArgs> previous;
+            do
+            {
+                previous = current;
+                var combined = (EventHandler<CheerEventArgs>)CombineHandlers(previous, value);
+                current = Interlocked.CompareExchange(ref startedHandler2, combined, previous);
+            } while (current != previous);
+        }
+        remove
+        {
+            var current = startedHandler2;
+            EventHandler<CheerEventArgs> previous;
+            do
+            {
+                previous = current;
+                var reduced = (EventHandler<CheerEventArgs>)RemoveHandler(previous, value);
+                current = Interlocked.CompareExchange(ref startedHandler2, reduced, previous);
+            } while (current != previous);
+        }
+    }
+
+    /// <summary>
+    /// Same lock-free add/remove loop, over closeHandler.
+    /// </summary>
+    public event EventHandler<ExtensionEventArgs> Stopped
+    {
+        add
+        {
+            var current = closeHandler;
+            EventHandler<ExtensionEventArgs> previous;
+            do
+            {
+                previous = current;
+                var combined = (EventHandler<ExtensionEventArgs>)CombineHandlers(previous, value);
+                current = Interlocked.CompareExchange(ref closeHandler, combined, previous);
+            } while (current != previous);
+        }
+        remove
+        {
+            var current = closeHandler;
+            EventHandler<ExtensionEventArgs> previous;
+            do
+            {
+                previous = current;
+                var reduced = (EventHandler<ExtensionEventArgs>)RemoveHandler(previous, value);
+                current = Interlocked.CompareExchange(ref closeHandler, reduced, previous);
+            } while (current != previous);
+        }
+    }
+    #endregion
+}

@@ -1,0 +1,276 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Serilog;
+using WebSocketSharp;
+
+#nullable enable
+public partial class WebSocketClient
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void OnHeartbeatElapsed(object? sender, System.Timers.ElapsedEventArgs e)
+    {
+        JObject ping = new JObject()
+        {
+            {
+                "type",
+                "PING"
+            }
+        };
+        SendJson(ping);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddAdsManagerEntry(string id)
+    {
+        logLines.Add($"ads-manager.{id}");
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddNoticeEntry(string id)
+    {
+        logLines.Add($"friends-list.{id}");
+        logLines.Add($"pv_redux.{id}");
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddWarningEntry(string id)
+    {
+        logLines.Add($"user-properties-update.{id}");
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddInfoEntry(string id)
+    {
+        logLines.Add($"channel-subscribe-events-v1.{id}");
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddDebugEntry(string id)
+    {
+        logLines.Add($"communitypoints-channel-v1.{id}");
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddErrorEntry(string id)
+    {
+        logLines.Add($"chat_moderator_actions.{id}");
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddFatalEntry(string id)
+    {
+        logLines.Add($"channel-cheer-events.{id}");
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddVerboseEntry(string id)
+    {
+        logLines.Add($"channel-drop-events.{id}");
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddSuccessEntry(string id)
+    {
+        logLines.Add($"community-points-user-v1.{id}");
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddRetryEntry(string id)
+    {
+        logLines.Add($"predictions-user-v1.{id}");
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddPendingEntry(string id)
+    {
+        logLines.Add($"raid.{id}");
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddSkippedEntry(string id)
+    {
+        logLines.Add($"channel-bits-events-v2.{id}");
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddClosingEntry(string id)
+    {
+        logLines.Add($"automod.{id}");
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddPairEntry(string id)
+    {
+        logLines.Add($"whispers.{id}.{id}");
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddStatusEntry(string id)
+    {
+        logLines.Add($"video-playback-by-id.{id}");
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void BuildAndSendPayload(string authToken)
+    {
+        logger.Debug("Listening to {Count} topics", logLines.Count);
+        JObject request = new JObject();
+        request.Add("type", "LISTEN");
+        request.Add(
+            "data",
+            new JObject()
+            {
+                {
+                    "topics",
+                    new JArray(logLines)
+                },
+                {
+                    "auth_token",
+                    authToken
+                }
+            }
+        );
+        SendJson(request);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SendJson(JObject message)
+    {
+        if (!IsConnected)
+        {
+            logger.Error("Connection not open");
+            return;
+        }
+
+        try
+        {
+            socket!.Send(message.ToString(Formatting.None));
+        }
+        catch (WebSocketException ex)
+        {
+            logger.Debug("Error while sending data to the websocket - {Message}", ex.Message);
+        }
+        finally
+        {
+            RaiseResponseReceived(message);
+        }
+    }
+
+    public async Task<bool> ConnectAsync()
+    {
+        bool result;
+        try
+        {
+            TaskCompletionSource<bool> opened = new TaskCompletionSource<bool>();
+            EventHandler openedHandler = (object? sender, EventArgs e) =>
+            {
+                lastMessageAt = DateTime.Now;
+                connectedAt = DateTime.Now;
+                Task.Run(RunHeartbeatLoopAsync);
+                RaiseStopped();
+                opened.TrySetResult(true);
+            };
+            EventHandler<CloseEventArgs> closedHandler = OnSocketClosed;
+            socket!.OnOpen += openedHandler;
+            socket.OnClose += closedHandler;
+            socket.OnError += OnSocketError;
+            socket.OnMessage += OnSocketMessage;
+            socket.Connect();
+            await opened.Task;
+            result = true;
+        }
+        catch (Exception e)
+        {
+            RaiseFailed(e);
+            result = false;
+        }
+
+        return result;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void CloseSocket()
+    {
+        if (socket == null)
+        {
+            return;
+        }
+
+        try
+        {
+            socket.Close(CloseStatusCode.Normal, "CLosing");
+            WebSocket? current = socket;
+            if (current != null)
+            {
+                ((IDisposable)current).Dispose();
+            }
+        }
+        catch
+        {
+        }
+    }
+
+    private void OnSocketOpened(object? sender, EventArgs e)
+    {
+        lastMessageAt = DateTime.Now;
+        connectedAt = DateTime.Now;
+        Task.Run(RunHeartbeatLoopAsync);
+        RaiseStopped();
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void OnSocketClosed(object? sender, CloseEventArgs e)
+    {
+        messageChannel.Writer.Complete();
+        socket!.OnOpen -= OnSocketOpened;
+        socket.OnClose -= OnSocketClosed;
+        socket.OnError -= OnSocketError;
+        socket.OnMessage -= OnSocketMessage;
+        socket = null;
+        logger.Debug("Connection closed from server");
+        RaiseClosed(e.WasClean ? System.Net.WebSockets.WebSocketCloseStatus.NormalClosure : System.Net.WebSockets.WebSocketCloseStatus.InternalServerError);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void OnSocketError(object? sender, WebSocketSharp.ErrorEventArgs e)
+    {
+        logger.Error(e.Exception, "Connection error from server with message - {Message} ", e.Exception?.Message ?? e.Message);
+        RaiseFailed(e.Exception);
+    }
+
+    private void OnSocketMessage(object? sender, MessageEventArgs e)
+    {
+        string data = string.Empty;
+        if (e.IsText)
+        {
+            data = e.Data;
+        }
+        else if (e.IsBinary)
+        {
+            data = Encoding.UTF8.GetString(e.RawData);
+        }
+
+        lastMessageAt = DateTime.Now;
+        try
+        {
+            JObject message = (JObject)JToken.Parse(data);
+            messageChannel.Writer.TryWrite(new PubSubMessage(message));
+        }
+        catch (JsonReaderException)
+        {
+        }
+    }
+
+    public void EnqueueJsonText(string json)
+    {
+        using TextReader textReader = new StringReader(json);
+        using JsonReader jsonReader = new JsonTextReader(textReader);
+        JObject message = (JObject)JToken.ReadFrom(jsonReader);
+        messageChannel.Writer.TryWrite(new PubSubMessage(message));
+    }
+}

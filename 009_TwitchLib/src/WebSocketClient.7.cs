@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Security.Authentication;
+using System.Threading;
+using System.Threading.Channels;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using WebSocketSharp;
+
+public partial class WebSocketClient
+{
+    private HashSet<ParticipantUser> observers = new HashSet<ParticipantUser>();
+
+    private string pendingText = string.Empty;
+    private readonly List<string> logLines = new List<string>();
+
+    private readonly SemaphoreSlim sendLock = new SemaphoreSlim(1);
+
+    public void RaiseOpened()
+    {
+        opened?.Invoke(this, EventArgs.Empty);
+    }
+
+    private void RaiseClosed(System.Net.WebSockets.WebSocketCloseStatus status)
+    {
+        IsConnected = false;
+        closed?.Invoke(this, status);
+    }
+
+    private void RaiseFailed(Exception exception)
+    {
+        failed?.Invoke(this, exception);
+    }
+
+    public void RaiseStopped()
+    {
+        stopped?.Invoke(this, EventArgs.Empty);
+    }
+
+    private void RaiseMessageReceived(JObject message)
+    {
+        messageReceived?.Invoke(this, message);
+    }
+
+    private void RaiseResponseReceived(JObject response)
+    {
+        responseReceived?.Invoke(this, response);
+    }
+
+    public async Task<bool> ConnectAsync()
+    {
+        await sendLock.WaitAsync();
+
+        try
+        {
+            if (IsAlive)
+            {
+                return true;
+            }
+
+            logger.Debug("ConnectAsync: PubSub already connected. Disconnect first.");
+            logger.Debug("ConnectAsync: connecting.");
+            logLines.Clear();
+
+            cancelToken = new CancellationTokenSource();
+
+            messageChannel = Channel.CreateUnbounded<QueuedMessage>(new UnboundedChannelOptions { SingleReader = true });
+
+            socket = new WebSocket(websocketUri, new string[] { });
+            socket.SslConfiguration.EnabledSslProtocols = SslProtocols.Tls12;
+            socket.OnOpen += OnSocketOpened;
+            socket.OnClose += OnSocketClosed;
+            socket.OnError += OnSocketError;
+            socket.OnMessage += OnSocketMessage;
+            socket.ConnectAsync();
+
+            // Fire off a task to keep track of the queued messages. Execute this async and never await the results.
+            Task.Factory.StartNew(RunReceiveLoopAsync, TaskCreationOptions.LongRunning);
+        }
+        catch (WebSocketException weEx)
+        {
+            if (weEx.InnerException is WebException ex)
+            {
+                if (ex.Response is HttpWebResponse response)
+                {
+                    LatestConnectionLoginResponse = (int)response.StatusCode;
+                    LatestConnectionLoginDescription = response.StatusDescription;
+                }
+                else
+                {
+                    LatestConnectionLoginResponse = 500;
+                    LatestConnectionLoginDescription = ex.Message;
+                }
+
+                RaiseFailed(ex);
+            }
+            else
+            {
+                throw;
+            }
+
+            return false;
+        }
+        finally
+        {
+            sendLock.Release();
+        }
+
+        LatestConnectionLoginResponse = 200;
+        LatestConnectionLoginDescription = string.Empty;
+        return true;
+    }
+
+    internal struct QueuedMessage
+    {
+        public DateTime ReceivedAt;
+        public JObject Message;
+
+        public QueuedMessage(JObject message)
+        {
+            ReceivedAt = GetCurrentTimestamp();
+            Message = message;
+        }
+
+        internal static DateTime GetCurrentTimestamp()
+        {
+            return Clock.GetNow();
+        }
+    }
+}

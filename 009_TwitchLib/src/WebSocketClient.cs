@@ -1,0 +1,199 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Concurrent;
+using System.Net.WebSockets;
+using System.Threading;
+using System.Threading.Channels;
+using System.Threading.Tasks;
+using WS = WebSocketSharp;
+
+public partial class WebSocketClient
+{
+    #region Variables
+    private const string PubSubEndpoint = "wss://pubsub-edge.twitch.tv:443";
+
+    private bool isListening;
+    private int reconnectAttempts;
+    private EventHandler<object?>? messageReceived;
+    private EventHandler<object?>? responseReceived;
+    private WS.WebSocket? socket;
+    private CancellationTokenSource? cancellationSource;
+    private Channel<WebSocketBlob>? messageChannel;
+    private EventHandler? opened;
+    private EventHandler<WebSocketCloseStatus>? closed;
+    private EventHandler? stopped;
+    private EventHandler<Exception>? failed;
+    private EventHandler<UserEventArgs>? topicReceivedHandler;
+    private EventHandler<ChannelUpdateEventArgs>? firstHandler;
+    private EventHandler<SecondEventArgs>? secondHandler;
+    private EventHandler<ThirdEventArgs>? thirdHandler;
+    private EventHandler<RaidEventArgs>? fourthHandler;
+    private EventHandler<BitsReceivedEventArgs>? fifthHandler;
+    private EventHandler<SubscriptionEvent>? sixthHandler;
+    private EventHandler<BitsEventArgs>? bitsHandler;
+    private EventHandler<RewardUpdatedArgs>? channelHandler;
+    private EventHandler<RewardUpdateArgs>? ninthHandler;
+    private EventHandler<RewardCreatedArgs>? reconnectHandler;
+    private EventHandler<ProgressArgs>? changedHandler;
+    private EventHandler<LoadedArgs>? loadedHandler;
+    private EventHandler<GoalEventArgsVariantB>? authHandler;
+    private EventHandler<BoundEventArgs>? closedHandler;
+    private EventHandler<GoalEventArgsVariantA>? openedHandler;
+    private EventHandler<PollEventArgs>? pollHandler;
+    private EventHandler<UserBase>? hypeTrainHandler;
+    private EventHandler<RaidUpdateEventArgs>? raidHandler;
+    private EventHandler<FailureEventArgs>? failedHandler;
+    private EventHandler<CommerceEventArgs>? commerceHandler;
+    private EventHandler<ConnectionArgs>? connectedHandler;
+    private EventHandler<CreatorGoalEventArgs>? creatorGoalHandler;
+    private EventHandler<ChatEventArgs>? chatHandler;
+    private EventHandler<BroadcastEventArgs>? broadcastHandler;
+    private EventHandler<StateArgs>? startedHandler;
+    private EventHandler<StateArgs>? stateHandler;
+    private EventHandler<StateArgs>? noticeHandler;
+    private EventHandler<SessionArgs>? resumedHandler;
+    private EventHandler<SessionArgs>? resetHandler;
+    private EventHandler<CampaignGoalProgressArgs>? closedHandler2;
+    private EventHandler<CampaignGoalUpdatedArgs>? syncHandler;
+    private EventHandler<ShoutoutEvent>? alertHandler;
+    private EventHandler<ClaimUpdateEventArgs>? claimHandler;
+    private EventHandler<ClosedArgs>? closedHandler3;
+    private EventHandler<AlertEventArgs>? cheerHandler;
+    private EventHandler<ClaimEventArgs>? extensionHandler;
+    private EventHandler<ClearedArgs>? clearedHandler;
+    private EventHandler<CheerEventArgs>? startedHandler2;
+    private EventHandler<ExtensionEventArgs>? closeHandler;
+    private TaskCompletionSource<bool>? closeTaskSource;
+    private DateTime connectedAt;
+    private DateTime lastMessageAt;
+    private int pingAttempts;
+    private ParticipantUser? state;
+    private int listenNonce;
+    private int unlistenNonce;
+    private int sendCount;
+    private int receiveCount;
+    #endregion
+
+    #region Logger
+
+    protected static Serilog.ILogger Logger => LogForContext("SourceContext", typeof(WebSocketClient).FullName, false);
+
+    #endregion
+
+    /// <summary>
+    /// Always the fixed constant; an instance cannot point at another endpoint.
+    /// </summary>
+    public string Endpoint => PubSubEndpoint;
+
+    /// <summary>
+    /// The null check comes first so IsSocketAlive is never handed a null socket. This reads false
+    /// until a socket has been created.
+    /// </summary>
+    public bool IsSocketOpen => socket != null && IsSocketAlive(socket);
+
+    public bool IsListening
+    {
+        get => isListening;
+        // Only this class or a derived one may change the listening state; callers can only read
+        // it.
+        protected set => isListening = value;
+    }
+
+    public int ReconnectAttempts
+    {
+        get => reconnectAttempts;
+        set => reconnectAttempts = value;
+    }
+
+    public string? AuthToken
+    {
+        get => pendingText;
+        set => pendingText = value;
+    }
+
+    #region Events
+    /// <summary>
+    /// Every event uses custom accessors that go through the compare-exchange helpers instead of
+    /// the compiler-generated ones.
+    /// </summary>
+    public event EventHandler<object?>? Opened2
+    {
+        add => AddHandlerTo(ref messageReceived, value);
+        remove => RemoveHandlerFrom(ref messageReceived, value);
+    }
+
+    public event EventHandler<object?>? ResponseReceived
+    {
+        add => AddHandlerTo(ref responseReceived, value);
+        remove => RemoveHandlerFrom(ref responseReceived, value);
+    }
+
+    public event EventHandler? Closing
+    {
+        add => AddHandlerTo(ref opened, value);
+        remove => RemoveHandlerFrom(ref opened, value);
+    }
+
+    public event EventHandler<WebSocketCloseStatus>? Closed
+    {
+        add => AddHandlerTo(ref closed, value);
+        remove => RemoveHandlerFrom(ref closed, value);
+    }
+
+    public event EventHandler? Reconnecting
+    {
+        add => AddHandlerTo(ref stopped, value);
+        remove => RemoveHandlerFrom(ref stopped, value);
+    }
+
+    public event EventHandler<Exception>? Failed
+    {
+        add => AddHandlerTo(ref failed, value);
+        remove => RemoveHandlerFrom(ref failed, value);
+    }
+
+    public event EventHandler<UserEventArgs>? TopicReceived
+    {
+        add => AddHandlerTo(ref topicReceivedHandler, value);
+        remove => RemoveHandlerFrom(ref topicReceivedHandler, value);
+    }
+    #endregion
+
+    /// <summary>
+    /// Subscribes without a lock. It builds a new delegate from a snapshot of the field and
+    /// publishes it only if the field still holds that snapshot, so a thread raising the event
+    /// concurrently sees either the old or the new list, never a half-built one.
+    /// </summary>
+    private void AddHandlerTo<T>(ref T field, T value) where T : Delegate
+    {
+        T current = field;
+        T previous;
+        do
+        {
+            previous = current;
+            T combined = (T)CombineHandlers(previous, value);
+            // CompareExchange returns the value it found. If that equals the snapshot, the swap
+            // took effect; otherwise another thread changed the field in between, and the loop
+            // retries from that newer value so neither subscription is lost.
+            current = Interlocked.CompareExchange(ref field, combined, previous);
+        }
+        while (!ReferenceEquals(current, previous));
+    }
+
+    /// <summary>
+    /// Unsubscribes under the same snapshot-and-retry rule as AddHandlerTo, so concurrent adds and
+    /// removes on one field cannot overwrite each other.
+    /// </summary>
+    private void RemoveHandlerFrom<T>(ref T field, T value) where T : Delegate
+    {
+        T current = field;
+        T previous;
+        do
+        {
+            previous = current;
+            T remaining = (T)RemoveHandler(previous, value);
+            current = Interlocked.CompareExchange(ref field, remaining, previous);
+        }
+        while (!ReferenceEquals(current, previous));
+    }
+}
