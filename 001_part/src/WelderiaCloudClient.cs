@@ -21,7 +21,7 @@ public class WelderiaCloudClient : IDisposable
 	public WelderiaCloudClient()
 	{
 		_client = new HttpClient();
-		_client.BaseAddress = new Uri("https://www.welderia-cloud.com/api/");
+		_client.BaseAddress = new Uri(Environment.GetEnvironmentVariable("WELDERIA_BASE_URL") ?? BaseUrl);
 		_client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 		_client.DefaultRequestHeaders.Host = "www.welderia-cloud.com";
 	}
@@ -44,10 +44,10 @@ public class WelderiaCloudClient : IDisposable
 			JObject body = new JObject();
 			body["USER_NAME_KEY"] = userName;
 			body["PASSWORD_KEY"] = password;
-			HttpResponseMessage response = await HttpRequestSender.PostAsync(_client, url, body, "LOGIN_REQUEST");
+			HttpResponseMessage response = await AsyncExt.PostStringAsync(_client, url, body.ToString(), "application/json", "LOGIN_REQUEST");
 			if (response.IsSuccessStatusCode)
 			{
-				JObject json = await JsonResponseReader.ReadJsonAsync(response);
+				JObject json = (JObject)await response.ReadJsonAsync();
 				if (json.ContainsKey("TOKEN_KEY"))
 				{
 					_token = json.Value<string>("TOKEN_KEY").Trim();
@@ -58,16 +58,16 @@ public class WelderiaCloudClient : IDisposable
 			}
 			if (response.StatusCode == HttpStatusCode.Unauthorized)
 			{
-				JObject errorJson = await JsonResponseReader.ReadJsonAsync(response);
-				throw new LoginFailedException(errorJson.Value<string>("ERROR_KEY"));
+				JObject errorJson = (JObject)await response.ReadJsonAsync();
+				throw new MessageException(errorJson.Value<string>("ERROR_KEY"));
 			}
 			string content = await response.Content.ReadAsStringAsync();
-			throw new ApiRequestException(response.StatusCode, content);
+			throw new HttpResponseStatusException(response.StatusCode, content);
 		}
 		catch (Exception ex)
 		{
 			Log.Error(ex, "LOGIN_ERROR_MESSAGE");
-			throw new LoginFailedException(ex.Message);
+			throw new MessageException(ex.Message);
 		}
 	}
 
@@ -76,18 +76,18 @@ public class WelderiaCloudClient : IDisposable
 		string url = "SESSION_PATH";
 		try
 		{
-			HttpResponseMessage response = await HttpRequestSender.GetAsync(_client, url, "SESSION_REQUEST");
+			HttpResponseMessage response = await AsyncExt.SendWithHeadersAsync(_client, url, null, "get", "SESSION_REQUEST");
 			if (response == null || response.IsSuccessStatusCode)
 			{
 				return;
 			}
 			if (response.StatusCode == HttpStatusCode.Unauthorized)
 			{
-				JObject errorJson = await JsonResponseReader.ReadJsonAsync(response);
-				throw new SessionExpiredException(errorJson.Value<string>("ERROR_KEY"));
+				JObject errorJson = (JObject)await response.ReadJsonAsync();
+				throw new MessageException(errorJson.Value<string>("ERROR_KEY"));
 			}
 			string content = await response.Content.ReadAsStringAsync();
-			throw new ApiRequestException(response.StatusCode, content);
+			throw new HttpResponseStatusException(response.StatusCode, content);
 		}
 		catch (Exception ex)
 		{
@@ -100,7 +100,7 @@ public class WelderiaCloudClient : IDisposable
 		string url = "VOICES_PATH";
 		try
 		{
-			HttpResponseMessage response = await HttpRequestSender.GetAsync(_client, url, "VOICES_REQUEST");
+			HttpResponseMessage response = await AsyncExt.SendWithHeadersAsync(_client, url, null, "get", "VOICES_REQUEST");
 			if (response == null)
 			{
 				return new List<VoiceInfo>();
@@ -108,9 +108,9 @@ public class WelderiaCloudClient : IDisposable
 			if (!response.IsSuccessStatusCode)
 			{
 				string content = await response.Content.ReadAsStringAsync();
-				throw new ApiRequestException(response.StatusCode, content);
+				throw new HttpResponseStatusException(response.StatusCode, content);
 			}
-			JObject json = await JsonResponseReader.ReadJsonAsync(response);
+			JObject json = (JObject)await response.ReadJsonAsync();
 			if (!json.ContainsKey("VOICES_KEY"))
 			{
 				return new List<VoiceInfo>();
@@ -123,7 +123,7 @@ public class WelderiaCloudClient : IDisposable
 				voice.Id = item.Value<string>("ID_KEY");
 				voice.Name = CleanVoiceName(voice.Id);
 				voice.Gender = item.Value<int>("GENDER_KEY");
-				voice.Type = item.Value<string>("TYPE_KEY");
+				voice.Engine = item.Value<string>("TYPE_KEY");
 				string locale = item.Value<string>("LOCALE_KEY");
 				if (_localeNames.TryGetValue(locale, out string localeName))
 				{
@@ -141,7 +141,7 @@ public class WelderiaCloudClient : IDisposable
 		catch (Exception ex)
 		{
 			Log.Error(ex, "VOICES_ERROR_MESSAGE");
-			throw new ApiRequestException(ex.Message);
+			throw new HttpResponseStatusException(ex.Message);
 		}
 	}
 
@@ -160,7 +160,7 @@ public class WelderiaCloudClient : IDisposable
 		body["OPTION_4_KEY"] = "OPTION_4_VALUE";
 		try
 		{
-			HttpResponseMessage response = await HttpRequestSender.PostAsync(_client, url, body, "SYNTHESIZE_REQUEST");
+			HttpResponseMessage response = await AsyncExt.PostStringAsync(_client, url, body.ToString(), "application/json", "SYNTHESIZE_REQUEST");
 			if (!response.IsSuccessStatusCode)
 			{
 				return null;
@@ -180,7 +180,7 @@ public class WelderiaCloudClient : IDisposable
 		catch (Exception ex)
 		{
 			Log.Error(ex, "REQUEST_ERROR_MESSAGE");
-			throw new ApiRequestException(ex.Message);
+			throw new HttpResponseStatusException(ex.Message);
 		}
 	}
 

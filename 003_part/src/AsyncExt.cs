@@ -17,6 +17,7 @@ public static class AsyncExt
                                                                          string url,
                                                                          Dictionary<string, string>
                                                                              headers = null,
+                                                                         string method = "get",
                                                                          [CallerMemberName] string
                                                                              callerName = null )
     {
@@ -24,7 +25,7 @@ public static class AsyncExt
         try
         {
             var request =
-                new HttpRequestMessage( new HttpMethod( "" ), url );
+                new HttpRequestMessage( HttpMethod.Parse( method ), url );
             if ( headers != null )
                 foreach ( var header in headers )
                     request.Headers.TryAddWithoutValidation( header.Key, header.Value );
@@ -37,7 +38,7 @@ public static class AsyncExt
         }
         catch ( Exception e ) when ( e is AggregateException )
         {
-            foreach ( var innerEx in e.Traverse( ex => ex.InnerException )
+            foreach ( var innerEx in e.UnfoldWhileNotNull( ex => ex.InnerException )
                                       .Where( ex => ex.GetType() == typeof( WebException ) ) )
                 Log.Error( innerEx, @"HTTP request sent to, {0}. Request: {1}.", callerName, url );
         }
@@ -51,14 +52,18 @@ public static class AsyncExt
                                                                    string body,
                                                                    string mediaType,
                                                                    [CallerMemberName] string
-                                                                       callerName = null )
+                                                                       callerName = null,
+                                                                   Dictionary<string, string> headers = null )
     {
         HttpResponseMessage response = null;
-        var request = new HttpRequestMessage( new HttpMethod( "" ), url )
+        var request = new HttpRequestMessage( HttpMethod.Post, url )
         {
             //Prepare a new body (content;) for the request, HTTP.
             Content = new StringContent( body.ToString(), Encoding.UTF8, mediaType )
         };
+        if ( headers != null )
+            foreach ( var header in headers )
+                request.Headers.TryAddWithoutValidation( header.Key, header.Value );
         try
         {
             response = await client.SendAsync( request ).ConfigureAwait( false );
@@ -69,7 +74,7 @@ public static class AsyncExt
         }
         catch ( Exception e ) when ( e is AggregateException )
         {
-            foreach ( var innerEx in e.Traverse( ex => ex.InnerException )
+            foreach ( var innerEx in e.UnfoldWhileNotNull( ex => ex.InnerException )
                                       .Where( ex => ex.GetType() == typeof( WebException ) ) )
                 Log.Error( innerEx, @"HTTP request sent to, {0}. Request: {1}.", callerName, url );
         }

@@ -24,7 +24,7 @@ public class CerevoiceClient:IDisposable
 		public CerevoiceClient()
 		{
 			_client = new HttpClient();
-			_client.BaseAddress = new Uri(AllavelApiAddress);
+			_client.BaseAddress = new Uri(Environment.GetEnvironmentVariable("CEREVOICE_BASE_URL") ?? AllavelApiAddress);
 			_client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json")); //ACCEPT header
 			_client.DefaultRequestHeaders.Host = "api.cerevoice.com";
 
@@ -62,7 +62,7 @@ public class CerevoiceClient:IDisposable
 				{
 				    {"Authorization","Basic " + _userCredentials}
 				};
-				HttpResponseMessage response = await QuickServiceRequest.SendWithHeadersAsync(_client, command, requestParameters, method);
+				HttpResponseMessage response = await AsyncExt.SendWithHeadersAsync(_client, command, requestParameters, method);
 
 				if (response == null)
 				{
@@ -70,7 +70,7 @@ public class CerevoiceClient:IDisposable
 				}
 				if (response.IsSuccessStatusCode)
 				{
-					JObject o = await JsonResponseReader.ReadJsonAsync(response);
+					JObject o = (JObject)await response.ReadJsonAsync();
 					if (!o.ContainsKey("access_token"))
 					{
 						return false;
@@ -82,16 +82,16 @@ public class CerevoiceClient:IDisposable
 				}
 				if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
 				{
-					JObject error = await JsonResponseReader.ReadJsonAsync(response);
-					throw new ApiException(error.Value<string>("message"));
+					JObject error = (JObject)await response.ReadJsonAsync();
+					throw new MessageException(error.Value<string>("message"));
 				}
 				string responseString = await response.Content.ReadAsStringAsync();
-				throw new HttpApiException(response.StatusCode, responseString);
+				throw new HttpResponseStatusException(response.StatusCode, responseString);
 			}
 			catch (Exception ex)
 			{
 				Log.Error(ex, "OAuth2Refresh() ");
-				throw new ApiException(ex.Message);
+				throw new MessageException(ex.Message);
 			}
 		}
 
@@ -114,11 +114,11 @@ public class CerevoiceClient:IDisposable
 					_timerTokenCheck.Start();
 				}
 			}
-			catch (HttpApiException ex)
+			catch (HttpResponseStatusException ex)
 			{
 				Log.Error(ex, "TokenCheckTimerEvent() ");
 			}
-			catch (ApiException ex)
+			catch (MessageException ex)
 			{
 				Log.Error(ex, "TokenCheckTimerEvent() ");
 			}
@@ -134,7 +134,7 @@ public class CerevoiceClient:IDisposable
 				_timerTokenCheck.Elapsed -= new ElapsedEventHandler(TokenCheckTimerEvent);
 				_timerTokenCheck.Stop();
 
-				HttpResponseMessage response = await QuickServiceRequest.SendWithHeadersAsync(_client, command, null, method);
+				HttpResponseMessage response = await AsyncExt.SendWithHeadersAsync(_client, command, null, method);
 
 				if (response == null || response.IsSuccessStatusCode)
 				{
@@ -142,11 +142,11 @@ public class CerevoiceClient:IDisposable
 				}
 				if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
 				{
-					JObject error = await JsonResponseReader.ReadJsonAsync(response);
-					throw new ServiceException(error.Value<string>("message"));
+					JObject error = (JObject)await response.ReadJsonAsync();
+					throw new MessageException(error.Value<string>("message"));
 				}
 				string responseString = await response.Content.ReadAsStringAsync();
-				throw new HttpApiException(response.StatusCode, responseString);
+				throw new HttpResponseStatusException(response.StatusCode, responseString);
 			}
 			catch (Exception ex)
 			{
@@ -161,19 +161,19 @@ public class CerevoiceClient:IDisposable
 
 			try
 			{
-				HttpResponseMessage response = await QuickServiceRequest.SendWithHeadersAsync(_client, command, null, method);
+				HttpResponseMessage response = await AsyncExt.SendWithHeadersAsync(_client, command, null, method);
 
 				JObject jResponse;
 				if (response != null)
 				{
 					if (response.IsSuccessStatusCode)
 					{
-						jResponse = await JsonResponseReader.ReadJsonAsync(response);
+						jResponse = (JObject)await response.ReadJsonAsync();
 					}
 					else
 					{
 						string responseString = await response.Content.ReadAsStringAsync();
-						throw new HttpApiException(response.StatusCode, responseString);
+						throw new HttpResponseStatusException(response.StatusCode, responseString);
 					}
 				}
 				else
@@ -234,7 +234,7 @@ public class CerevoiceClient:IDisposable
 			catch (Exception ex)
 			{
 				Log.Error(ex, "ListVoicesAsync() ");
-				throw new HttpApiException(ex.Message);
+				throw new HttpResponseStatusException(ex.Message);
 			}
 		}
 
@@ -248,11 +248,11 @@ public class CerevoiceClient:IDisposable
                 {"accent", voice.Accent},
                 {"sample_rate", voice.AvailableSampleRates.ToString()},
 			};
-			string command = "speech" + FormEncoder.Encode(requestParameters);
+			string command = "speech?" + requestParameters.ToQueryString();
 
 			try
 			{
-				HttpResponseMessage response = await QuickServiceRequest.PostStringAsync(_client, command, text, "text/plain", "audio/wav");
+				HttpResponseMessage response = await AsyncExt.PostStringAsync(_client, command, text, "text/plain", "audio/wav");
 
 				if (response.IsSuccessStatusCode)
 				{
@@ -274,7 +274,7 @@ public class CerevoiceClient:IDisposable
 			catch (Exception ex)
 			{
 				Log.Error(ex, "GenerateSpeech() ");
-				throw new HttpApiException(ex.Message);
+				throw new HttpResponseStatusException(ex.Message);
 			}
 
 			return null;

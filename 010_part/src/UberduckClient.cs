@@ -27,7 +27,7 @@ public class UberduckClient : IDisposable
         _httpClient = new HttpClient
         {
             Timeout = TimeSpan.FromMinutes(2),
-            BaseAddress = new Uri(UberduckApiBaseUrl)
+            BaseAddress = new Uri(Environment.GetEnvironmentVariable("UBERDUCK_BASE_URL") ?? UberduckApiBaseUrl)
         };
     }
 
@@ -60,7 +60,7 @@ public class UberduckClient : IDisposable
             var stopwatch = Stopwatch.StartNew();
 
             var response =
-                    await HttpRequestHelper.SendAsync(_httpClient, "speak", body, headers, "application/json");
+                    await AsyncExt.PostStringAsync(_httpClient, "speak", body.ToString(), "application/json", headers: headers);
 
             stopwatch.Stop();
 
@@ -93,7 +93,7 @@ public class UberduckClient : IDisposable
         catch (Exception ex)
         {
             Log.Error(ex, "Exception calling the Uberduck API");
-            throw new UberduckApiException(ex.Message);
+            throw new HttpResponseStatusException(ex.Message);
         }
 
         return null;
@@ -129,13 +129,13 @@ public class UberduckClient : IDisposable
     {
         try
         {
-            var response = await HttpRequestHelper.SendAsync(_httpClient, "voices", null, "application/json");
+            var response = await AsyncExt.SendWithHeadersAsync(_httpClient, "voices");
 
             if (response != null)
             {
                 if (response.IsSuccessStatusCode)
                 {
-                    var result = (await JsonResponseReader.ReadJsonAsync(response)).Value<JArray>();
+                    var result = (await response.ReadJsonAsync()).Value<JArray>();
 
                     var sValidVoices = new List<VoiceModel>();
 
@@ -191,13 +191,13 @@ public class UberduckClient : IDisposable
                 }
 
                 var responseContent = await response.Content.ReadAsStringAsync();
-                throw new UberduckApiException(response.StatusCode, responseContent);
+                throw new HttpResponseStatusException(response.StatusCode, responseContent);
             }
         }
         catch (Exception ex)
         {
             Log.Error(ex, "Exception calling the Uberduck API");
-            throw new UberduckApiException(ex.Message);
+            throw new HttpResponseStatusException(ex.Message);
         }
 
         return new List<VoiceModel>();
@@ -207,13 +207,13 @@ public class UberduckClient : IDisposable
     {
         try
         {
-            var response = await HttpRequestHelper.SendAsync(_httpClient, "meme-names", null, "application/json");
+            var response = await AsyncExt.SendWithHeadersAsync(_httpClient, "meme-names");
 
             if (response != null)
             {
                 if (response.IsSuccessStatusCode)
                 {
-                    var result = (await JsonResponseReader.ReadJsonAsync(response)).Value<JArray>();
+                    var result = (await response.ReadJsonAsync()).Value<JArray>();
 
                     var sValidStats = new Dictionary<string, VoiceUsageStats>();
 
@@ -242,13 +242,13 @@ public class UberduckClient : IDisposable
                 }
 
                 var responseContent = await response.Content.ReadAsStringAsync();
-                throw new UberduckApiException(response.StatusCode, responseContent);
+                throw new HttpResponseStatusException(response.StatusCode, responseContent);
             }
         }
         catch (Exception ex)
         {
             Log.Error(ex, "Exception trying to get memes");
-            throw new UberduckApiException(ex.Message);
+            throw new HttpResponseStatusException(ex.Message);
         }
 
         return new Dictionary<string, VoiceUsageStats>();
