@@ -3,6 +3,7 @@ using Microsoft.CognitiveServices.Speech.Audio;
 using NAudio.Wave;
 using Serilog;
 using Speaker.Enums;
+using Speaker.Models;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -14,7 +15,7 @@ internal class AzureSpeechProvider : SpeechPlayer
     private readonly string _subscriptionKey;
     private readonly string _region;
 
-    private List<VoiceInfo> _voices;
+    private List<Microsoft.CognitiveServices.Speech.VoiceInfo> _voices;
 
     public AzureSpeechProvider(string subscriptionKey, string region)
     {
@@ -42,7 +43,7 @@ internal class AzureSpeechProvider : SpeechPlayer
 
     internal async Task SpeakAsync(SpeechItem item)
     {
-        VoiceInfo voice = item.VoiceSource as VoiceInfo;
+        var voice = item.VoiceSource as Microsoft.CognitiveServices.Speech.VoiceInfo;
         SpeechConfig config = SpeechConfig.FromSubscription(_subscriptionKey, _region);
         config.SetSpeechSynthesisOutputFormat(SpeechSynthesisOutputFormat.Riff48Khz16BitMonoPcm);
         config.SpeechSynthesisVoiceName = voice.Name;
@@ -93,7 +94,7 @@ internal class AzureSpeechProvider : SpeechPlayer
         stringBuilder.Append(Module.r<string>(-925902644));
         item.Label = stringBuilder.ToString();
         item.Priority = item.Text.Length;
-        item.SsmlLength = stringBuilder.Length;
+        item.MarkupLength = stringBuilder.Length;
         SpeechSynthesisResult result = await synthesizer.SpeakSsmlAsync(stringBuilder.ToString());
         if (result.Reason != ResultReason.SynthesizingAudioCompleted)
         {
@@ -128,7 +129,7 @@ internal class AzureSpeechProvider : SpeechPlayer
                 BufferedWaveProvider bufferedWaveProvider = new BufferedWaveProvider(waveFormat);
                 bufferedWaveProvider.BufferLength = audioBytes.Length;
                 bufferedWaveProvider.ReadFully = false;
-                PlayAudio(bufferedWaveProvider, VoiceType.MicrosoftAzure, item.GroupId, item.Volume);
+                PlayOnDefaultDevice(bufferedWaveProvider, VoiceType.MicrosoftAzure, item.GroupId, item.Volume);
                 item.AudioFormat = waveFormat;
                 item.AudioData = audioBytes;
                 bufferedWaveProvider.AddSamples(memoryStream.GetBuffer(), 0, (int)memoryStream.Length);

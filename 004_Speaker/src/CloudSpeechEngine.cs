@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading.Tasks;
 using NAudio.Wave;
 using Speaker.Enums;
+using Speaker.Models;
 
 internal class CloudSpeechEngine : SpeechPlayer
 {
@@ -12,29 +13,29 @@ internal class CloudSpeechEngine : SpeechPlayer
 
     private readonly string _region;
 
-    private readonly VoiceApiClient _cereVoiceCloudManager;
+    private readonly CerevoiceClient _cereVoiceCloudManager;
 
     public CloudSpeechEngine(string apiKey, string region)
     {
         _apiKey = apiKey;
         _region = region;
         CurrentVoice = VoiceType.CereVoiceCloud;
-        _cereVoiceCloudManager = new VoiceApiClient();
+        _cereVoiceCloudManager = new CerevoiceClient();
     }
 
     public async Task<bool> ValidateCredentialsAsync()
     {
-        return await _cereVoiceCloudManager.ValidateAsync(_apiKey, _region);
+        return await _cereVoiceCloudManager.AuthenticateAsync(_apiKey, _region);
     }
 
     public async Task ConnectAsync()
     {
-        await _cereVoiceCloudManager.ConnectAsync();
+        await _cereVoiceCloudManager.LogoutAsync();
     }
 
     public override async Task<List<VoiceDescriptor>> GetVoicesAsync()
     {
-        var voiceList = await _cereVoiceCloudManager.GetVoicesAsync().ConfigureAwait(false);
+        var voiceList = await _cereVoiceCloudManager.ListVoicesAsync().ConfigureAwait(false);
 
         var details = new List<VoiceDescriptor>();
 
@@ -51,7 +52,7 @@ internal class CloudSpeechEngine : SpeechPlayer
 
     internal async Task SpeakAsync(SpeechItem input)
     {
-        var voice = input.VoiceSource as CloudVoice;
+        var voice = input.VoiceSource as ClsVoicesInfo;
         string text = TextExtensions.LastWord(input.Text);
 
         var list = new List<string>();
@@ -109,11 +110,11 @@ internal class CloudSpeechEngine : SpeechPlayer
         input.Priority     = input.Text.Length;
         input.MarkupLength = contents.Length;
 
-        MemoryStream buffer = await _cereVoiceCloudManager.SynthesizeAsync(voice, input.Label);
+        MemoryStream buffer = await _cereVoiceCloudManager.GenerateSpeech(voice, input.Label);
         var bytes = buffer.GetBuffer();
         input.AudioData = bytes;
 
-        WaveFormat waveFormat  = new WaveFormat(voice.GetSampleRate(), 16, 1);
+        WaveFormat waveFormat  = new WaveFormat(voice.AvailableSampleRates, 16, 1);
         var        waveProvide = new BufferedWaveProvider(waveFormat);
         input.AudioFormat = waveFormat;
 
@@ -122,7 +123,7 @@ internal class CloudSpeechEngine : SpeechPlayer
 
         waveProvide.AddSamples(buffer.GetBuffer(), 0, (int) buffer.Length);
 
-        Speak(waveProvide, VoiceType.CereVoiceCloud, input.GroupId, input.Volume);
+        PlayOnDefaultDevice(waveProvide, VoiceType.CereVoiceCloud, input.GroupId, input.Volume);
         buffer.Dispose();
     }
 }

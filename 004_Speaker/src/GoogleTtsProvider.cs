@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Google.Cloud.TextToSpeech.V1;
 using NAudio.Wave;
 using Speaker.Enums;
+using Speaker.Models;
 
 internal class GoogleTtsProvider : SpeechPlayer
 {
@@ -82,7 +83,7 @@ internal class GoogleTtsProvider : SpeechPlayer
         builder.Append("</speak>");
         item.Label = builder.ToString();
         item.Priority = item.Text.Length;
-        item.SsmlLength = builder.Length;
+        item.MarkupLength = builder.Length;
 
         var audioConfig = new AudioConfig
         {
@@ -114,7 +115,7 @@ internal class GoogleTtsProvider : SpeechPlayer
             provider.BufferLength = (int)ms.Length;
             provider.AddSamples(bytes, 0, (int)ms.Length);
 
-            Output(provider, VoiceType.Google, item.GroupId, item.Volume);
+            PlayOnDefaultDevice(provider, VoiceType.Google, item.GroupId, item.Volume);
         }
     }
 }

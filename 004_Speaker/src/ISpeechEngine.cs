@@ -17,6 +17,11 @@ interface ISpeechEngine {
     void Stop();
 
     /// <summary>
+    /// Whether the engine is playing now
+    /// </summary>
+    bool IsPlaybackGateSet();
+
+    /// <summary>
     /// Speak text that is given
     /// </summary>
     /// <param name="textToSpeak">Text which you wish to speak</param>

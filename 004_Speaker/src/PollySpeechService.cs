@@ -10,6 +10,7 @@ using Amazon.Polly.Model;
 using Amazon.Runtime;
 using NAudio.Wave;
 using Speaker.Enums;
+using Speaker.Models;
 using OutputFormat = Amazon.Polly.OutputFormat;
 
 #pragma warning disable
@@ -123,7 +124,7 @@ internal class PollySpeechService : SpeechPlayer
                 waveProvider.AddSamples(memoryStream.GetBuffer(), 0, (int)memoryStream.Length);
                 speakRequest.AudioFormat = waveFormat;
                 speakRequest.AudioData = audioData;
-                PlayAudio(waveProvider, VoiceType.AmazonPolly, speakRequest.GroupId, speakRequest.Volume);
+                PlayOnDefaultDevice(waveProvider, VoiceType.AmazonPolly, speakRequest.GroupId, speakRequest.Volume);
             }
         }
     }

@@ -11,6 +11,7 @@ using System.Text;
 using System.Threading.Tasks;
 using NAudio.Wave;
 using Speaker.Enums;
+using Speaker.Models;
 
 // ReSharper disable RedundantStringFormatCall
 
@@ -120,7 +121,7 @@ internal class SapiVoiceProvider : SpeechPlayer
 
         Voice.AudioFormat = WaveObj;
         Voice.AudioData = bytes;
-        PlayAudio(PlayThisSound, VoiceType.SAPI5, Voice.GroupId, Voice.Volume);
+        PlayOnDefaultDevice(PlayThisSound, VoiceType.SAPI5, Voice.GroupId, Voice.Volume);
     }
 
     internal static SpeechSynthesizer CreateSynthesizer()
@@ -138,12 +139,12 @@ internal class SapiVoiceProvider : SpeechPlayer
         return b.GetInstalledVoices();
     }
 
-    internal static VoiceInfo GetVoiceInfo(InstalledVoice b)
+    internal static System.Speech.Synthesis.VoiceInfo GetVoiceInfo(InstalledVoice b)
     {
         return b.VoiceInfo;
     }
 
-    internal static string GetVoiceName(VoiceInfo b)
+    internal static string GetVoiceName(System.Speech.Synthesis.VoiceInfo b)
     {
         return b.Name;
     }
@@ -178,7 +179,7 @@ internal class SapiVoiceProvider : SpeechPlayer
         return new StringBuilder();
     }
 
-    internal static CultureInfo GetCulture(VoiceInfo b)
+    internal static CultureInfo GetCulture(System.Speech.Synthesis.VoiceInfo b)
     {
         return b.Culture;
     }

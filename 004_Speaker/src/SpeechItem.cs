@@ -24,6 +24,9 @@ public class SpeechItem
     public object TranscriptionsStream { get; set; }
     public int Priority { get; set; }
     public int MaximumWaitingStreamQueueCount { get; set; }
+    public int MarkupLength { get; set; }
+    public int TextOffset { get; set; }
+    public string ErrorMessage { get; set; }
     internal bool IsCached { get; set; }
     public NAudio.Wave.WaveFormat AudioFormat { get; set; }
     public byte[] AudioData { get; set; }

@@ -52,7 +52,7 @@ internal class TtsMonsterSpeaker : SpeechPlayer
             (int)stream.Length);
         item.AudioFormat = format;
         item.AudioData = buffer;
-        PlayAudio(provider,
+        PlayOnDefaultDevice(provider,
             VoiceType.UberDuck,
             item.GroupId,
             item.Volume);

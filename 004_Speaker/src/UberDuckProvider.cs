@@ -13,9 +13,9 @@ internal class UberDuckProvider : SpeechPlayer
 
     private string apiSecret;
 
-    private readonly UberDuckClient proto;
+    private readonly UberduckClient proto;
 
-    private List<ModelVoice> voices;
+    private List<VoiceModel> voices;
 
     private int speakPriority = 85;
 
@@ -30,7 +30,7 @@ internal class UberDuckProvider : SpeechPlayer
 
     public override async Task<List<VoiceDescriptor>> GetVoicesAsync()
     {
-        voices = await proto.ListVoices(0).ConfigureAwait(false);
+        voices = await proto.ListVoicesAsync(0).ConfigureAwait(false);
         List<VoiceDescriptor> result = new List<VoiceDescriptor>();
         result.AddRange(voices
             .Where(IsOkToSpeak)
@@ -47,8 +47,8 @@ internal class UberDuckProvider : SpeechPlayer
     internal async Task SynthesizeAsync(SpeechItem dto)
     {
         dto.Priority = dto.Text.Length;
-        ModelVoice voice = dto.VoiceSource as ModelVoice;
-        MemoryStream stream = await proto.Speak(voice, dto.Text);
+        VoiceModel voice = dto.VoiceSource as VoiceModel;
+        MemoryStream stream = await proto.GenerateSpeechAsync(voice, dto.Text);
         var di = stream.GetBuffer();
         WaveFormat waveFormat = new WaveFormat(22050, 16, 1);
         BufferedWaveProvider bufferedWaveProvider = new BufferedWaveProvider(waveFormat);
@@ -57,14 +57,14 @@ internal class UberDuckProvider : SpeechPlayer
         bufferedWaveProvider.AddSamples(di, 0, (int)stream.Length);
         dto.AudioFormat = waveFormat;
         dto.AudioData = di;
-        base.Play(bufferedWaveProvider, VoiceType.UberDuck, dto.GroupId, dto.Volume);
+        base.PlayOnDefaultDevice(bufferedWaveProvider, VoiceType.UberDuck, dto.GroupId, dto.Volume);
         stream.Dispose();
     }
 
-    private bool IsOkToSpeak(ModelVoice v) => v.GetSpeakPriority() >= speakPriority;
+    private bool IsOkToSpeak(VoiceModel v) => v.Quality >= speakPriority;
 
-    internal static UberDuckClient CreateClient(string keyId, string keySecret)
+    internal static UberduckClient CreateClient(string keyId, string keySecret)
     {
-        return new UberDuckClient(keyId, keySecret);
+        return new UberduckClient(keyId, keySecret);
     }
 }

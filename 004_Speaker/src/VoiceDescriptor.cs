@@ -65,28 +65,28 @@ public class VoiceDescriptor
         Detail = voice.Locale;
     }
 
-    public VoiceDescriptor(WelderiaVoiceData voice)
+    public VoiceDescriptor(VoiceInfo voice)
     {
-        Name = Constant(StringConstant.TEXT_WELDERIA) + voice.GetName() + Constant(StringConstant.TEXT_HYPEN) + voice.GetGender();
+        Name = Constant(StringConstant.TEXT_WELDERIA) + voice.Name + Constant(StringConstant.TEXT_HYPEN) + voice.Gender;
         Provider = VoiceType.WelderiaCloud;
         Source = voice;
-        Detail = voice.GetLanguage();
+        Detail = voice.Language;
     }
 
-    public VoiceDescriptor(CereVoiceData voice)
+    public VoiceDescriptor(ClsVoicesInfo voice)
     {
-        Name = Methods.Concat(Constant(StringConstant.TEXT_CEREPROC), voice.GetName(), Constant(StringConstant.TEXT_HYPEN), voice.GetGender(), Constant(StringConstant.TEXT_HYPEN), voice.GetLanguage());
+        Name = Methods.Concat(Constant(StringConstant.TEXT_CEREPROC), voice.Name, Constant(StringConstant.TEXT_HYPEN), voice.Gender.ToString(), Constant(StringConstant.TEXT_HYPEN), voice.Language);
         Provider = VoiceType.CereVoiceCloud;
         Source = voice;
-        Detail = voice.GetLocale();
+        Detail = voice.Accent;
     }
 
-    public VoiceDescriptor(ModelVoice voice)
+    public VoiceDescriptor(VoiceModel voice)
     {
-        Name = Methods.Concat(Constant(StringConstant.TEXT_UBERDUCK), voice.GetName(), Constant(StringConstant.TEXT_HYPEN), voice.GetGender(), Constant(StringConstant.TEXT_HYPEN), voice.GetLanguage());
+        Name = Methods.Concat(Constant(StringConstant.TEXT_UBERDUCK), voice.Name, Constant(StringConstant.TEXT_HYPEN), voice.Category, Constant(StringConstant.TEXT_HYPEN), voice.Language);
         Provider = VoiceType.UberDuck;
         Source = voice;
-        Detail = voice.GetLocale();
+        Detail = voice.Locale;
     }
 
     public VoiceDescriptor(TtsMonsterVoiceData voice)

@@ -1,75 +1,32 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
+using Serilog;
 using Speaker.Enums;
 
 public partial class VoiceSpeaker
 {
-    [AsyncStateMachine(typeof(WelderiaSetupStateMachine))]
     public Task<bool> SetupWelderiaAsync(string apiUser, string apiKey)
     {
-        WelderiaSetupStateMachine stateMachine = new WelderiaSetupStateMachine();
-        stateMachine._Bmmue4ffCpu2WjEHU8j2tnsdD9B = AsyncTaskMethodBuilder<bool>.Create();
-        stateMachine.Owner = this;
-        stateMachine.ApiUser = apiUser;
-        stateMachine.ApiKey = apiKey;
-        stateMachine.State = -1;
-        stateMachine._Bmmue4ffCpu2WjEHU8j2tnsdD9B.Start(ref stateMachine);
-        return stateMachine._Bmmue4ffCpu2WjEHU8j2tnsdD9B.Task;
+        return SetupWelderiaCloudAsync(apiUser, apiKey);
     }
 
-    [AsyncStateMachine(typeof(CereVoiceSetupStateMachine))]
     public Task<bool> SetupCereVoiceAsync(string apiUser, string apiKey)
     {
-        CereVoiceSetupStateMachine stateMachine = new CereVoiceSetupStateMachine();
-        stateMachine.Builder = AsyncTaskMethodBuilder<bool>.Create();
-        stateMachine.Owner = this;
-        stateMachine.ApiUser = apiUser;
-        stateMachine.ApiKey = apiKey;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
+        return SetupCereVoiceCloudAsync(apiUser, apiKey);
     }
 
-    [AsyncStateMachine(typeof(UberDuckLoader))]
     public Task<bool> LoadUberDuckAsync(string endpoint, string apiKey, int timeout)
     {
-        UberDuckLoader stateMachine = new UberDuckLoader();
-        stateMachine.Builder = AsyncTaskMethodBuilder<bool>.Create();
-        stateMachine.Owner = this;
-        stateMachine.Endpoint = endpoint;
-        stateMachine.ApiKey = apiKey;
-        stateMachine.Timeout = timeout;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
+        return AddUberDuckAsync(endpoint, apiKey, timeout);
     }
 
-    [AsyncStateMachine(typeof(SpeechRequestState))]
     public Task<bool> SetupServiceAsync(string account, string apiKey)
     {
-        SpeechRequestState stateMachine = new SpeechRequestState();
-        stateMachine.Builder = AsyncTaskMethodBuilder<bool>.Create();
-        stateMachine.Owner = this;
-        stateMachine._ppTcpskUC2mg6J75WIN8pb2jufx = account;
-        stateMachine.ApiKey = apiKey;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
-    }
-
-    [AsyncStateMachine(typeof(RemoveVoiceStateMachine))]
-    public Task RemoveVoiceAsync(VoiceType voiceType)
-    {
-        RemoveVoiceStateMachine stateMachine = new RemoveVoiceStateMachine();
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.Owner = this;
-        stateMachine.Voice = voiceType;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
+        return SetupAmazonPollyAsync(account, apiKey);
     }
 
     private void SetState(State newState)
@@ -82,9 +39,8 @@ public partial class VoiceSpeaker
     private void OnVoiceStarted(object sender, VoiceType voiceType)
     {
         PrintLine(ConcatStrings(voiceType.ToString(), ""));
-        queuedHandler?.Invoke(this, currentRequest);
         SetState(State.Speaking);
-        OpenGate(_hKIorhQ7HVraNl6DTnt2BBF2Bs1);
+        OpenGate(pauseSignal);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -92,8 +48,8 @@ public partial class VoiceSpeaker
     {
         PrintLine(ConcatStrings(voiceType.ToString(), ""));
         speakingCompletedHandler?.Invoke(this, currentRequest);
-        SetState(_jE0cR1w4gUJSawbPfTRKFPkN5Fm ? State.Stopped : State.Idle);
-        CloseGate(_hKIorhQ7HVraNl6DTnt2BBF2Bs1);
+        SetState(IsIdle ? State.Paused : State.Waiting);
+        CloseGate(pauseSignal);
     }
 
     ~VoiceSpeaker()
@@ -104,47 +60,43 @@ public partial class VoiceSpeaker
     {
         get
         {
-            return activeVoices.Values.Any(_4moB3BLbIzehJKde2MB3DcgJawS.fi._g5dYZK3sxaGJasoN7roK0U6Eg4F);
+            return activeVoices.Values.Any(engine => engine.IsPlaybackGateSet());
         }
     }
 
-    [AsyncStateMachine(typeof(_Vt7SUnftxcrdHMeG2wIicbNbWm1))]
-    private Task ProcessQueueAsync(CancellationTokenSource cancelSource)
+    private async Task RunQueueAsync(CancellationTokenSource cancelSource)
     {
-        _Vt7SUnftxcrdHMeG2wIicbNbWm1 stateMachine = new _Vt7SUnftxcrdHMeG2wIicbNbWm1();
-        stateMachine._c5K5fJLXHQNd1NdQ1q1NUSaDomd = AsyncTaskMethodBuilder.Create();
-        stateMachine.Owner = this;
-        stateMachine.CancelSource = cancelSource;
-        stateMachine.State = -1;
-        stateMachine._c5K5fJLXHQNd1NdQ1q1NUSaDomd.Start(ref stateMachine);
-        return stateMachine._c5K5fJLXHQNd1NdQ1q1NUSaDomd.Task;
+        while (!cancelSource.IsCancellationRequested)
+        {
+            if (idleSignal.IsSet || !pending.TryDequeue(out SpeechItem item))
+            {
+                await Task.Delay(20);
+                continue;
+            }
+            try
+            {
+                await PlayVoiceAsync(item);
+            }
+            catch (Exception ex)
+            {
+                Log.Error(ex, "Speaker queue error");
+            }
+        }
     }
 
-    [AsyncStateMachine(typeof(StopVoicesStateMachine))]
     public Task StopAllAsync()
     {
-        StopVoicesStateMachine stateMachine = new StopVoicesStateMachine();
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.Owner = this;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
+        return StopVoicesAsync();
     }
 
-    [AsyncStateMachine(typeof(_doC7ryiveecmFFa6PD5enuhcOKH))]
     public Task ReloadEnginesAsync()
     {
-        _doC7ryiveecmFFa6PD5enuhcOKH stateMachine = new _doC7ryiveecmFFa6PD5enuhcOKH();
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.Owner = this;
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
+        return RefreshVoicesAsync();
     }
 
     public List<string> GetVoiceDescriptions()
     {
-        return voices.Select(_4moB3BLbIzehJKde2MB3DcgJawS.fi.DescribeVoice).ToList();
+        return voices.Select(voice => voice.ToString()).ToList();
     }
 
     public List<VoiceDescriptor> GetVoices()
@@ -154,21 +106,17 @@ public partial class VoiceSpeaker
 
     public bool HasVoice(string name)
     {
-        _s5I79jDe4fLFmhc7aqEeHprvgah matcher = new _s5I79jDe4fLFmhc7aqEeHprvgah();
-        matcher._Vz2PkEvcbFzBXMS3hIVKnLFYW9R = name;
-        return voices.FirstOrDefault(matcher.NameEquals) != null;
+        return voices.FirstOrDefault(voice => voice.Name == name) != null;
     }
 
     public void ResetVoices()
     {
-        voices.ForEach(_4moB3BLbIzehJKde2MB3DcgJawS.fi.DisableVoice);
+        voices.ForEach(voice => voice.IsDefault = false);
     }
 
     public bool SelectVoiceByName(string name)
     {
-        _7PW3M9UpqatbS6W9D5EF1YRBREA matcher = new _7PW3M9UpqatbS6W9D5EF1YRBREA();
-        matcher._UMpYanpK4hf7dwqkWfuUCXgp3lA = name;
-        VoiceDescriptor voice = voices.FirstOrDefault(matcher.NameMatches);
+        VoiceDescriptor voice = voices.FirstOrDefault(item => item.Name == name);
         if (voice != null)
         {
             voice.IsDefault = true;
@@ -179,13 +127,11 @@ public partial class VoiceSpeaker
 
     public bool SelectVoicesById(string id)
     {
-        _wy9ju9lXSDOQJ0EJxJmmMkUsZhg matcher = new _wy9ju9lXSDOQJ0EJxJmmMkUsZhg();
-        matcher._GXOwbohFWOpTEp2A3TCMFiYR0dj = id;
-        if (IsBlank(matcher._GXOwbohFWOpTEp2A3TCMFiYR0dj))
+        if (IsBlank(id))
         {
             return false;
         }
-        foreach (VoiceDescriptor item in voices.Where(matcher.IdEquals))
+        foreach (VoiceDescriptor item in voices.Where(voice => voice.Detail == id))
         {
             item.IsDefault = true;
         }
@@ -205,9 +151,7 @@ public partial class VoiceSpeaker
         }
         foreach (string item2 in ids)
         {
-            _4tZdKRgkQe6BhvqNNF3emrlCdLC matcher = new _4tZdKRgkQe6BhvqNNF3emrlCdLC();
-            matcher._IpzOjjszMZtBIAJYjaMZqKmgjdq = item2;
-            foreach (VoiceDescriptor item3 in voices.Where(matcher.IdMatches))
+            foreach (VoiceDescriptor item3 in voices.Where(voice => voice.Detail == item2))
             {
                 item3.IsDefault = true;
             }
@@ -216,7 +160,7 @@ public partial class VoiceSpeaker
 
     public List<VoiceDescriptor> GetDisabledVoices()
     {
-        return voices.Where(_4moB3BLbIzehJKde2MB3DcgJawS.fi.IsDisabled).ToList();
+        return voices.Where(voice => voice.IsDefault).ToList();
     }
 
     public void QueueSpeech(SpeechItem item)
@@ -226,7 +170,19 @@ public partial class VoiceSpeaker
         {
             return;
         }
-        failedHandler?.Invoke(this, item);
+        queuedHandler?.Invoke(this, item);
         pending.Enqueue(item);
     }
+
+    private static void PrintLine(string text) => Console.WriteLine(text);
+
+    private static string ConcatStrings(string first, string second) => string.Concat(first, second);
+
+    private static void OpenGate(ManualResetEventSlim gate) => gate.Set();
+
+    private static void CloseGate(ManualResetEventSlim gate) => gate.Reset();
+
+    private static bool IsBlank(string text) => string.IsNullOrWhiteSpace(text);
+
+    private static string TrimText(string text) => text.Trim();
 }

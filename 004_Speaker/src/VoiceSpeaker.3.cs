@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Speaker.Enums;
+using Speaker.Models;
 
 public partial class VoiceSpeaker
 {
@@ -24,7 +25,7 @@ public partial class VoiceSpeaker
         text = text.Replace("'", "");
         SpeechItem speechItem = new SpeechItem(text, isSsml, voice, volume, pitch, speed, callbackId, userSpeakData);
 
-        EnqueueRequest(speechItem);
+        QueueSpeech(speechItem);
     }
 
     public List<SpeechItem> GetPendingUtterances()
@@ -48,9 +49,9 @@ public partial class VoiceSpeaker
     public void Pause()
     {
         idleSignal.Set();
-        if (!IsIdle)
+        if (!IsPaused)
         {
-            UpdateCurrentState(State.Paused);
+            SetState(State.Paused);
         }
     }
 
@@ -58,14 +59,14 @@ public partial class VoiceSpeaker
     {
         if (!idleSignal.IsSet) return;
         idleSignal.Reset();
-        UpdateCurrentState(State.Waiting);
+        SetState(State.Waiting);
     }
 
     public void StopAllVoices()
     {
         foreach (KeyValuePair<VoiceType, ISpeechEngine> entry in activeVoices)
         {
-            if (entry.Value.IsSpeaking)
+            if (entry.Value.IsPlaybackGateSet())
                 entry.Value.Stop();
         }
     }
@@ -155,5 +156,7 @@ public partial class VoiceSpeaker
     private sealed partial class VoiceNameMatcher
     {
         public string VoiceName;
+
+        public bool MatchesVoiceName(VoiceDescriptor voice) => voice.Name == VoiceName;
     }
 }

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Amazon.Polly;
 using Serilog;
 using Speaker.Enums;
+using Speaker.Models;
 
 public partial class VoiceSpeaker
 {
@@ -13,8 +14,8 @@ public partial class VoiceSpeaker
 			throw new InvalidVoiceException(VoiceType.AmazonPolly);
 		}
 		PollySpeechService amazonPolly = new PollySpeechService(accessKeyId, secretAccessKey);
-		amazonPolly.VoiceStopped += new EventHandler<VoiceType>(this.OnVoiceStopped);
-		amazonPolly.VoiceUpdated += new EventHandler<VoiceType>(this.OnVoiceUpdated);
+		amazonPolly.VoiceStart += new EventHandler<VoiceType>(this.OnVoiceStarted);
+		amazonPolly.VoiceUpdated += new EventHandler<VoiceType>(this.OnVoiceCompleted);
 		this.activeVoices.Add(VoiceType.AmazonPolly, amazonPolly);
 		try
 		{
@@ -24,8 +25,8 @@ public partial class VoiceSpeaker
 		{
 			Log.Error(ex, Module.s<string>(-812287468));
 			this.activeVoices.Remove(VoiceType.AmazonPolly);
-			amazonPolly.VoiceStopped -= new EventHandler<VoiceType>(this.OnVoiceStopped);
-			amazonPolly.VoiceUpdated -= new EventHandler<VoiceType>(this.OnVoiceUpdated);
+			amazonPolly.VoiceStart -= new EventHandler<VoiceType>(this.OnVoiceStarted);
+			amazonPolly.VoiceUpdated -= new EventHandler<VoiceType>(this.OnVoiceCompleted);
 			return false;
 		}
 		return true;
@@ -39,8 +40,8 @@ public partial class VoiceSpeaker
 		}
 		WelderiaCloudSpeaker welderiaCloudSpeaker = new WelderiaCloudSpeaker(apiUser, apiKey);
 		await welderiaCloudSpeaker.Authenticate();
-		welderiaCloudSpeaker.VoiceStopped += new EventHandler<VoiceType>(this.OnVoiceStopped);
-		welderiaCloudSpeaker.VoiceUpdated += new EventHandler<VoiceType>(this.OnVoiceUpdated);
+		welderiaCloudSpeaker.VoiceStart += new EventHandler<VoiceType>(this.OnVoiceStarted);
+		welderiaCloudSpeaker.VoiceUpdated += new EventHandler<VoiceType>(this.OnVoiceCompleted);
 		activeVoices.Add(VoiceType.WelderiaCloud, welderiaCloudSpeaker);
 		try
 		{
@@ -50,8 +51,8 @@ public partial class VoiceSpeaker
 		{
 			Log.Error(ex, Module.o<string>(1273990071));
 			activeVoices.Remove(VoiceType.WelderiaCloud);
-			welderiaCloudSpeaker.VoiceStopped -= new EventHandler<VoiceType>(this.OnVoiceStopped);
-			welderiaCloudSpeaker.VoiceUpdated -= new EventHandler<VoiceType>(this.OnVoiceUpdated);
+			welderiaCloudSpeaker.VoiceStart -= new EventHandler<VoiceType>(this.OnVoiceStarted);
+			welderiaCloudSpeaker.VoiceUpdated -= new EventHandler<VoiceType>(this.OnVoiceCompleted);
 			return false;
 		}
 		return true;
@@ -64,8 +65,8 @@ public partial class VoiceSpeaker
 		}
 		CloudSpeechEngine cloudSpeechEngine = new CloudSpeechEngine(apiUser, apiKey);
 		await cloudSpeechEngine.ValidateCredentialsAsync();
-		cloudSpeechEngine.VoiceStopped += new EventHandler<VoiceType>(this.OnVoiceStopped);
-		cloudSpeechEngine.VoiceUpdated += new EventHandler<VoiceType>(this.OnVoiceUpdated);
+		cloudSpeechEngine.VoiceStart += new EventHandler<VoiceType>(this.OnVoiceStarted);
+		cloudSpeechEngine.VoiceUpdated += new EventHandler<VoiceType>(this.OnVoiceCompleted);
 		activeVoices.Add(VoiceType.CereVoiceCloud, cloudSpeechEngine);
 		try
 		{
@@ -75,8 +76,8 @@ public partial class VoiceSpeaker
 		{
 			Log.Error(ex, Module.o<string>(-497260611));
 			activeVoices.Remove(VoiceType.CereVoiceCloud);
-			cloudSpeechEngine.VoiceStopped -= new EventHandler<VoiceType>(this.OnVoiceStopped);
-			cloudSpeechEngine.VoiceUpdated -= new EventHandler<VoiceType>(this.OnVoiceUpdated);
+			cloudSpeechEngine.VoiceStart -= new EventHandler<VoiceType>(this.OnVoiceStarted);
+			cloudSpeechEngine.VoiceUpdated -= new EventHandler<VoiceType>(this.OnVoiceCompleted);
 			return false;
 		}
 		return true;

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Grpc.Core;
 using Serilog;
 using Speaker.Enums;
+using Speaker.Models;
 
 public partial class VoiceSpeaker
 {
@@ -14,21 +15,21 @@ public partial class VoiceSpeaker
         }
 
         var playVoiceGoogle = new GoogleTtsProvider(apiKey);
-        playVoiceGoogle.AsyncPlaybackStarted += OnAsyncPlaybackStarted;
-        playVoiceGoogle.VoiceUpdated += OnVoiceUpdated;
+        playVoiceGoogle.VoiceStart += OnVoiceStarted;
+        playVoiceGoogle.VoiceUpdated += OnVoiceCompleted;
         activeVoices.Add(VoiceType.Google, playVoiceGoogle);
 
         try
         {
-            await UpdateVoicesAsync();
+            await RefreshVoicesAsync();
         }
         catch (RpcException ex)
         {
             Log.Error("Error checking google speech API: ");
             Log.Error(ex.Status.ToString());
             activeVoices.Remove(VoiceType.Google);
-            playVoiceGoogle.AsyncPlaybackStarted -= OnAsyncPlaybackStarted;
-            playVoiceGoogle.VoiceUpdated -= OnVoiceUpdated;
+            playVoiceGoogle.VoiceStart -= OnVoiceStarted;
+            playVoiceGoogle.VoiceUpdated -= OnVoiceCompleted;
             return false;
         }
 
@@ -42,17 +43,17 @@ public partial class VoiceSpeaker
             throw new InvalidVoiceException(voiceType);
         }
 
-        if (voiceType != VoiceType.System)
+        if (voiceType != VoiceType.SAPI5)
         {
             throw new ArgumentOutOfRangeException(string.Format("Unsupported voice type {0}", voiceType));
         }
 
         var playVoiceSystem = new SapiVoiceProvider();
-        playVoiceSystem.AsyncPlaybackStarted += OnAsyncPlaybackStarted;
-        playVoiceSystem.VoiceUpdated += OnVoiceUpdated;
+        playVoiceSystem.VoiceStart += OnVoiceStarted;
+        playVoiceSystem.VoiceUpdated += OnVoiceCompleted;
         activeVoices.Add(voiceType, playVoiceSystem);
 
-        await UpdateVoicesAsync();
+        await RefreshVoicesAsync();
         return true;
     }
 
@@ -64,20 +65,20 @@ public partial class VoiceSpeaker
         }
 
         var playVoiceMicrosoft = new AzureSpeechProvider(credential, endpoint);
-        playVoiceMicrosoft.AsyncPlaybackStarted += OnAsyncPlaybackStarted;
-        playVoiceMicrosoft.VoiceUpdated += OnVoiceUpdated;
+        playVoiceMicrosoft.VoiceStart += OnVoiceStarted;
+        playVoiceMicrosoft.VoiceUpdated += OnVoiceCompleted;
         activeVoices.Add(VoiceType.MicrosoftAzure, playVoiceMicrosoft);
 
         try
         {
-            await UpdateVoicesAsync();
+            await RefreshVoicesAsync();
         }
         catch (Exception ex)
         {
             Log.Error(ex, "Speaker. Error Init Microsoft.");
             activeVoices.Remove(VoiceType.MicrosoftAzure);
-            playVoiceMicrosoft.AsyncPlaybackStarted -= OnAsyncPlaybackStarted;
-            playVoiceMicrosoft.VoiceUpdated -= OnVoiceUpdated;
+            playVoiceMicrosoft.VoiceStart -= OnVoiceStarted;
+            playVoiceMicrosoft.VoiceUpdated -= OnVoiceCompleted;
             return false;
         }
 

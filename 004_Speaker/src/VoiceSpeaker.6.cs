@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Serilog;
 using Speaker.Enums;
+using Speaker.Models;
 
 public partial class VoiceSpeaker
 {
@@ -13,8 +14,8 @@ public partial class VoiceSpeaker
 			throw new InvalidVoiceException(Speaker.Enums.VoiceType.TtsMonster);
 		}
 		TtsMonsterSpeaker engine = new TtsMonsterSpeaker(endpoint, apiKey);
-		engine.VoiceFinished += OnVoiceFinished;
-		engine.VoiceUpdated += OnVoiceUpdated;
+		engine.VoiceStart += OnVoiceStarted;
+		engine.VoiceUpdated += OnVoiceCompleted;
 		activeVoices.Add(Speaker.Enums.VoiceType.TtsMonster, engine);
 		try
 		{
@@ -24,8 +25,8 @@ public partial class VoiceSpeaker
 		{
 			Log.Error(ex, Module.s<string>(1774634189));
 			activeVoices.Remove(Speaker.Enums.VoiceType.TtsMonster);
-			engine.VoiceFinished -= OnVoiceFinished;
-			engine.VoiceUpdated -= OnVoiceUpdated;
+			engine.VoiceStart -= OnVoiceStarted;
+			engine.VoiceUpdated -= OnVoiceCompleted;
 			return false;
 		}
 		return true;
@@ -38,8 +39,8 @@ public partial class VoiceSpeaker
 			throw new InvalidVoiceException(Speaker.Enums.VoiceType.UberDuck);
 		}
 		UberDuckProvider engine = new UberDuckProvider(endpoint, apiKey, timeout);
-		engine.VoiceFinished += OnVoiceFinished;
-		engine.VoiceUpdated += OnVoiceUpdated;
+		engine.VoiceStart += OnVoiceStarted;
+		engine.VoiceUpdated += OnVoiceCompleted;
 		activeVoices.Add(Speaker.Enums.VoiceType.UberDuck, engine);
 		try
 		{
@@ -49,8 +50,8 @@ public partial class VoiceSpeaker
 		{
 			Log.Error(ex, Module.r<string>(1872968330));
 			activeVoices.Remove(Speaker.Enums.VoiceType.UberDuck);
-			engine.VoiceFinished -= OnVoiceFinished;
-			engine.VoiceUpdated -= OnVoiceUpdated;
+			engine.VoiceStart -= OnVoiceStarted;
+			engine.VoiceUpdated -= OnVoiceCompleted;
 			return false;
 		}
 		return true;
@@ -63,8 +64,8 @@ public partial class VoiceSpeaker
 			throw new InvalidVoiceException(Speaker.Enums.VoiceType.Watson);
 		}
 		WatsonSpeechEngine engine = new WatsonSpeechEngine(apiKey);
-		engine.VoiceFinished += OnVoiceFinished;
-		engine.VoiceUpdated += OnVoiceUpdated;
+		engine.VoiceStart += OnVoiceStarted;
+		engine.VoiceUpdated += OnVoiceCompleted;
 		activeVoices.Add(Speaker.Enums.VoiceType.Watson, engine);
 		try
 		{
@@ -74,8 +75,8 @@ public partial class VoiceSpeaker
 		{
 			Log.Error(ex, Module.q<string>(919138085));
 			activeVoices.Remove(Speaker.Enums.VoiceType.Watson);
-			engine.VoiceFinished -= OnVoiceFinished;
-			engine.VoiceUpdated -= OnVoiceUpdated;
+			engine.VoiceStart -= OnVoiceStarted;
+			engine.VoiceUpdated -= OnVoiceCompleted;
 			return false;
 		}
 		return true;

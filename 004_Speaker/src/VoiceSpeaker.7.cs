@@ -17,7 +17,7 @@ public partial class VoiceSpeaker
         if (activeVoices.ContainsKey(voice))
         {
             activeVoices.Remove(voice);
-            await _Y96RoqdAfRZj866Pf5kfQ6HJwPs();
+            await RefreshVoicesAsync();
         }
         else
         {
@@ -57,15 +57,16 @@ public partial class VoiceSpeaker
             try
             {
                 activeVoices[item.Provider].Speak(item);
+                completedHandler?.Invoke(this, item);
             }
             catch (Exception ex)
             {
-                currentRequest._H42C4k4EhDaAwEbjul2Me08xsyBb = ex.Message; 
+                currentRequest.ErrorMessage = ex.Message; 
                 Console.WriteLine(currentRequest.Provider.ToString() + "ex.Message" + ex.Message);
                 Serilog.Log.Error(ex, currentRequest.Provider.ToString() + " - " + "Speak() error");
                 // Couldn't determine state, but error experienced while processing, so fire error event
-                completedHandler?.Invoke(this, currentRequest);
-                _ONTuMYdXc1EDNv03ncV7WIVj0lO(State.Error);
+                failedHandler?.Invoke(this, currentRequest);
+                SetState(State.Error);
             }
         }
         else

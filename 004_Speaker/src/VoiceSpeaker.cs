@@ -108,58 +108,23 @@ public partial class VoiceSpeaker
         while (current != observed);
     }
 
-    public async Task<bool> InitializeEngineAsync(VoiceType voiceType)
-    {
-        if (!activeVoices.ContainsKey(voiceType))
-        {
-            Log.Debug($"could not find tts service for voice type: {voiceType}!");
-            return false;
-        }
-
-        return await activeVoices[voiceType].ReconnectAsync();
-    }
-
     public async Task<bool> SetupAmazonAsync(string accessKeyId, string secretAccessKey)
     {
-        if (!activeVoices.ContainsKey(VoiceType.AmazonPolly))
-        {
-            Log.Debug($"could not find tts service for voice type: {VoiceType.AmazonPolly}");
-            return false;
-        }
-
-        return await activeVoices[VoiceType.AmazonPolly].ReconnectAsync(accessKeyId, secretAccessKey);
+        return await SetupAmazonPollyAsync(accessKeyId, secretAccessKey);
     }
 
     public async Task<bool> StartGoogleAsync(string apiKey)
     {
-        if (!activeVoices.ContainsKey(VoiceType.GoogleCloud))
-        {
-            Log.Debug($"could not find tts service for voice type: {VoiceType.GoogleCloud}");
-            return false;
-        }
-
-        return await activeVoices[VoiceType.GoogleCloud].ReconnectAsync(apiKey);
+        return await StartGoogleEngineAsync(apiKey);
     }
 
     public async Task<bool> StartTtsMonsterAsync(string apiKey)
     {
-        if (!activeVoices.ContainsKey(VoiceType.TtsMonster))
-        {
-            Log.Debug($"could not find tts service for voice type: {VoiceType.TtsMonster}");
-            return false;
-        }
-
-        return await activeVoices[VoiceType.TtsMonster].ReconnectAsync(apiKey);
+        return await AddTtsMonsterAsync(apiKey, null);
     }
 
     public async Task<bool> StartAzureAsync(string credential, string endpoint)
     {
-        if (!activeVoices.ContainsKey(VoiceType.MicrosoftAzure))
-        {
-            Log.Debug($"could not find tts service for voice type: {VoiceType.MicrosoftAzure}");
-            return false;
-        }
-
-        return await activeVoices[VoiceType.MicrosoftAzure].ReconnectAsync(credential, endpoint);
+        return await StartAzureEngineAsync(credential, endpoint);
     }
 }

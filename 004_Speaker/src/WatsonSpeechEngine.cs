@@ -121,6 +121,6 @@ class WatsonSpeechEngine : SpeechPlayer {
         textToSpeak.AudioFormat = waveFormat;
         textToSpeak.AudioData = audio;
 
-        PlayAudio(bufferedWaveProvider, Speaker.Enums.VoiceType.Watson, textToSpeak.GroupId, textToSpeak.Volume);
+        PlayOnDefaultDevice(bufferedWaveProvider, Speaker.Enums.VoiceType.Watson, textToSpeak.GroupId, textToSpeak.Volume);
     }
 }

@@ -11,7 +11,7 @@ internal class WelderiaCloudSpeaker : SpeechPlayer
 {
     private readonly string _credentialId;
     private readonly string _credentialSecret;
-    private readonly WelderiaClient _client;
+    private readonly WelderiaCloudClient _client;
 
     public WelderiaCloudSpeaker(string credentialId, string credentialSecret)
     {
@@ -29,7 +29,7 @@ internal class WelderiaCloudSpeaker : SpeechPlayer
 
     public async Task Connect()
     {
-        await _client.ConnectAsync();
+        await _client.ValidateSessionAsync();
     }
 
     public override async Task<List<VoiceDescriptor>> GetVoicesAsync()
@@ -50,7 +50,7 @@ internal class WelderiaCloudSpeaker : SpeechPlayer
 
     internal async Task SynthesizeAsync(SpeechItem request)
     {
-        var voice = request.VoiceSource as WelderiaVoiceData;
+        var voice = request.VoiceSource as VoiceInfo;
         var delayMs = (request.Pitch - 1d) * 10d + 100d;
         if (delayMs != 0d)
         {
@@ -97,14 +97,14 @@ internal class WelderiaCloudSpeaker : SpeechPlayer
 
         waveBuffer.AddSamples(outData, 0, (int)outputStream.Length);
 
-        QueueWaveProvider(waveBuffer, VoiceType.WelderiaCloud, request.GroupId, request.Volume);
+        PlayOnDefaultDevice(waveBuffer, VoiceType.WelderiaCloud, request.GroupId, request.Volume);
 
         outputStream.Dispose();
     }
 
-    internal static WelderiaClient CreateClient()
+    internal static WelderiaCloudClient CreateClient()
     {
-        return new WelderiaClient();
+        return new WelderiaCloudClient();
     }
 
     internal static void WaitForTask(Task task)

@@ -64,7 +64,7 @@ namespace NAudio.Wave
                 using (var writer = new WaveFileWriter(Path.Combine(folder, name), source.WaveFormat))
                 {
                     int read;
-                    while (!stopRequested.IsSet && (read = source.Read(buffer)) > 0)
+                    while (!stopRequested.IsSet && (read = source.Read(buffer, 0, buffer.Length)) > 0)
                     {
                         writer.Write(buffer, 0, read);
                         written += read;
