@@ -129,10 +129,10 @@ internal class AzureSpeechProvider : SpeechPlayer
                 BufferedWaveProvider bufferedWaveProvider = new BufferedWaveProvider(waveFormat);
                 bufferedWaveProvider.BufferLength = audioBytes.Length;
                 bufferedWaveProvider.ReadFully = false;
-                PlayOnDefaultDevice(bufferedWaveProvider, VoiceType.MicrosoftAzure, item.GroupId, item.Volume);
                 item.AudioFormat = waveFormat;
                 item.AudioData = audioBytes;
                 bufferedWaveProvider.AddSamples(memoryStream.GetBuffer(), 0, (int)memoryStream.Length);
+                PlayOnDefaultDevice(bufferedWaveProvider, VoiceType.MicrosoftAzure, item.GroupId, item.Volume);
             }
         }
     }

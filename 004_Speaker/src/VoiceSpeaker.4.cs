@@ -39,12 +39,12 @@ public partial class VoiceSpeaker
 			throw new InvalidVoiceException(VoiceType.WelderiaCloud);
 		}
 		WelderiaCloudSpeaker welderiaCloudSpeaker = new WelderiaCloudSpeaker(apiUser, apiKey);
-		await welderiaCloudSpeaker.Authenticate();
 		welderiaCloudSpeaker.VoiceStart += new EventHandler<VoiceType>(this.OnVoiceStarted);
 		welderiaCloudSpeaker.VoiceUpdated += new EventHandler<VoiceType>(this.OnVoiceCompleted);
 		activeVoices.Add(VoiceType.WelderiaCloud, welderiaCloudSpeaker);
 		try
 		{
+			await welderiaCloudSpeaker.Authenticate();
 			await RefreshVoicesAsync();
 		}
 		catch (Exception ex)
@@ -64,12 +64,12 @@ public partial class VoiceSpeaker
 			throw new InvalidVoiceException(VoiceType.CereVoiceCloud);
 		}
 		CloudSpeechEngine cloudSpeechEngine = new CloudSpeechEngine(apiUser, apiKey);
-		await cloudSpeechEngine.ValidateCredentialsAsync();
 		cloudSpeechEngine.VoiceStart += new EventHandler<VoiceType>(this.OnVoiceStarted);
 		cloudSpeechEngine.VoiceUpdated += new EventHandler<VoiceType>(this.OnVoiceCompleted);
 		activeVoices.Add(VoiceType.CereVoiceCloud, cloudSpeechEngine);
 		try
 		{
+			await cloudSpeechEngine.ValidateCredentialsAsync();
 			await this.RefreshVoicesAsync();
 		}
 		catch (Exception ex)

@@ -172,19 +172,22 @@ public class VoiceSpeakerTests : IAsyncLifetime
     [Fact]
     public void PauseWhileSpeakingTakesEffectWhenPlaybackEnds()
     {
-        Say("first line");
-        Say("second line");
+        string first = "the first line, which the audio device plays for a while";
+        Say(first);
+        Say("second");
         events.WaitFor("State Speaking");
+        Thread.Sleep(100);
         speaker.Pause();
         Assert.Equal(State.Speaking, speaker.GetState());
 
-        events.WaitFor("Completed first line");
+        var all = events.WaitFor("Completed " + first);
+        Assert.Equal(new[] { "State Speaking", "SpeakingCompleted " + first, "State Paused", "Completed " + first }, all.Skip(2));
         Thread.Sleep(200);
         Assert.Equal(State.Paused, speaker.GetState());
         Assert.Single(speaker.GetPendingUtterances());
 
         speaker.Resume();
-        events.WaitFor("Completed second line");
+        events.WaitFor("Completed second");
     }
 
     [Fact]
