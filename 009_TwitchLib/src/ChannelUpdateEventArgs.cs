@@ -125,9 +125,9 @@ public class ChannelUpdateEventArgs : EventArgs
         return new GameInfo();
     }
     internal static void SetGameId(GameInfo b, string @as) {
-        b.SetId(@as);
+        b.Id = @as;
     }
     internal static void SetGameName(GameInfo b, string @as) {
-        b.SetName(@as);
+        b.Name = @as;
     }
 }

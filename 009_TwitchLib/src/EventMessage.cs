@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using PollStatus = Poll_Status;
 
 public class EventMessage : EventBase
 {

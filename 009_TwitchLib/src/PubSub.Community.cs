@@ -1,3 +1,5 @@
+using TwitchLib.PubSub.Models.Responses;
+
 public class BoundEventArgs : GoalEventArgs
 {
     public BoundEventArgs()

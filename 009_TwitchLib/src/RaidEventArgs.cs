@@ -43,7 +43,7 @@ public class RaidEventArgs : EventArgs
   /// Gets the raid events type.
   /// </summary>
   [JsonProperty("type")]
-  public RaidChangeKind Kind { get; set; }
+  public HypeTrainState Kind { get; set; }
 
   /// <summary>
   /// Gets the number of viewers.

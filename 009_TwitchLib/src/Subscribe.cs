@@ -72,19 +72,19 @@ public class SubscriptionEvent : EventArgs
 		var tier = m.SubPlan;
 		if( tier == "Prime" )
 		{
-			Tier = SubscriptionTier.Light;
+			Tier = SubscriptionTier.Prime;
 		}
 		else if( tier == "1000" )
 		{
-			Tier = SubscriptionTier.Level1;
+			Tier = SubscriptionTier.Tier1;
 		}
 		else if( tier == "2000" )
 		{
-			Tier = SubscriptionTier.Level2;
+			Tier = SubscriptionTier.Tier2;
 		}
 		else if( tier == "3000" )
 		{
-			Tier = SubscriptionTier.Level3;
+			Tier = SubscriptionTier.Tier3;
 		}
 
 		CumulativeMonths = m.CumulativeMonths;

@@ -1,5 +1,7 @@
 #pragma warning disable
 
+using Twitch.PubSub.Responses;
+
 public partial class WebSocketClient
 {
     /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using TwitchLib.PubSub.Models.Responses;
 
 public partial class WebSocketClient
 {
@@ -135,7 +136,7 @@ public partial class WebSocketClient
 	/// <summary>
 	/// Same retry pattern, on closedHandler.
 	/// </summary>
-	public event EventHandler<BoundEventArgs> Closed
+	public event EventHandler<BoundEventArgs> Closed3
 	{
 		add
 		{
@@ -320,7 +321,7 @@ public partial class WebSocketClient
 	/// <summary>
 	/// Same retry pattern, on failedHandler.
 	/// </summary>
-	public event EventHandler<FailedEventArgs> Failed
+	public event EventHandler<FailedEventArgs> Failed3
 	{
 		add
 		{

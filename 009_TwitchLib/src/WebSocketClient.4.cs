@@ -302,7 +302,7 @@ public partial class WebSocketClient
     /// <summary>
     /// This uses the same lock-free add and remove as Connected, on its own field.
     /// </summary>
-    public event EventHandler<CampaignGoalProgressArgs> Closed
+    public event EventHandler<CampaignGoalProgressArgs> Closed4
     {
         add
         {

@@ -52,7 +52,7 @@ public partial class WebSocketClient
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void AddDebugEntry(string id)
     {
-        logLines.Add($"communitypoints-channel-v1.{id}");
+        logLines.Add($"community-points-channel-v1.{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -118,7 +118,7 @@ public partial class WebSocketClient
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void BuildAndSendPayload(string authToken)
     {
-        logger.Debug("Listening to {Count} topics", logLines.Count);
+        Logger.Debug("Listening to {Count} topics", logLines.Count);
         JObject request = new JObject();
         request.Add("type", "LISTEN");
         request.Add(
@@ -141,9 +141,9 @@ public partial class WebSocketClient
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void SendJson(JObject message)
     {
-        if (!IsConnected)
+        if (!IsListening)
         {
-            logger.Error("Connection not open");
+            Logger.Error("Connection not open");
             return;
         }
 
@@ -153,44 +153,12 @@ public partial class WebSocketClient
         }
         catch (WebSocketException ex)
         {
-            logger.Debug("Error while sending data to the websocket - {Message}", ex.Message);
+            Logger.Debug("Error while sending data to the websocket - {Message}", ex.Message);
         }
         finally
         {
             RaiseResponseReceived(message);
         }
-    }
-
-    public async Task<bool> ConnectAsync()
-    {
-        bool result;
-        try
-        {
-            TaskCompletionSource<bool> opened = new TaskCompletionSource<bool>();
-            EventHandler openedHandler = (object? sender, EventArgs e) =>
-            {
-                lastMessageAt = DateTime.Now;
-                connectedAt = DateTime.Now;
-                Task.Run(RunHeartbeatLoopAsync);
-                RaiseStopped();
-                opened.TrySetResult(true);
-            };
-            EventHandler<CloseEventArgs> closedHandler = OnSocketClosed;
-            socket!.OnOpen += openedHandler;
-            socket.OnClose += closedHandler;
-            socket.OnError += OnSocketError;
-            socket.OnMessage += OnSocketMessage;
-            socket.Connect();
-            await opened.Task;
-            result = true;
-        }
-        catch (Exception e)
-        {
-            RaiseFailed(e);
-            result = false;
-        }
-
-        return result;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -219,7 +187,8 @@ public partial class WebSocketClient
     {
         lastMessageAt = DateTime.Now;
         connectedAt = DateTime.Now;
-        Task.Run(RunHeartbeatLoopAsync);
+        IsListening = true;
+        Task.Run(HeartbeatLoop);
         RaiseStopped();
     }
 
@@ -232,14 +201,14 @@ public partial class WebSocketClient
         socket.OnError -= OnSocketError;
         socket.OnMessage -= OnSocketMessage;
         socket = null;
-        logger.Debug("Connection closed from server");
+        Logger.Debug("Connection closed from server");
         RaiseClosed(e.WasClean ? System.Net.WebSockets.WebSocketCloseStatus.NormalClosure : System.Net.WebSockets.WebSocketCloseStatus.InternalServerError);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void OnSocketError(object? sender, WebSocketSharp.ErrorEventArgs e)
     {
-        logger.Error(e.Exception, "Connection error from server with message - {Message} ", e.Exception?.Message ?? e.Message);
+        Logger.Error(e.Exception, "Connection error from server with message - {Message} ", e.Exception?.Message ?? e.Message);
         RaiseFailed(e.Exception);
     }
 
@@ -259,7 +228,7 @@ public partial class WebSocketClient
         try
         {
             JObject message = (JObject)JToken.Parse(data);
-            messageChannel.Writer.TryWrite(new PubSubMessage(message));
+            messageChannel.Writer.TryWrite(new QueuedMessage(message));
         }
         catch (JsonReaderException)
         {
@@ -271,6 +240,6 @@ public partial class WebSocketClient
         using TextReader textReader = new StringReader(json);
         using JsonReader jsonReader = new JsonTextReader(textReader);
         JObject message = (JObject)JToken.ReadFrom(jsonReader);
-        messageChannel.Writer.TryWrite(new PubSubMessage(message));
+        messageChannel.Writer.TryWrite(new QueuedMessage(message));
     }
 }

@@ -24,7 +24,7 @@ public partial class WebSocketClient
 
     private void RaiseClosed(System.Net.WebSockets.WebSocketCloseStatus status)
     {
-        IsConnected = false;
+        IsListening = false;
         closed?.Invoke(this, status);
     }
 
@@ -50,20 +50,21 @@ public partial class WebSocketClient
 
     public async Task<bool> ConnectAsync()
     {
+        TaskCompletionSource<bool> opened = new TaskCompletionSource<bool>();
         await sendLock.WaitAsync();
 
         try
         {
-            if (IsAlive)
+            if (IsListening)
             {
                 return true;
             }
 
-            logger.Debug("ConnectAsync: PubSub already connected. Disconnect first.");
-            logger.Debug("ConnectAsync: connecting.");
+            Logger.Debug("ConnectAsync: PubSub already connected. Disconnect first.");
+            Logger.Debug("ConnectAsync: connecting.");
             logLines.Clear();
 
-            cancelToken = new CancellationTokenSource();
+            cancellationSource = new CancellationTokenSource();
 
             messageChannel = Channel.CreateUnbounded<QueuedMessage>(new UnboundedChannelOptions { SingleReader = true });
 
@@ -73,10 +74,13 @@ public partial class WebSocketClient
             socket.OnClose += OnSocketClosed;
             socket.OnError += OnSocketError;
             socket.OnMessage += OnSocketMessage;
-            socket.ConnectAsync();
+            socket.OnOpen += (sender, e) => opened.TrySetResult(true);
+            socket.OnClose += (sender, e) => opened.TrySetException(new MessageException(e.Reason));
+            socket.Connect();
+            await opened.Task;
 
             // Fire off a task to keep track of the queued messages. Execute this async and never await the results.
-            Task.Factory.StartNew(RunReceiveLoopAsync, TaskCreationOptions.LongRunning);
+            Task.Factory.StartNew(StartAsync, TaskCreationOptions.LongRunning);
         }
         catch (WebSocketException weEx)
         {
@@ -100,6 +104,11 @@ public partial class WebSocketClient
                 throw;
             }
 
+            return false;
+        }
+        catch (Exception e)
+        {
+            RaiseFailed(e);
             return false;
         }
         finally

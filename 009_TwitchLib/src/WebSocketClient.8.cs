@@ -6,8 +6,8 @@ public partial class WebSocketClient
 {
 	private async Task HeartbeatLoop()
 	{
-		CancellationToken cancellationToken = _6pHHdutnZjP2mpiXKXG5EyIOWJE.Token;
-		connectedAt = Clock._aNAb7tbg37x6SwQ5qPPhGocZVzZ();
+		CancellationToken cancellationToken = cancellationSource.Token;
+		connectedAt = Clock.GetNow();
 		while (true)
 		{
 			try
@@ -22,18 +22,18 @@ public partial class WebSocketClient
 			{
 				return;
 			}
-			if (Clock._aNAb7tbg37x6SwQ5qPPhGocZVzZ() > connectedAt.AddMinutes(3.0))
+			if (Clock.GetNow() > connectedAt.AddMinutes(3.0))
 			{
-				if (!await _l6aw4XlAcSYaVHiqAz4RD1zOahU())
+				if (!await ConnectAttempt())
 				{
 					CloseSocket();
 					return;
 				}
-				connectedAt = Clock._aNAb7tbg37x6SwQ5qPPhGocZVzZ();
+				connectedAt = Clock.GetNow();
 			}
-			else if (Clock._aNAb7tbg37x6SwQ5qPPhGocZVzZ() > lastMessageAt.AddSeconds(30.0))
+			else if (Clock.GetNow() > lastMessageAt.AddSeconds(30.0))
 			{
-				if (!await _l6aw4XlAcSYaVHiqAz4RD1zOahU())
+				if (!await ConnectAttempt())
 				{
 					CloseSocket();
 					return;
@@ -44,24 +44,24 @@ public partial class WebSocketClient
 
 	private async Task<bool> ConnectAttempt()
 	{
-		if (!_TFOdiQ12ghqhVkO1aKciEfTJahw)
+		if (!IsListening)
 		{
 			return true;
 		}
-		_MzkJmcAbAj4YKU3sAXoneUMA5AO = new TaskCompletionSource<bool>();
-		await _CuCa1aiioOw9NKX2sRzh4s64pps();
+		closeTaskSource = new TaskCompletionSource<bool>();
+		OnHeartbeatElapsed(null, null);
 		using (CancellationTokenSource cancelSource = new CancellationTokenSource())
 		{
-			Task<bool> waitTask = _MzkJmcAbAj4YKU3sAXoneUMA5AO.Task;
+			Task<bool> waitTask = closeTaskSource.Task;
 			Task completed = await Task.WhenAny(waitTask, Task.Delay(5000, cancelSource.Token));
 			if (completed != waitTask)
 			{
-				_4iCBy8leunJkNZWI3OBz2w61W8q.Debug(Module.o<string>(-1304882980));
+				Logger.Debug(Module.o<string>(-1304882980));
 				return false;
 			}
-			_4iCBy8leunJkNZWI3OBz2w61W8q.Verbose(Module.p<string>(-1360278118));
+			Logger.Verbose(Module.p<string>(-1360278118));
 			cancelSource.Cancel();
-			_MzkJmcAbAj4YKU3sAXoneUMA5AO = null;
+			closeTaskSource = null;
 		}
 		return true;
 	}

@@ -5,9 +5,17 @@ public partial class WebSocketClient {
     private async Task StartAsync() {
         while (await messageChannel.Reader.WaitToReadAsync()) {
             while (messageChannel.Reader.TryRead(out var request)) {
-                RaiseMessageReceived(request.Payload);
+                RaiseMessageReceived(request.Message);
                 ProcessMessage(request);
             }
+        }
+    }
+
+    private void ProcessMessage(QueuedMessage request) {
+        switch ((string)request.Message["type"]) {
+            case "PONG":
+                closeTaskSource?.TrySetResult(true);
+                break;
         }
     }
 

@@ -5,12 +5,15 @@ using System.Net.WebSockets;
 using System.Threading;
 using System.Threading.Channels;
 using System.Threading.Tasks;
+using Twitch.PubSub.Responses;
+using TwitchLib.PubSub.Models.Responses;
 using WS = WebSocketSharp;
 
 public partial class WebSocketClient
 {
     #region Variables
     private const string PubSubEndpoint = "wss://pubsub-edge.twitch.tv:443";
+    private readonly string websocketUri = Environment.GetEnvironmentVariable("TWITCH_PUBSUB_URL") ?? PubSubEndpoint;
 
     private bool isListening;
     private int reconnectAttempts;
@@ -18,7 +21,7 @@ public partial class WebSocketClient
     private EventHandler<object?>? responseReceived;
     private WS.WebSocket? socket;
     private CancellationTokenSource? cancellationSource;
-    private Channel<WebSocketBlob>? messageChannel;
+    private Channel<QueuedMessage>? messageChannel;
     private EventHandler? opened;
     private EventHandler<WebSocketCloseStatus>? closed;
     private EventHandler? stopped;
@@ -30,7 +33,7 @@ public partial class WebSocketClient
     private EventHandler<RaidEventArgs>? fourthHandler;
     private EventHandler<BitsReceivedEventArgs>? fifthHandler;
     private EventHandler<SubscriptionEvent>? sixthHandler;
-    private EventHandler<BitsEventArgs>? bitsHandler;
+    private EventHandler<SeventhEventArgs>? bitsHandler;
     private EventHandler<RewardUpdatedArgs>? channelHandler;
     private EventHandler<RewardUpdateArgs>? ninthHandler;
     private EventHandler<RewardCreatedArgs>? reconnectHandler;
@@ -41,8 +44,8 @@ public partial class WebSocketClient
     private EventHandler<GoalEventArgsVariantA>? openedHandler;
     private EventHandler<PollEventArgs>? pollHandler;
     private EventHandler<UserBase>? hypeTrainHandler;
-    private EventHandler<RaidUpdateEventArgs>? raidHandler;
-    private EventHandler<FailureEventArgs>? failedHandler;
+    private EventHandler<RaidEventArgs>? raidHandler;
+    private EventHandler<FailedEventArgs>? failedHandler;
     private EventHandler<CommerceEventArgs>? commerceHandler;
     private EventHandler<ConnectionArgs>? connectedHandler;
     private EventHandler<CreatorGoalEventArgs>? creatorGoalHandler;
@@ -56,7 +59,7 @@ public partial class WebSocketClient
     private EventHandler<CampaignGoalProgressArgs>? closedHandler2;
     private EventHandler<CampaignGoalUpdatedArgs>? syncHandler;
     private EventHandler<ShoutoutEvent>? alertHandler;
-    private EventHandler<ClaimUpdateEventArgs>? claimHandler;
+    private EventHandler<SavedArgs>? claimHandler;
     private EventHandler<ClosedArgs>? closedHandler3;
     private EventHandler<AlertEventArgs>? cheerHandler;
     private EventHandler<ClaimEventArgs>? extensionHandler;
@@ -76,20 +79,24 @@ public partial class WebSocketClient
 
     #region Logger
 
-    protected static Serilog.ILogger Logger => LogForContext("SourceContext", typeof(WebSocketClient).FullName, false);
+    protected static Serilog.ILogger Logger => Serilog.Log.ForContext("SourceContext", typeof(WebSocketClient).FullName, false);
 
     #endregion
 
     /// <summary>
-    /// Always the fixed constant; an instance cannot point at another endpoint.
+    /// The fixed constant unless the TWITCH_PUBSUB_URL setting points the client at another endpoint.
     /// </summary>
-    public string Endpoint => PubSubEndpoint;
+    public string Endpoint => websocketUri;
 
     /// <summary>
     /// The null check comes first so IsSocketAlive is never handed a null socket. This reads false
     /// until a socket has been created.
     /// </summary>
     public bool IsSocketOpen => socket != null && IsSocketAlive(socket);
+
+    public int LatestConnectionLoginResponse { get; private set; }
+
+    public string LatestConnectionLoginDescription { get; private set; }
 
     public bool IsListening
     {
@@ -196,4 +203,10 @@ public partial class WebSocketClient
         }
         while (!ReferenceEquals(current, previous));
     }
+
+    private static Delegate CombineHandlers(Delegate handlers, Delegate value) => Delegate.Combine(handlers, value);
+
+    private static Delegate RemoveHandler(Delegate handlers, Delegate value) => Delegate.Remove(handlers, value);
+
+    private static bool IsSocketAlive(WS.WebSocket socket) => socket.IsAlive;
 }

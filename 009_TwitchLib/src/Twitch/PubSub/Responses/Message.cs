@@ -54,26 +54,26 @@ namespace Twitch.PubSub.Responses
       this.RewardId = data.Data.Redemption.Reward.Id;
       this.Title = data.Data.Redemption.Reward.Title;
       this.Prompt = data.Data.Redemption.Reward.Prompt;
-      this.IsInputRequired = data.Data.Redemption.Reward.InputRequired;
+      this.IsInputRequired = data.Data.Redemption.Reward.IsUserInputRequired;
       this.UserInput = data.Data.Redemption.UserInput;
       this.BackgroundColor = data.Data.Redemption.Reward.BackgroundColor;
-      this.IsEnabled = data.Data.Redemption.Reward.Enabled;
-      this.IsPaused = data.Data.Redemption.Reward.Paused;
-      this.IsSubOnly = data.Data.Redemption.Reward.SubscriberOnly;
-      this.GlobalCooldown = data.Data.Redemption.Reward.GlobalCooldown?.Seconds ?? 0;
+      this.IsEnabled = data.Data.Redemption.Reward.IsEnabled;
+      this.IsPaused = data.Data.Redemption.Reward.IsPaused;
+      this.IsSubOnly = data.Data.Redemption.Reward.IsSubOnly;
+      this.GlobalCooldown = data.Data.Redemption.Reward.GlobalCooldown?.GlobalCooldownSeconds ?? 0;
     }
 
-    internal static string GetUserId(UserIdentity user)
+    internal static string GetUserId(ParticipantUser user)
     {
       return user.Id;
     }
 
-    internal static string GetUserName(UserIdentity user)
+    internal static string GetUserName(ParticipantUser user)
     {
-      return user.Name;
+      return user.Login;
     }
 
-    internal static string GetDisplayName(UserIdentity user)
+    internal static string GetDisplayName(ParticipantUser user)
     {
       return user.DisplayName;
     }

@@ -40,12 +40,12 @@ namespace Twitch.PubSub.Responses
       this.RewardId = data.Data.Reward.Id;
       this.Title = data.Data.Reward.Title;
       this.Prompt = data.Data.Reward.Prompt;
-      this.IsInputRequired = data.Data.Reward.InputRequired;
+      this.IsInputRequired = data.Data.Reward.IsUserInputRequired;
       this.BackgroundColor = data.Data.Reward.BackgroundColor;
-      this.Enabled = data.Data.Reward.Enabled;
-      this.IsPaused = data.Data.Reward.Paused;
-      this.IsSubOnly = data.Data.Reward.SubscriberOnly;
-      this.GlobalCooldown = data.Data.Reward.GlobalCooldown?.Seconds ?? 0;
+      this.Enabled = data.Data.Reward.IsEnabled;
+      this.IsPaused = data.Data.Reward.IsPaused;
+      this.IsSubOnly = data.Data.Reward.IsSubOnly;
+      this.GlobalCooldown = data.Data.Reward.GlobalCooldown?.GlobalCooldownSeconds ?? 0;
     }
   }
 }

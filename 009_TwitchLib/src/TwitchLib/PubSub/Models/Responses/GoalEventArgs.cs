@@ -139,15 +139,15 @@ namespace TwitchLib.PubSub.Models.Responses
 		}
 		public GoalEventArgs(EventMessage2 message, bool isTest)
 		{
-			Timestamp = message._LKgfBrAgdbWZixsCqXTlYXJFAecA._I1Qt76DJNIW6yBr8rq8czvn6u1G;
-			ChannelId = message._LKgfBrAgdbWZixsCqXTlYXJFAecA.CommunityGoal._3jSTnVCsT3Tnd6fixjTvHJNHfv;
-			Id = message._LKgfBrAgdbWZixsCqXTlYXJFAecA.CommunityGoal._ca06jGOLvfZNcq0xBwKjU96KuKH;
-			Title = message._LKgfBrAgdbWZixsCqXTlYXJFAecA.CommunityGoal._Oo8rLpZmQPsWAaEB06DMEiJ3Gzk;
-			Description = message._LKgfBrAgdbWZixsCqXTlYXJFAecA.CommunityGoal._RvO5vkHWKVLEwEWlDPCEnwx4clI;
-			InStock = message._LKgfBrAgdbWZixsCqXTlYXJFAecA.CommunityGoal._5O84w6NI0WoxU0y1TN0wrOBejdk;
-			Amount = message._LKgfBrAgdbWZixsCqXTlYXJFAecA.CommunityGoal._6fkN50kDSnEGa37YhINw2bqWjGC;
-			Contributed = message._LKgfBrAgdbWZixsCqXTlYXJFAecA.CommunityGoal._a37l8qLtsWkkTe1NNvs4YJWc2Vg;
-			Duration = message._LKgfBrAgdbWZixsCqXTlYXJFAecA.CommunityGoal._Rk7eY2Oab4nWpE8bk2VcrngqCAr;
+			Timestamp = message.Data.Timestamp;
+			ChannelId = message.Data.CommunityGoal.ChannelId;
+			Id = message.Data.CommunityGoal.Id;
+			Title = message.Data.CommunityGoal.Title;
+			Description = message.Data.CommunityGoal.Description;
+			InStock = message.Data.CommunityGoal.IsInStock;
+			Amount = message.Data.CommunityGoal.GoalAmount;
+			Contributed = message.Data.CommunityGoal.PointsContributed;
+			Duration = message.Data.CommunityGoal.DurationDays;
 			IsTest = isTest;
 		}
 	}

@@ -61,10 +61,10 @@ namespace TwitchLib.PubSub.Models.Responses
 		}
 		public UserEventArgs(UserPayload payload)
 		{
-			UserId = payload._mjLCdFs9lJuCsTdQGkt2MGUVs7c;
-			UserName = payload._9AwV7gjzUXCdl5aq8nVdf4ygvok;
-			DisplayName = payload._1D8gKJG4dQDoPeABseP9flXoWuL;
-			IsTest = payload._06ZaxiqgN22HXi2G7yrimsNmPzE;
+			UserId = payload.UserId;
+			UserName = payload.Username;
+			DisplayName = payload.DisplayName;
+			IsTest = payload.IsTest;
 		}
 	}
 }
