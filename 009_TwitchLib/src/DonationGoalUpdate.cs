@@ -42,7 +42,7 @@ public class DonationGoalUpdate : EventBase
     {
         get
         {
-            if (IsDonationType(Type, "Donation"))
+            if (IsDonationType(Type, "charity_campaign_donation"))
                 return ContributionKind.Donation;
             return ContributionKind.Unknown;
         }

@@ -1,5 +1,9 @@
+using System;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Twitch.PubSub.Responses;
+using TwitchLib.PubSub.Models.Responses;
 
 public partial class WebSocketClient {
     private async Task StartAsync() {
@@ -11,10 +15,117 @@ public partial class WebSocketClient {
         }
     }
 
+    private GoalProgress hypeTrainProgress;
+
     private void ProcessMessage(QueuedMessage request) {
-        switch ((string)request.Message["type"]) {
-            case "PONG":
-                closeTaskSource?.TrySetResult(true);
+        try {
+            switch ((string)request.Message["type"]) {
+                case "PONG":
+                    closeTaskSource?.TrySetResult(true);
+                    break;
+                case "RECONNECT":
+                    CloseSocket();
+                    break;
+                case "RESPONSE":
+                    var error = (string)request.Message["error"];
+                    if (!string.IsNullOrEmpty(error)) {
+                        Logger.Error("PubSub refused request {Nonce}: {Error}", (string)request.Message["nonce"], error);
+                        RaiseFailed(new MessageException(error));
+                    }
+                    break;
+                case "MESSAGE":
+                    var topic = ((string)request.Message["data"]["topic"]).Split('.')[0];
+                    RouteMessage(topic, JObject.Parse((string)request.Message["data"]["message"]));
+                    break;
+            }
+        } catch (Exception ex) {
+            Logger.Error(ex, "Skipped a PubSub message that could not be read: {Message}", request.Message.ToString(Formatting.None));
+        }
+    }
+
+    // Each message goes to the one event whose argument class is built from its payload; the server's messages are no tests.
+    private void RouteMessage(string topic, JObject message) {
+        var type = (string)message["type"];
+        switch (topic) {
+            case PubSubTopics.BroadcastSettingsUpdate:
+                firstHandler?.Invoke(this, new ChannelUpdateEventArgs(message.ToObject<ChannelUpdateEvent>()));
+                break;
+            case PubSubTopics.Raid:
+                // raid_update_v2 and raid_go_v2 tell of a raid under way, raid_cancel_v2 of one called off.
+                var raid = message.ToObject<RaidPayload>();
+                if (raid.type == HypeTrainState.Cancel)
+                    raidHandler?.Invoke(this, new RaidEventArgs(raid, false));
+                else if (raid.type != HypeTrainState.Unknown)
+                    fourthHandler?.Invoke(this, new RaidEventArgs(raid, false));
+                break;
+            case PubSubTopics.ChannelBitsEventsV2:
+                fifthHandler?.Invoke(this, new BitsReceivedEventArgs(message.ToObject<ChatMessageEnvelope>()));
+                break;
+            case PubSubTopics.ChannelSubscribeEventsV1:
+                sixthHandler?.Invoke(this, new SubscriptionEvent(message.ToObject<SubscriptionPayload>()));
+                break;
+            case PubSubTopics.CommunityPointsChannelV1:
+                RoutePointsMessage(type, message.ToObject<EventMessage2>());
+                break;
+            case PubSubTopics.HypeTrainEventsV1:
+                RouteHypeTrainMessage(type, message["data"].ToObject<ContributionReport>());
+                break;
+            case PubSubTopics.CharityCampaignDonationEventsV1:
+                var update = message.ToObject<DonationGoalUpdate>();
+                if (type == "charity_campaign_donation")
+                    syncHandler?.Invoke(this, new CampaignGoalUpdatedArgs(update));
+                else if (type == "charity_campaign_status")
+                    closedHandler2?.Invoke(this, new CampaignGoalProgressArgs(update));
+                break;
+            case PubSubTopics.Shoutout:
+                alertHandler?.Invoke(this, new ShoutoutEvent(message.ToObject<ShoutoutMessage>()));
+                break;
+            case PubSubTopics.Following:
+                topicReceivedHandler?.Invoke(this, new UserEventArgs(message.ToObject<UserPayload>()));
+                break;
+        }
+    }
+
+    private void RoutePointsMessage(string type, EventMessage2 message) {
+        switch (type) {
+            case "custom-reward-created":
+                reconnectHandler?.Invoke(this, new RewardCreatedArgs(message));
+                break;
+            case "custom-reward-updated":
+                channelHandler?.Invoke(this, new RewardUpdatedArgs(message));
+                break;
+            case "custom-reward-deleted":
+                ninthHandler?.Invoke(this, new RewardUpdateArgs(message));
+                break;
+            case "community-goal-created":
+                openedHandler?.Invoke(this, new GoalEventArgsVariantA(message, false));
+                break;
+            case "community-goal-updated":
+                authHandler?.Invoke(this, new GoalEventArgsVariantB(message, false));
+                break;
+            case "community-goal-deleted":
+                closedHandler?.Invoke(this, new BoundEventArgs(message, false));
+                break;
+            case "community-goal-contribution":
+                hypeTrainHandler?.Invoke(this, new UserDetails(message, false));
+                break;
+        }
+    }
+
+    // Contributors gather in observers and the conductor in state; a conductor update carries no progress, so the last one stands.
+    private void RouteHypeTrainMessage(string type, ContributionReport report) {
+        var progress = hypeTrainProgress = report.Progress ?? hypeTrainProgress;
+        switch (type) {
+            case "hype-train-progression":
+                observers.Add(new ParticipantUser { Id = report.UserId, Login = report.UserLogin, DisplayName = report.UserDisplayName });
+                changedHandler?.Invoke(this, new GuildProgress(progress.Level.Value, progress.Value, progress.Level.Goal, progress.Goal, progress.Total, state, observers));
+                break;
+            case "hype-train-level-up":
+                changedHandler?.Invoke(this, new LevelChangedArgs(progress.Level.Value, observers.Count, progress.Value, progress.Level.Goal, progress.Goal, progress.Total));
+                break;
+            case "hype-train-conductor-update":
+                state = report.User;
+                changedHandler?.Invoke(this, new MemberProgress(state.Id, state.Login, state.DisplayName, progress.Level.Value, observers.Count, progress.Value, progress.Level.Goal, progress.Goal, progress.Total));
                 break;
         }
     }

@@ -77,14 +77,17 @@ public class PubSubTests
     }
 
     [Fact]
-    public async Task ListenWithoutTokenIsAnsweredWithAnError()
+    public async Task ListenWithoutTokenIsAnsweredWithAnErrorThatRaisesFailed()
     {
         var client = await ConnectAsync();
+        var failed = new TaskCompletionSource<Exception>();
+        client.Failed += (_, e) => failed.TrySetResult(e);
         var raw = RawMessages(client);
         client.AddInfoEntry("102");
         client.BuildAndSendPayload("");
         var response = await raw(m => (string)m["type"] == "RESPONSE");
         Assert.Equal("ERR_BADAUTH", (string)response["error"]);
+        Assert.Equal("ERR_BADAUTH", (await failed.Task.WaitAsync(Wait)).Message);
         Assert.Equal(0, Server.Value.Push("channel-subscribe-events-v1.102", "{}"));
         client.CloseSocket();
     }
