@@ -226,42 +226,12 @@ public class SubscriptionPayload
 public class ChatEmote { }
 
 /// <summary>
-/// shoutout.
+/// shoutout: its data has the fields and names of ShoutoutEvent.
 /// </summary>
 public class ShoutoutMessage
 {
     [JsonProperty("data")]
-    public ShoutoutData Data { get; set; }
-
-    public class ShoutoutData
-    {
-        [JsonProperty("shoutoutID")]
-        public string Shoutout { get; set; }
-
-        [JsonProperty("broadcasterUserID")]
-        public string BroadcasterUserId { get; set; }
-
-        [JsonProperty("targetUserID")]
-        public string TargetUserId { get; set; }
-
-        [JsonProperty("targetLogin")]
-        public string TargetLogin { get; set; }
-
-        [JsonProperty("targetUserDisplayName")]
-        public string TargetUserDisplayName { get; set; }
-
-        [JsonProperty("targetUserPrimaryColorHex")]
-        public string TargetUserPrimaryColorHex { get; set; }
-
-        [JsonProperty("targetUserProfileImageURL")]
-        public string TargetUserProfileImageUrl { get; set; }
-
-        [JsonProperty("sourceUserID")]
-        public string SourceUserId { get; set; }
-
-        [JsonProperty("sourceLogin")]
-        public string SourceLogin { get; set; }
-    }
+    public ShoutoutEvent Data { get; set; }
 }
 
 /// <summary>

@@ -37,7 +37,7 @@ public class ShoutoutEvent : EventArgs
 
 	public ShoutoutEvent(ShoutoutMessage m)
 	{
-		ShoutoutId = m.Data.Shoutout;
+		ShoutoutId = m.Data.ShoutoutId;
 
 		BroadcasterUserId = m.Data.BroadcasterUserId;
 
