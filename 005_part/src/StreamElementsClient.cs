@@ -40,9 +40,9 @@ public class StreamElementsClient
 
     public event EventHandler Errored;
 
-    public event EventHandler<DonationEventArgs> StreamEvent;
+    public event EventHandler<DonationEvent> StreamEvent;
 
-    public event EventHandler<ResponseEventArgs> EventReceived;
+    public event EventHandler<MerchEvent> EventReceived;
 
     public event EventHandler<RedemptionEvent> Authenticated;
 
@@ -372,11 +372,11 @@ public class StreamElementsClient
 
     public async Task HandleIncomingAsync(string message)
     {
-        var communicationType = (WsCommunicationType)Convert.ToInt32(message.Substring(0, 1));
+        var communicationType = (EnginePacketType)Convert.ToInt32(message.Substring(0, 1));
 
         switch (communicationType)
         {
-            case WsCommunicationType.Open:
+            case EnginePacketType.Open:
                 var openData = message.Substring(1);
                 var openJson = JObject.Parse(openData);
                 _pingTimer = new Timer();
@@ -385,7 +385,7 @@ public class StreamElementsClient
                 _pingTimer.Start();
                 break;
 
-            case WsCommunicationType.Message:
+            case EnginePacketType.Message:
                 var responseType = (SocketPacketType)Convert.ToInt32(message.Substring(1, 1));
 
                 switch (responseType)
@@ -467,12 +467,12 @@ public class StreamElementsClient
         if (eventType == Module.s<string>(-1598562418))
         {
             var donation = data.ToObject<DonationPayload>();
-            StreamEvent?.Invoke(this, new DonationEventArgs(donation, Module.s<string>(26487359)));
+            StreamEvent?.Invoke(this, new DonationEvent(donation, Module.s<string>(26487359)));
         }
         else if (eventType == Module.p<string>(-87066768))
         {
             var response = data.ToObject<ResponseData>();
-            EventReceived?.Invoke(this, new ResponseEventArgs(response, Module.r<string>(1803383023)));
+            EventReceived?.Invoke(this, new MerchEvent(response, Module.r<string>(1803383023)));
         }
     }
 
@@ -482,12 +482,12 @@ public class StreamElementsClient
         if (eventType == Module.s<string>(-1598562418))
         {
             var donation = data.ToObject<DonationPayload>();
-            StreamEvent?.Invoke(this, new DonationEventArgs(donation, Module.p<string>(-1318609658)));
+            StreamEvent?.Invoke(this, new DonationEvent(donation, Module.p<string>(-1318609658)));
         }
         else if (eventType == Module.q<string>(1900092486))
         {
             var response = data.ToObject<ResponseData>();
-            EventReceived?.Invoke(this, new ResponseEventArgs(response, Module.r<string>(-311992614)));
+            EventReceived?.Invoke(this, new MerchEvent(response, Module.r<string>(-311992614)));
         }
         else if (eventType == Module.p<string>(289495226))
         {
@@ -506,12 +506,12 @@ public class StreamElementsClient
         if (eventType == Module.r<string>(246531838))
         {
             var donation = data.ToObject<DonationPayload>();
-            StreamEvent?.Invoke(this, new DonationEventArgs(donation, Module.s<string>(259100252)));
+            StreamEvent?.Invoke(this, new DonationEvent(donation, Module.s<string>(259100252)));
         }
         else if (eventType == Module.q<string>(1900092486))
         {
             var response = data.ToObject<ResponseData>();
-            EventReceived?.Invoke(this, new ResponseEventArgs(response, Module.p<string>(-2122662100)));
+            EventReceived?.Invoke(this, new MerchEvent(response, Module.p<string>(-2122662100)));
         }
         else
         {

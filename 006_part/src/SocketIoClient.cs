@@ -35,7 +35,7 @@ public class SocketIoClient
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		get
 		{
-			return "wss://sockets.streamlabs.com/socket.io/" + query;
+			return (Environment.GetEnvironmentVariable("STREAMLABS_SOCKET_URL") ?? SocketUrl) + query;
 		}
 	}
 
@@ -77,7 +77,7 @@ public class SocketIoClient
 
 	private async void OnPingTimerElapsed(object sender, ElapsedEventArgs e)
 	{
-		await SendAsync("Client Disconnect");
+		await SendAsync(((int)EnginePacketType.Ping).ToString());
 	}
 
 	public async Task SendAsync(string message)
@@ -93,9 +93,9 @@ public class SocketIoClient
 		{
 			try
 			{
-				socket.Send(message);
+				socket?.Send(message);
 			}
-			catch (WebSocketException ex)
+			catch (Exception ex) when (ex is WebSocketException || ex is InvalidOperationException)
 			{
 				Log.Debug("Socket Error: " + ex.Message);
 			}
@@ -116,23 +116,23 @@ public class SocketIoClient
 			{
 				if (IsAlive)
 				{
-					socket?.Dispose();
+					((IDisposable)socket)?.Dispose();
 					socket = null;
 				}
 				else
 				{
 					Log.Debug("Quametor Was Here For Budy, Smoke That Budy One last Time");
 				}
+				messageChannel = Channel.CreateUnbounded<string>(new UnboundedChannelOptions
+				{
+					SingleReader = true
+				});
 				socket = new WebSocket(Endpoint);
 				socket.OnOpen += OnSocketOpened;
 				socket.OnClose += OnSocketClosed;
 				socket.OnError += OnSocketError;
 				socket.OnMessage += OnSocketMessage;
 				socket.Connect();
-				messageChannel = Channel.CreateUnbounded<string>(new UnboundedChannelOptions
-				{
-					SingleReader = true
-				});
 				_ = Task.Run(ReceiveLoopAsync);
 				return IsAlive;
 			}
@@ -144,7 +144,7 @@ public class SocketIoClient
 					Failed?.Invoke(this, EventArgs.Empty);
 					return false;
 				}
-				socket?.Dispose();
+				((IDisposable)socket)?.Dispose();
 				socket = null;
 				if (pingTimer != null)
 				{
@@ -170,7 +170,7 @@ public class SocketIoClient
 			try
 			{
 				socket.Close(CloseStatusCode.Normal, "Client Disconnect");
-				socket?.Dispose();
+				((IDisposable)socket)?.Dispose();
 			}
 			catch
 			{
@@ -252,10 +252,10 @@ public class SocketIoClient
 
 	public async Task ProcessPacketAsync(string packetText)
 	{
-		EngineIoPacketType packetType = (EngineIoPacketType)Convert.ToInt32(packetText.Substring(0, 1));
+		EnginePacketType packetType = (EnginePacketType)Convert.ToInt32(packetText.Substring(0, 1));
 		switch (packetType)
 		{
-		case EngineIoPacketType.Open:
+		case EnginePacketType.Open:
 		{
 			string handshakeText = packetText.Substring(1);
 			JObject handshake = JObject.Parse(handshakeText);
@@ -265,23 +265,23 @@ public class SocketIoClient
 			pingTimer.Start();
 			break;
 		}
-		case EngineIoPacketType.Message:
-			switch ((SocketIoPacketType)Convert.ToInt32(packetText.Substring(1, 1)))
+		case EnginePacketType.Message:
+			switch ((SocketPacketType)Convert.ToInt32(packetText.Substring(1, 1)))
 			{
-			case SocketIoPacketType.Connected:
+			case SocketPacketType.Connected:
 				Connected?.Invoke(this, "Connected");
 				break;
-			case SocketIoPacketType.Disconnected:
+			case SocketPacketType.Disconnected:
 				Disconnect();
 				break;
-			case SocketIoPacketType.Event:
+			case SocketPacketType.Event:
 			{
 				string payload = packetText.Substring(2);
 				RawEventReceived?.Invoke(this, payload);
 				JArray array = JArray.Parse(payload);
 				JToken nameToken = array[0];
 				JToken body = array[1];
-				if (JsonHelper.IsNullOrEmpty(body) || JsonHelper.IsNullOrEmpty(nameToken))
+				if (JsonExtensions.IsNullOrEmpty(body) || JsonExtensions.IsNullOrEmpty(nameToken))
 				{
 					break;
 				}
@@ -295,7 +295,7 @@ public class SocketIoClient
 				string source = sourceToken?.Value<string>().ToLowerInvariant() ?? "unknown";
 				JToken typeToken = body["type"];
 				JToken message = body["message"];
-				if (JsonHelper.IsNullOrEmpty(typeToken))
+				if (JsonExtensions.IsNullOrEmpty(typeToken))
 				{
 					break;
 				}
@@ -352,7 +352,7 @@ public class SocketIoClient
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	private void HandleExternalEvent(string eventType, JToken payload)
 	{
-		if (eventType == "MULTISTREAM_CHAT_SEND")
+		if (eventType == "multistream_chat_send")
 		{
 			Log.Debug("Streamlabs Frame EventExternal: \"" + eventType + "\" " + payload.ToString(Formatting.None) + ".\r\n");
 			List<BinaryEventPacket> packets = JsonConvert.DeserializeObject<List<BinaryEventPacket>>(payload.ToString());
