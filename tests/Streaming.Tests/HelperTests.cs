@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Http;
+using Speaker.Models;
 using Xunit;
 
 public class HelperTests
@@ -86,5 +87,16 @@ public class HelperTests
         foreach (var tier in new[] { SubscriptionTier.Prime, SubscriptionTier.Tier2, SubscriptionTier.Tier3 })
             Assert.Equal(tier, tier.GetTierDescription().ParseTier());
         Assert.NotEqual(SubscriptionTier.Tier1.GetTierDisplayName(), SubscriptionTier.Tier2.GetTierDisplayName());
+    }
+
+    [Fact]
+    public void ShuffleKeepsTheItemsAndRandomElementRefusesAnEmptySource()
+    {
+        var items = Enumerable.Range(0, 50).ToList();
+        items.Shuffle();
+        Assert.Equal(Enumerable.Range(0, 50), items.OrderBy(x => x));
+        Assert.NotEqual(Enumerable.Range(0, 50), items);
+        Assert.Contains(new[] { 7, 8, 9 }.RandomElement(), new[] { 7, 8, 9 });
+        Assert.Throws<ArgumentException>(() => new int[0].RandomElement());
     }
 }
