@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 using NAudio.Wave;
 using Newtonsoft.Json.Linq;
@@ -11,7 +10,6 @@ using Serilog;
 public class TtsMonsterClient
 {
     private readonly string _key;
-    private readonly string _secret;
 
     private const string TtsMonsterApiBaseUrl = "https://api.console.tts.monster/";
 
@@ -20,7 +18,6 @@ public class TtsMonsterClient
     public TtsMonsterClient(string key, string secret)
     {
         _key = key;
-        _secret = secret;
 
         _httpClient = new HttpClient
         {
@@ -107,9 +104,7 @@ public class TtsMonsterClient
 
     private Dictionary<string, string> GetHeaders()
     {
-        var headers = new Dictionary<string, string>();
-        var credentials = Convert.ToBase64String(Encoding.UTF8.GetBytes(_key + ":" + _secret));
-        headers["Authorization"] = "Basic " + credentials;
-        return headers;
+        // The service takes the API key alone as the Authorization value.
+        return new Dictionary<string, string> { ["Authorization"] = _key };
     }
 }

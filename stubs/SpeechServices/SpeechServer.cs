@@ -34,7 +34,7 @@ namespace Stubs.SpeechServices
         // The body of the last request received on each path, e.g. LastBodies["/cerevoice/speech"].
         public ConcurrentDictionary<string, string> LastBodies { get; } = new ConcurrentDictionary<string, string>();
 
-        // user/password sign in to Welderia and CereVoice, apiKey/apiSecret to Uberduck and TTS Monster;
+        // user/password sign in to Welderia and CereVoice, apiKey/apiSecret to Uberduck, apiKey alone to TTS Monster;
         // stats are Uberduck's likes and dislikes by voice name. port 0 takes a free port.
         public static SpeechServer Start(string user, string password, string apiKey, string apiSecret,
             IDictionary<string, (long Likes, long Dislikes)> stats = null, int port = 0)
@@ -177,7 +177,7 @@ namespace Stubs.SpeechServices
                 ["likes"] = stat.Value.Likes,
                 ["dislikes"] = stat.Value.Dislikes
             }).ToArray())));
-            app.MapPost("/uberduck/speak", context => KeyChecked(context, async () =>
+            app.MapPost("/uberduck/speak", context => KeyChecked(context, false, async () =>
             {
                 var body = JsonNode.Parse(await Body(context));
                 var wav = EspeakNg.Speak((string)body["speech"], (string)body["model_id"]);
@@ -187,7 +187,7 @@ namespace Stubs.SpeechServices
 
         private void MapTtsMonster()
         {
-            app.MapPost("/ttsmonster/voices", context => KeyChecked(context, () =>
+            app.MapPost("/ttsmonster/voices", context => KeyChecked(context, true, () =>
                 Json(context, new JsonObject
                 {
                     ["voices"] = new JsonArray(EspeakNg.Voices().Select(voice => (JsonNode)new JsonObject
@@ -196,7 +196,7 @@ namespace Stubs.SpeechServices
                         ["name"] = voice.Name
                     }).ToArray())
                 })));
-            app.MapPost("/ttsmonster/generate", context => KeyChecked(context, async () =>
+            app.MapPost("/ttsmonster/generate", context => KeyChecked(context, true, async () =>
             {
                 var body = JsonNode.Parse(await Body(context));
                 var voice = EspeakNg.Voices().FirstOrDefault(item => Uuid(item.Name) == (string)body["voice_id"]);
@@ -219,11 +219,11 @@ namespace Stubs.SpeechServices
             return Json(context, new JsonObject { [errorKey] = "Not signed in." }, 401);
         }
 
-        // Runs next when the Authorization header carries Basic apiKey:apiSecret, else answers 401.
-        private Task KeyChecked(HttpContext context, Func<Task> next)
+        // Runs next when the Authorization header carries Basic apiKey:apiSecret (keyAlone: apiKey alone), else answers 401.
+        private Task KeyChecked(HttpContext context, bool keyAlone, Func<Task> next)
         {
-            string credentials = Convert.ToBase64String(Encoding.UTF8.GetBytes(apiKey + ":" + apiSecret));
-            if (context.Request.Headers.Authorization.ToString() == "Basic " + credentials)
+            string credentials = keyAlone ? apiKey : "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(apiKey + ":" + apiSecret));
+            if (context.Request.Headers.Authorization.ToString() == credentials)
             {
                 return next();
             }

@@ -118,7 +118,7 @@ public class CloudEngineTests : IAsyncLifetime
     [Fact]
     public async Task TtsMonsterSpeaks()
     {
-        await SpeakThrough(VoiceType.TtsMonster, () => speaker.AddTtsMonsterAsync(SpeechServices.ApiKey, SpeechServices.ApiSecret));
+        await SpeakThrough(VoiceType.TtsMonster, () => speaker.StartTtsMonsterAsync(SpeechServices.ApiKey));
         Assert.Contains(Line, SpeechServices.Server.LastBodies["/ttsmonster/generate"]);
     }
 
@@ -131,7 +131,7 @@ public class CloudEngineTests : IAsyncLifetime
         Assert.False(await speaker.AddWatsonAsync(""));
         Assert.False(await speaker.SetupWelderiaAsync(SpeechServices.User, "wrong"));
         Assert.False(await speaker.SetupCereVoiceAsync(SpeechServices.User, "wrong"));
-        Assert.False(await speaker.AddTtsMonsterAsync(SpeechServices.ApiKey, "wrong"));
+        Assert.False(await speaker.StartTtsMonsterAsync("wrong"));
 
         Assert.Empty(speaker.VoiceTypes);
         Assert.Empty(speaker.GetVoices());
