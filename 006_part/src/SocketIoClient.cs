@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
+using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Channels;
@@ -9,7 +11,6 @@ using System.Timers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Serilog;
-using WebSocketSharp;
 using WebSocketCloseStatus = System.Net.WebSockets.WebSocketCloseStatus;
 
 public class SocketIoClient
@@ -26,7 +27,9 @@ public class SocketIoClient
 
 	private Channel<string> messageChannel;
 
-	private WebSocket socket;
+	private ClientWebSocket socket;
+
+	private Task socketTask;
 
 	private System.Timers.Timer pingTimer;
 
@@ -48,7 +51,7 @@ public class SocketIoClient
 			{
 				return false;
 			}
-			return current.IsAlive;
+			return current.State == WebSocketState.Open;
 		}
 	}
 
@@ -93,7 +96,7 @@ public class SocketIoClient
 		{
 			try
 			{
-				socket?.Send(message);
+				await (socket?.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(message)), WebSocketMessageType.Text, true, CancellationToken.None) ?? Task.CompletedTask);
 			}
 			catch (Exception ex) when (ex is WebSocketException || ex is InvalidOperationException)
 			{
@@ -123,16 +126,25 @@ public class SocketIoClient
 				{
 					Log.Debug("Quametor Was Here For Budy, Smoke That Budy One last Time");
 				}
+				// The previous socket's close has been handled before a new one is set up.
+				await (socketTask ?? Task.CompletedTask);
 				messageChannel = Channel.CreateUnbounded<string>(new UnboundedChannelOptions
 				{
 					SingleReader = true
 				});
-				socket = new WebSocket(Endpoint);
-				socket.OnOpen += OnSocketOpened;
-				socket.OnClose += OnSocketClosed;
-				socket.OnError += OnSocketError;
-				socket.OnMessage += OnSocketMessage;
-				socket.Connect();
+				socket = new ClientWebSocket();
+				try
+				{
+					await socket.ConnectAsync(new Uri(Endpoint), CancellationToken.None);
+				}
+				catch (WebSocketException)
+				{
+					// A socket that can't be opened is closed unclean.
+					OnSocketClosed(false);
+					return false;
+				}
+				OnSocketOpened(this, EventArgs.Empty);
+				socketTask = Task.Run(() => ReadSocketAsync(socket));
 				_ = Task.Run(ReceiveLoopAsync);
 				return IsAlive;
 			}
@@ -169,8 +181,7 @@ public class SocketIoClient
 		{
 			try
 			{
-				socket.Close(CloseStatusCode.Normal, "Client Disconnect");
-				((IDisposable)socket)?.Dispose();
+				socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "Client Disconnect", CancellationToken.None).Wait();
 			}
 			catch
 			{
@@ -184,7 +195,7 @@ public class SocketIoClient
 	}
 
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-	private void OnSocketClosed(object sender, CloseEventArgs e)
+	private void OnSocketClosed(bool wasClean)
 	{
 		if (pingTimer != null)
 		{
@@ -193,34 +204,76 @@ public class SocketIoClient
 			pingTimer = null;
 		}
 		messageChannel.Writer.Complete();
-		socket.OnOpen -= OnSocketOpened;
-		socket.OnClose -= OnSocketClosed;
-		socket.OnError -= OnSocketError;
-		socket.OnMessage -= OnSocketMessage;
 		socket = null;
 		Log.Debug("Client Disconnected");
-		RaiseDisconnected(e.WasClean ? WebSocketCloseStatus.NormalClosure : WebSocketCloseStatus.InternalServerError);
+		RaiseDisconnected(wasClean ? WebSocketCloseStatus.NormalClosure : WebSocketCloseStatus.InternalServerError);
 	}
 
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-	private void OnSocketError(object sender, ErrorEventArgs e)
+	private void OnSocketError(string message)
 	{
-		Log.Debug("Websocket Error: " + e.Message + "\r\n");
+		Log.Debug("Websocket Error: " + message + "\r\n");
 		Failed?.Invoke(this, EventArgs.Empty);
 	}
 
-	private void OnSocketMessage(object sender, MessageEventArgs e)
+	// Reads the socket's frames until it closes: each whole text or binary frame goes to OnSocketMessage,
+	// a close frame is answered; the close, clean or not, and any error go to the handlers below.
+	private async Task ReadSocketAsync(ClientWebSocket current)
+	{
+		byte[] buffer = new byte[8192];
+		MemoryStream frame = new MemoryStream();
+		try
+		{
+			while (true)
+			{
+				WebSocketReceiveResult result = await current.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+				if (result.MessageType == WebSocketMessageType.Close)
+				{
+					try
+					{
+						if (current.State == WebSocketState.CloseReceived)
+						{
+							await current.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
+						}
+					}
+					catch (WebSocketException)
+					{
+						// A close of ours (Disconnect) crossed the server's: the handshake is complete all the same.
+					}
+					OnSocketClosed(current.State == WebSocketState.Closed);
+					return;
+				}
+				frame.Write(buffer, 0, result.Count);
+				if (result.EndOfMessage)
+				{
+					OnSocketMessage(result.MessageType, frame.ToArray());
+					frame.SetLength(0);
+				}
+			}
+		}
+		catch (Exception ex)
+		{
+			OnSocketError(ex.Message);
+			OnSocketClosed(false);
+		}
+		finally
+		{
+			current.Dispose();
+		}
+	}
+
+	private void OnSocketMessage(WebSocketMessageType messageType, byte[] data)
 	{
 		string[] lines = null;
 		int index = 0;
 		string text = string.Empty;
-		if (e.IsText)
+		if (messageType == WebSocketMessageType.Text)
 		{
-			text = e.Data;
+			text = Encoding.UTF8.GetString(data);
 		}
-		else if (e.IsBinary)
+		else if (messageType == WebSocketMessageType.Binary)
 		{
-			text = Encoding.UTF8.GetString(e.RawData);
+			text = Encoding.UTF8.GetString(data);
 		}
 		lines = text.Split(new string[1] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
 		for (index = 0; index < lines.Length; index++)

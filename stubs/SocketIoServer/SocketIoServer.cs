@@ -1,15 +1,12 @@
 // Stand-in for the Streamlabs socket server: socket.io over engine.io on a websocket, written from SocketIoClient's calls.
 // On connect it sends the engine.io handshake and "40"; it answers engine.io pings ("2") with pongs ("3"),
 // keeps what each client sent, and pushes the frames a test or a run hands it to the clients of one token.
-// It sends the handshake a moment after the socket opens, as a remote server's latency would: websocket-sharp's client
-// hands a frame that arrives before its open handlers finish to Delegate.BeginInvoke, which .NET does not support.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading.Tasks;
 using WebSocketSharp;
 using WebSocketSharp.Server;
 
@@ -59,11 +56,8 @@ namespace Stubs.SocketIo
 
             protected override void OnOpen()
             {
-                Task.Delay(150).ContinueWith(_ =>
-                {
-                    Send("0{\"sid\":\"" + ID + "\",\"upgrades\":[],\"pingInterval\":" + PingInterval + ",\"pingTimeout\":" + PingInterval + "}");
-                    Send("40");
-                });
+                Send("0{\"sid\":\"" + ID + "\",\"upgrades\":[],\"pingInterval\":" + PingInterval + ",\"pingTimeout\":" + PingInterval + "}");
+                Send("40");
             }
 
             protected override void OnMessage(MessageEventArgs e)

@@ -4,8 +4,7 @@ using Xunit;
 
 public class StreamlabsTests
 {
-    // One stand-in server per test process: the setting is process-wide. Each ping blocks a pool thread
-    // (websocket-sharp's IsAlive waits for a pong), so the interval stays at a second on small machines.
+    // One stand-in server per test process: the setting is process-wide. Pings come every second.
     private static readonly Lazy<SocketIoServer> Server = new Lazy<SocketIoServer>(() =>
     {
         var server = new SocketIoServer(pingInterval: 1000);
