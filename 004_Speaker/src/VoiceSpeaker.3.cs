@@ -59,7 +59,10 @@ public partial class VoiceSpeaker
     {
         if (!idleSignal.IsSet) return;
         idleSignal.Reset();
-        SetState(State.Waiting);
+        if (!IsPaused)
+        {
+            SetState(State.Waiting);
+        }
     }
 
     public void StopAllVoices()

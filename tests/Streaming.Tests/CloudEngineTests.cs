@@ -44,8 +44,7 @@ public class CloudEngineTests : IAsyncLifetime
         speaker.Speak(Line, EnglishVoice(), 1d, 1f, 0d);
         if (stopEarly)
         {
-            events.WaitFor("State Speaking");
-            Thread.Sleep(500);
+            AudioDevice.WaitForPlayback(before);
             Assert.True(speaker.TryCancelCurrent(item => item.Text == Line));
         }
 

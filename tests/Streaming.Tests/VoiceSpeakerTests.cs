@@ -23,6 +23,22 @@ public static class AudioDevice
     // Files written since `before`, oldest first.
     public static List<FileInfo> NewFiles(string[] before) =>
         Files().Except(before).Select(f => new FileInfo(f)).OrderBy(f => f.LastWriteTimeUtc).ToList();
+
+    // Waits until the device plays a new file: it has grown after its first write of audio (a file's header is
+    // under 100 bytes). The player opens its playback gate as it starts playing, so a stop now reaches it.
+    public static void WaitForPlayback(string[] before)
+    {
+        long first = 0;
+        for (DateTime end = DateTime.UtcNow.AddSeconds(30); ; Thread.Sleep(10))
+        {
+            long length = NewFiles(before).Sum(f => f.Length);
+            if (first > 100 && length > first)
+                return;
+            if (first <= 100)
+                first = length;
+            Assert.True(DateTime.UtcNow < end, "no audio reached the device");
+        }
+    }
 }
 
 // Records the speaker's events in the order they come.
@@ -175,8 +191,7 @@ public class VoiceSpeakerTests : IAsyncLifetime
         string first = "the first line, which the audio device plays for a while";
         Say(first);
         Say("second");
-        events.WaitFor("State Speaking");
-        Thread.Sleep(100);
+        AudioDevice.WaitForPlayback(before);
         speaker.Pause();
         Assert.Equal(State.Speaking, speaker.GetState());
 
@@ -210,15 +225,17 @@ public class VoiceSpeakerTests : IAsyncLifetime
     [Fact]
     public void TryCancelCurrentStopsThePlaybackOfTheMatchingItem()
     {
-        SpeechItem done = null;
-        speaker.Completed += (s, item) => done = item;
+        var completed = new TaskCompletionSource<SpeechItem>();
+        speaker.Completed += (s, item) => completed.TrySetResult(item);
         string text = "a long line that would take the audio device a good while to play to its very end";
         speaker.Speak(text, voice);
-        events.WaitFor("State Speaking");
+        AudioDevice.WaitForPlayback(before);
+        Assert.False(speaker.RemoveMatching(item => item.Text == "other").IsReady);
+        Assert.Equal(State.Speaking, speaker.GetState());
         Assert.False(speaker.TryCancelCurrent(item => item.Text == "other"));
         Assert.True(speaker.TryCancelCurrent(item => item.Text == text));
 
-        events.WaitFor("Completed");
+        SpeechItem done = completed.Task.WaitAsync(TimeSpan.FromSeconds(30)).Result;
         using var played = new NAudio.Wave.WaveFileReader(Assert.Single(AudioDevice.NewFiles(before)).FullName);
         double whole = (double)done.AudioData.Length / done.AudioFormat.AverageBytesPerSecond;
         Assert.True(played.TotalTime.TotalSeconds < whole / 2, $"played {played.TotalTime} of {whole}s");
