@@ -175,6 +175,7 @@ public class WelderiaCloudClient : IDisposable
 					memoryStream.Write(buffer, 0, read);
 				}
 			}
+			memoryStream.Position = 0;
 			return memoryStream;
 		}
 		catch (Exception ex)

@@ -46,6 +46,7 @@ public class CerevoiceClient:IDisposable
 				return false;
 			}
 			_timerTokenCheck.Interval = _tokenRenewalTimeDelay;
+			_timerTokenCheck.Elapsed -= new ElapsedEventHandler(TokenCheckTimerEvent);
 			_timerTokenCheck.Elapsed += new ElapsedEventHandler(TokenCheckTimerEvent);
 			_timerTokenCheck.Start();
 			return true;
@@ -117,10 +118,12 @@ public class CerevoiceClient:IDisposable
 			catch (HttpResponseStatusException ex)
 			{
 				Log.Error(ex, "TokenCheckTimerEvent() ");
+				_timerTokenCheck.Start();
 			}
 			catch (MessageException ex)
 			{
 				Log.Error(ex, "TokenCheckTimerEvent() ");
+				_timerTokenCheck.Start();
 			}
 		}
 
@@ -266,6 +269,7 @@ public class CerevoiceClient:IDisposable
 						{
 							retVal.Write(buffer, 0, read);
 						}
+						retVal.Position = 0;
 
 						return retVal;
 					}
@@ -282,6 +286,8 @@ public class CerevoiceClient:IDisposable
 
 		public void Dispose()
 		{
+			_timerTokenCheck.Elapsed -= new ElapsedEventHandler(TokenCheckTimerEvent);
+			_timerTokenCheck.Stop();
 			_client?.Dispose();
 		}
 	}

@@ -7,6 +7,7 @@ using Speaker.Models;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -26,7 +27,8 @@ internal class AzureSpeechProvider : SpeechPlayer
 
     public override async Task<List<VoiceDescriptor>> GetVoicesAsync()
     {
-        SynthesisVoicesResult voicesResult = await new SpeechSynthesizer(SpeechConfig.FromSubscription(_subscriptionKey, _region)).GetVoicesAsync("");
+        using SpeechSynthesizer synthesizer = new SpeechSynthesizer(SpeechConfig.FromSubscription(_subscriptionKey, _region));
+        SynthesisVoicesResult voicesResult = await synthesizer.GetVoicesAsync("");
         _voices = voicesResult.Voices.ToList();
         List<VoiceDescriptor> list = new List<VoiceDescriptor>();
         list.AddRange((from voice in _voices
@@ -47,8 +49,8 @@ internal class AzureSpeechProvider : SpeechPlayer
         SpeechConfig config = SpeechConfig.FromSubscription(_subscriptionKey, _region);
         config.SetSpeechSynthesisOutputFormat(SpeechSynthesisOutputFormat.Riff48Khz16BitMonoPcm);
         config.SpeechSynthesisVoiceName = voice.Name;
-        SpeechSynthesizer synthesizer = new SpeechSynthesizer(config, (AudioConfig)null);
-        string text = TextExtensions.LastWord(item.Text);
+        using SpeechSynthesizer synthesizer = new SpeechSynthesizer(config, (AudioConfig)null);
+        string text = SecurityElement.Escape(TextExtensions.LastWord(item.Text));
         List<string> list = new List<string>();
         double pitch = item.Pitch * 5.0;
         if (pitch != 0.0)
@@ -124,7 +126,7 @@ internal class AzureSpeechProvider : SpeechPlayer
                 {
                     memoryStream.Write(buffer, 0, (int)bytesRead);
                 }
-                byte[] audioBytes = memoryStream.GetBuffer();
+                byte[] audioBytes = memoryStream.ToArray();
                 WaveFormat waveFormat = new WaveFormat(48000, 16, 1);
                 BufferedWaveProvider bufferedWaveProvider = new BufferedWaveProvider(waveFormat);
                 bufferedWaveProvider.BufferLength = audioBytes.Length;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Text;
 using System.Threading.Tasks;
 using NAudio.Wave;
@@ -53,7 +54,7 @@ internal class CloudSpeechEngine : SpeechPlayer
     internal async Task SpeakAsync(SpeechItem input)
     {
         var voice = input.VoiceSource as ClsVoicesInfo;
-        string text = TextExtensions.LastWord(input.Text);
+        string text = SecurityElement.Escape(TextExtensions.LastWord(input.Text));
 
         var list = new List<string>();
 
@@ -111,7 +112,7 @@ internal class CloudSpeechEngine : SpeechPlayer
         input.MarkupLength = contents.Length;
 
         MemoryStream buffer = await _cereVoiceCloudManager.GenerateSpeech(voice, input.Label);
-        var bytes = buffer.GetBuffer();
+        var bytes = buffer.ToArray();
         input.AudioData = bytes;
 
         WaveFormat waveFormat  = new WaveFormat(voice.AvailableSampleRates, 16, 1);

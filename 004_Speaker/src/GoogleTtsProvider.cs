@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Text;
 using System.Threading.Tasks;
 using Google.Cloud.TextToSpeech.V1;
@@ -44,7 +45,7 @@ internal class GoogleTtsProvider : SpeechPlayer
     internal async Task SynthesizeAsync(SpeechItem item)
     {
         var chosenVoice = item.VoiceSource as Voice;
-        var statement = TextExtensions.LastWord(item.Text);
+        var statement = SecurityElement.Escape(TextExtensions.LastWord(item.Text));
         var prosody = new List<string>();
 
         var rate = 100d + item.Pitch * 5d;
@@ -104,7 +105,7 @@ internal class GoogleTtsProvider : SpeechPlayer
         using (var ms = new MemoryStream())
         {
             response.AudioContent.WriteTo(ms);
-            var bytes = ms.GetBuffer();
+            var bytes = ms.ToArray();
             item.AudioData = bytes;
 
             // read into audio stream

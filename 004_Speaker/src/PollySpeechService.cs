@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Text;
 using System.Threading.Tasks;
 using Amazon;
@@ -64,7 +65,7 @@ internal class PollySpeechService : SpeechPlayer
             request.OutputFormat = OutputFormat.Pcm;
             request.SampleRate = "16000";
 
-            var text = speakRequest.Text;
+            var text = SecurityElement.Escape(speakRequest.Text);
             if (!request.Engine.Equals(Engine.Neural))
                 text = TextExtensions.LastWord(text);
 
@@ -116,7 +117,7 @@ internal class PollySpeechService : SpeechPlayer
             using (var memoryStream = new MemoryStream())
             {
                 await synthesizeSpeechResponse.AudioStream.CopyToAsync(memoryStream);
-                var audioData = memoryStream.GetBuffer();
+                var audioData = memoryStream.ToArray();
                 var waveFormat = new WaveFormat(16000, 16, 1);
                 var waveProvider = new BufferedWaveProvider(waveFormat);
                 waveProvider.BufferLength = audioData.Length;

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Speech.AudioFormat;
 using System.Speech.Synthesis;
 using System.Text;
@@ -87,12 +88,12 @@ internal class SapiVoiceProvider : SpeechPlayer
         AppendText(s, FormatText("<speak version=\"1.0\" xmlns=\"http://www.w3.org/2001/10/synthesis\" xml:lang=\"{0}\">", VoiceCultureInfo));
 
         // Add name as a bookmark at the beginning of the message
-        AppendText(s, ConcatThree("<bookmark mark=\"Name\"/>", VoiceGroups[(int)Voice.Rate + 2], " foo"));
+        AppendText(s, ConcatThree("<bookmark mark=\"Name\"/>", VoiceGroups[Math.Clamp((int)Voice.Rate + 2, 0, VoiceGroups.Count - 1)], " foo"));
 
         Voice.TextOffset = GetBuilderLength(s);
 
         // Append additional SSML for the message
-        AppendText(s, lastWord);
+        AppendText(s, SecurityElement.Escape(lastWord));
         AppendText(s, "");
         AppendText(s, "</speak>");
 

@@ -109,8 +109,7 @@ internal abstract class SpeechPlayer : ISpeechEngine
         if (this._waitForPlaybackStopped.IsSet)
         {
             this.Output?.Stop();
-            if (this._waitForPlaybackStopped.IsSet)
-                this._waitForPlaybackStopped.Wait();
+            SpinWait.SpinUntil(() => !this._waitForPlaybackStopped.IsSet);
         }
     }
 }

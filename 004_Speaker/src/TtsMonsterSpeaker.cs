@@ -43,7 +43,7 @@ internal class TtsMonsterSpeaker : SpeechPlayer
         var stream = await _client
             .GetAudioAsync(voice,
                 item.Text);
-        var buffer = stream.GetBuffer();
+        var buffer = stream.ToArray();
         var format = new NAudio.Wave.WaveFormat(32000, 16, 1);
         var provider = new NAudio.Wave.BufferedWaveProvider(format);
         provider.BufferLength = buffer.Length;
@@ -53,7 +53,7 @@ internal class TtsMonsterSpeaker : SpeechPlayer
         item.AudioFormat = format;
         item.AudioData = buffer;
         PlayOnDefaultDevice(provider,
-            VoiceType.UberDuck,
+            VoiceType.TtsMonster,
             item.GroupId,
             item.Volume);
         stream.Dispose();

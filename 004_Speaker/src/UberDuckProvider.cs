@@ -49,7 +49,7 @@ internal class UberDuckProvider : SpeechPlayer
         dto.Priority = dto.Text.Length;
         VoiceModel voice = dto.VoiceSource as VoiceModel;
         MemoryStream stream = await proto.GenerateSpeechAsync(voice, dto.Text);
-        var di = stream.GetBuffer();
+        var di = stream.ToArray();
         WaveFormat waveFormat = new WaveFormat(22050, 16, 1);
         BufferedWaveProvider bufferedWaveProvider = new BufferedWaveProvider(waveFormat);
         bufferedWaveProvider.BufferLength = di.Length;

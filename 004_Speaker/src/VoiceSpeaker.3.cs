@@ -141,13 +141,9 @@ public partial class VoiceSpeaker
         {
             if (volume == 1d)
                 volume = random.Next(-2, 3);
-            else
-                volume = 1d;
 
             if (speed == 1d)
                 speed = random.Next(-10, 11);
-            else
-                speed = 0d;
         }
     }
 

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Text;
 using System.Threading.Tasks;
 using IBMVoice = IBM.Watson.TextToSpeech.v1.Model.Voice;
@@ -93,10 +94,10 @@ class WatsonSpeechEngine : SpeechPlayer {
         if (additions.Count > 0) {
             string joined = string.Join("ADDITION_SEPARATOR", additions);
             ssml.Append("PROSODY_OPEN" + joined + "PROSODY_OPEN_END");
-            ssml.Append(textToSpeak.Text);
+            ssml.Append(SecurityElement.Escape(textToSpeak.Text));
             ssml.Append("PROSODY_CLOSE");
         } else {
-            ssml.Append(textToSpeak.Text);
+            ssml.Append(SecurityElement.Escape(textToSpeak.Text));
         }
         ssml.Append("SPEAK_CLOSE");
 

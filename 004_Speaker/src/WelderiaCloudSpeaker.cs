@@ -83,7 +83,7 @@ internal class WelderiaCloudSpeaker : SpeechPlayer
 
         var outputStream = await _client.SynthesizeAsync(voice, request.Text, (int)delayMs, (int)delayPunctutationMs);
 
-        var outData = outputStream.GetBuffer();
+        var outData = outputStream.ToArray();
 
         var waveFormat = new WaveFormat(22050, 16, 1);
         request.AudioFormat = waveFormat;

@@ -107,7 +107,7 @@ namespace Microsoft.CognitiveServices.Speech
         }
     }
 
-    public class SpeechSynthesizer
+    public class SpeechSynthesizer : IDisposable
     {
         private readonly SpeechConfig config;
 
@@ -118,6 +118,11 @@ namespace Microsoft.CognitiveServices.Speech
         public SpeechSynthesizer(SpeechConfig config, AudioConfig audioConfig)
         {
             this.config = config;
+        }
+
+        // Holds no native resources here: each request runs espeak-ng to its end.
+        public void Dispose()
+        {
         }
 
         // The SSML of the last speech request, as the caller sent it.

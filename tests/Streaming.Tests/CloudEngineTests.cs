@@ -136,12 +136,28 @@ public class CloudEngineTests : IAsyncLifetime
         Assert.Empty(speaker.GetVoices());
     }
 
-    // Speaks Line with the engine's English voice at the given volume and speed (the engines read them as rate
-    // and pitch) and answers the request the stand-in received.
-    private string RequestFor(Func<string> request, double volume, double speed)
+    [Fact]
+    public async Task AnEngineErrorFailsTheItemWithItsTextAndTheQueueGoesOn()
+    {
+        // A wrong secret still lists Uberduck's voices (the list is public), but its speech is refused.
+        Assert.True(await speaker.LoadUberDuckAsync(SpeechServices.ApiKey, "wrong", 85));
+        Assert.True(await speaker.InitializeEngineAsync(VoiceType.SAPI5));
+        speaker.Speak("broken", speaker.GetVoices().First(v => v.Provider == VoiceType.UberDuck).Name);
+        speaker.Speak("after", speaker.GetVoices().First(v => v.Provider == VoiceType.SAPI5).Name);
+
+        var all = events.WaitFor("Completed");
+        var failed = Assert.Single(all, e => e.StartsWith("Failed broken: "));
+        Assert.True(failed.Length > "Failed broken: ".Length);
+        Assert.Contains("State Error", all);
+        Assert.Equal("Completed after", all.Last());
+    }
+
+    // Speaks text (Line unless given) with the engine's English voice at the given volume and speed (the engines
+    // read them as rate and pitch) and answers the request the stand-in received.
+    private string RequestFor(Func<string> request, double volume, double speed, string text = Line)
     {
         int count = events.All.Count(e => e.StartsWith("Completed"));
-        speaker.Speak(Line, EnglishVoice(), volume, 1f, speed);
+        speaker.Speak(text, EnglishVoice(), volume, 1f, speed);
         events.WaitFor("Completed", count + 1);
         return request();
     }
@@ -169,5 +185,16 @@ public class CloudEngineTests : IAsyncLifetime
         };
         Assert.Equal("300 150", RequestFor(welderia, 100, 100));
         Assert.Equal("30 50", RequestFor(welderia, -100, -100));
+    }
+
+    [Fact]
+    public async Task MarkupCharactersInTheTextAreEscapedInTheSsml()
+    {
+        Assert.True(await speaker.SetupAmazonAsync("key", "secret"));
+        Assert.Equal("<speak>Tom &amp; Jerry &lt;3</speak>", RequestFor(() => AmazonPollyClient.LastSsml, 1, 0, "Tom & Jerry <3"));
+        await speaker.RemoveVoiceAsync(VoiceType.AmazonPolly);
+
+        Assert.True(await speaker.AddWatsonAsync("key"));
+        Assert.Equal("SPEAK_OPENTom &amp; Jerry &lt;3SPEAK_CLOSE", RequestFor(() => IBM.Watson.TextToSpeech.v1.TextToSpeechService.LastSsml, 1, 0, "Tom & Jerry <3"));
     }
 }

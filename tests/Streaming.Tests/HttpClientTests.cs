@@ -46,6 +46,7 @@ public class HttpClientTests
 
         var audio = await client.SynthesizeAsync(voice, Text, 100, 100);
         Assert.True(audio.Length > 10000);
+        Assert.Equal(0, audio.Position);
     }
 
     [Fact]
@@ -82,7 +83,9 @@ public class HttpClientTests
         var voice = (await client.ListVoicesAsync()).Single(v => v.Name == "English (America)");
         Assert.Equal(("en-us", 1), (voice.Language, voice.Gender));
 
-        var wav = (await client.GenerateSpeech(voice, Text)).ToArray();
+        var speech = await client.GenerateSpeech(voice, Text);
+        var wav = new byte[speech.Length];
+        speech.ReadExactly(wav);
         Assert.Equal("RIFF", Encoding.ASCII.GetString(wav, 0, 4));
         Assert.Equal(voice.AvailableSampleRates, BitConverter.ToInt32(wav, 24));
         Assert.True(wav.Length > 10000);
@@ -92,6 +95,22 @@ public class HttpClientTests
         // The renewal the timer runs signs in again with the stored credentials.
         Assert.True(await client.RequestAccessTokenAsync());
         Assert.NotEmpty(await client.ListVoicesAsync());
+    }
+
+    [Fact]
+    public async Task CereVoiceRenewsItsTokenAgainAfterARenewalFails()
+    {
+        using var client = new CerevoiceClient();
+        Assert.True(await client.AuthenticateAsync(SpeechServices.User, SpeechServices.Password));
+        // A second sign-in with a wrong password is refused; the renewals now run with that password.
+        await Assert.ThrowsAsync<MessageException>(() => client.AuthenticateAsync(SpeechServices.User, "wrong"));
+        var timer = (System.Timers.Timer)typeof(CerevoiceClient).GetField("_timerTokenCheck", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+
+        // The timer elapses (it does not restart itself) and runs the renewal, which fails.
+        timer.Stop();
+        typeof(CerevoiceClient).GetMethod("TokenCheckTimerEvent", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(client, new object[] { timer, null });
+        for (var end = DateTime.UtcNow.AddSeconds(30); !timer.Enabled; Thread.Sleep(10))
+            Assert.True(DateTime.UtcNow < end, "the renewal timer was not started again");
     }
 
     [Fact]

@@ -140,17 +140,15 @@ public class VoiceSpeakerTests : IAsyncLifetime
     }
 
     [Fact]
-    public void AnEngineErrorFailsTheItemWithItsTextAndTheQueueGoesOn()
+    public void TheSsmlCarriesMarkupCharactersAsTextAndAVolumeBeyondTheVoiceGroups()
     {
+        var completed = new TaskCompletionSource<SpeechItem>();
+        speaker.Completed += (s, item) => completed.TrySetResult(item);
         // volume reaches the SAPI engine as the index of its voice group, which has five entries.
-        Say("broken", volume: 5d);
-        Say("after");
+        Say("Tom & Jerry <3", volume: 5d);
 
-        var all = events.WaitFor("Completed");
-        var failed = Assert.Single(all, e => e.StartsWith("Failed broken: "));
-        Assert.True(failed.Length > "Failed broken: ".Length);
-        Assert.Contains("State Error", all);
-        Assert.DoesNotContain("Completed broken", all);
+        SpeechItem done = completed.Task.WaitAsync(TimeSpan.FromSeconds(30)).Result;
+        Assert.Contains("Tom & Jerry <3", System.Xml.Linq.XElement.Parse(done.Label).Value);
     }
 
     [Fact]
@@ -297,6 +295,9 @@ public class VoiceSpeakerTests : IAsyncLifetime
         Assert.Equal(voice, item.VoiceName);
         Assert.True(item.IsEnabled);
         Assert.InRange(item.Rate, -2d, 2d);
+        // A volume and speed of the caller's own are kept (the item holds them as Rate and Pitch).
+        speaker.Speak("chosen", "SSML", 0.5, 1f, 3d);
+        Assert.Equal((0.5, 3d), speaker.GetPendingUtterances().Select(i => (i.Rate, i.Pitch)).Last());
 
         speaker.SelectVoiceByName(voice);
         Assert.Throws<ArgumentException>(() => speaker.GetRandomProfile());
