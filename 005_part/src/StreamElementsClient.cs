@@ -125,6 +125,7 @@ public class StreamElementsClient
             try
             {
                 _webSocket.Send(text);
+                MessageSent?.Invoke(this, text);
             }
             catch (NullReferenceException)
             {
@@ -136,7 +137,6 @@ public class StreamElementsClient
         }
         finally
         {
-            MessageSent?.Invoke(this, text);
             _semaphoreSend.Release();
         }
     }
@@ -365,7 +365,14 @@ public class StreamElementsClient
             while (_messageChannel.Reader.TryRead(out var message))
             {
                 Serilog.Log.Verbose(Module.q<string>(1806135033) + message);
-                await HandleIncomingAsync(message);
+                try
+                {
+                    await HandleIncomingAsync(message);
+                }
+                catch (Exception ex)
+                {
+                    Serilog.Log.Error(ex, "Socket message not handled: " + message);
+                }
             }
         }
     }

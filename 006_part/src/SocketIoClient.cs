@@ -97,6 +97,7 @@ public class SocketIoClient
 			try
 			{
 				await (socket?.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(message)), WebSocketMessageType.Text, true, CancellationToken.None) ?? Task.CompletedTask);
+				MessageSent?.Invoke(this, message);
 			}
 			catch (Exception ex) when (ex is WebSocketException || ex is InvalidOperationException)
 			{
@@ -105,7 +106,6 @@ public class SocketIoClient
 		}
 		finally
 		{
-			MessageSent?.Invoke(this, message);
 			sendLock.Release();
 		}
 	}
@@ -298,7 +298,14 @@ public class SocketIoClient
 			while (messageChannel.Reader.TryRead(out string message))
 			{
 				Log.Verbose("Processing Message: " + message);
-				await ProcessPacketAsync(message).ConfigureAwait(false);
+				try
+				{
+					await ProcessPacketAsync(message).ConfigureAwait(false);
+				}
+				catch (Exception ex)
+				{
+					Log.Error(ex, "Socket message not handled: " + message);
+				}
 			}
 		}
 	}

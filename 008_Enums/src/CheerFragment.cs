@@ -6,10 +6,10 @@ using Newtonsoft.Json;
 public class CheerFragment : TextFragment
 {
     [JsonProperty("bits")]
-    public int Bits { get; }
+    public int Bits { get; private set; }
 
     [JsonProperty("color")]
-    public string Color { get; }
+    public string Color { get; private set; }
 
     public CheerFragment() {}
 

@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 public class EmoteFragment : TextFragment
 {
     [JsonProperty("id")]
-    public string Id { get; }
+    public string Id { get; private set; }
 
     public EmoteFragment() {}
 

@@ -9,13 +9,13 @@ public class TextFragment
     public string Type { get; protected set; }
 
     [JsonProperty("name")]
-    public string Name { get; }
+    public string Name { get; private set; }
 
     [JsonProperty("startIndex")]
-    public int StartIndex { get; }
+    public int StartIndex { get; private set; }
 
     [JsonProperty("endIndex")]
-    public int EndIndex { get; }
+    public int EndIndex { get; private set; }
 
     [JsonProperty("imageUrl")]
     public string ImageUrl { get; protected set; }

@@ -7,7 +7,10 @@ public enum SubscriptionKind : int
 	Sub = 0,
 	Resub = 1,
 	Subgift = 2,
-	Anonsubgift = 3
+	Anonsubgift = 3,
+	Resubgift = 4,
+	Anonresubgift = 5,
+	Extendsub = 6
 }
 
 public class SubscriptionEvent : EventArgs

@@ -106,7 +106,7 @@ public partial class WebSocketClient
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void AddPairEntry(string id)
     {
-        logLines.Add($"whispers.{id}.{id}");
+        logLines.Add($"whispers.{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -150,14 +150,11 @@ public partial class WebSocketClient
         try
         {
             socket!.Send(message.ToString(Formatting.None));
+            RaiseResponseReceived(message);
         }
         catch (WebSocketException ex)
         {
             Logger.Debug("Error while sending data to the websocket - {Message}", ex.Message);
-        }
-        finally
-        {
-            RaiseResponseReceived(message);
         }
     }
 

@@ -89,6 +89,7 @@ public class TtsMonsterClient
                 {
                     await reader.CopyToAsync(memoryStream);
                 }
+                memoryStream.Position = 0;
 
                 return memoryStream;
             }

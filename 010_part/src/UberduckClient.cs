@@ -86,6 +86,7 @@ public class UberduckClient : IDisposable
                         memoryStream.Write(buffer, 0, read);
                     }
                 }
+                memoryStream.Position = 0;
 
                 return memoryStream;
             }
@@ -197,7 +198,7 @@ public class UberduckClient : IDisposable
         catch (Exception ex)
         {
             Log.Error(ex, "Exception calling the Uberduck API");
-            throw new HttpResponseStatusException(ex.Message);
+            throw ex as HttpResponseStatusException ?? new HttpResponseStatusException(ex.Message);
         }
 
         return new List<VoiceModel>();
@@ -248,7 +249,7 @@ public class UberduckClient : IDisposable
         catch (Exception ex)
         {
             Log.Error(ex, "Exception trying to get memes");
-            throw new HttpResponseStatusException(ex.Message);
+            throw ex as HttpResponseStatusException ?? new HttpResponseStatusException(ex.Message);
         }
 
         return new Dictionary<string, VoiceUsageStats>();

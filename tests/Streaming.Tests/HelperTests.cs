@@ -99,4 +99,12 @@ public class HelperTests
         Assert.Contains(new[] { 7, 8, 9 }.RandomElement(), new[] { 7, 8, 9 });
         Assert.Throws<ArgumentException>(() => new int[0].RandomElement());
     }
+
+    [Fact]
+    public void FragmentsAreReadFromTheirJson()
+    {
+        var cheer = Newtonsoft.Json.JsonConvert.DeserializeObject<CheerFragment>("{\"name\":\"cheer\",\"bits\":100,\"color\":\"#fff\",\"startIndex\":1,\"endIndex\":9}");
+        Assert.Equal(("cheer", 100, "#fff", 1, 9), (cheer.Name, cheer.Bits, cheer.Color, cheer.StartIndex, cheer.EndIndex));
+        Assert.Equal("e1", Newtonsoft.Json.JsonConvert.DeserializeObject<EmoteFragment>("{\"id\":\"e1\"}").Id);
+    }
 }

@@ -140,6 +140,7 @@ public class HttpClientTests
 
         var audio = await client.GenerateSpeechAsync(liked, Text);
         Assert.True(audio.Length > 10000);
+        Assert.Equal(0, audio.Position);
     }
 
     [Fact]

@@ -63,6 +63,7 @@ public class PubSubTests
         client.AddPendingEntry("101");
         client.AddSkippedEntry("101");
         client.AddDebugEntry("101");
+        client.AddPairEntry("101");
         client.BuildAndSendPayload("token");
         var response = await raw(m => (string)m["type"] == "RESPONSE");
         Assert.Equal("", (string)response["error"]);
@@ -70,6 +71,7 @@ public class PubSubTests
         Assert.Equal(1, Server.Value.Push("raid.101", "{}"));
         Assert.Equal(1, Server.Value.Push("channel-bits-events-v2.101", "{}"));
         Assert.Equal(1, Server.Value.Push("community-points-channel-v1.101", "{}"));
+        Assert.Equal(1, Server.Value.Push("whispers.101", "{}"));
         Assert.Equal(0, Server.Value.Push("following.101", "{}"));
         var pushed = await raw(m => (string)m["type"] == "MESSAGE");
         Assert.Equal("raid.101", (string)pushed["data"]["topic"]);

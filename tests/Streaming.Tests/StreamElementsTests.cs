@@ -105,4 +105,19 @@ public class StreamElementsTests
         Assert.DoesNotContain("empty-event", output.ToString());
         Assert.Equal(2, texts.Count);
     }
+
+    [Fact]
+    public async Task AFrameThatFailsLeavesTheQueueRunning()
+    {
+        var client = Client(new OAuthToken());
+        var connected = new TaskCompletionSource();
+        client.Connected += (_, _) => connected.TrySetResult();
+        // The queue as ConnectAsync starts it once the socket is open.
+        typeof(StreamElementsClient).GetField("_messageChannel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, System.Threading.Channels.Channel.CreateUnbounded<string>());
+        _ = (Task)typeof(StreamElementsClient).GetMethod("ProcessQueueAsync", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(client, null);
+
+        client.EnqueueMessage("42[\"short\"]");
+        client.EnqueueMessage("40");
+        await connected.Task.WaitAsync(TimeSpan.FromSeconds(10));
+    }
 }

@@ -105,10 +105,12 @@ public class StreamlabsTests
 
         Server.Value.Push("skip", EventFrame("streamlabs", "", "[{\"id\":1}]"));
         Server.Value.Push("skip", "42[\"event\",{}]");
+        // A frame whose array is short fails alone; the frames after it are still handled.
+        Server.Value.Push("skip", "42[\"event\"]");
         Server.Value.Push("skip", EventFrame("streamlabs", "linking_opened", "[{\"id\":3}]"));
 
         await UntilAsync(() => { lock (ids) return ids.Count > 0; });
-        Assert.Equal(3, raw);
+        Assert.Equal(4, raw);
         Assert.Equal(new[] { 3 }, ids);
         client.Disconnect();
     }
