@@ -371,7 +371,7 @@ public class StreamElementsClient
                 }
                 catch (Exception ex)
                 {
-                    Serilog.Log.Error(ex, "Socket message not handled: " + message);
+                    Serilog.Log.Error(ex, "Socket message not handled: {Message}", message);
                 }
             }
         }

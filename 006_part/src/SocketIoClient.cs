@@ -304,7 +304,7 @@ public class SocketIoClient
 				}
 				catch (Exception ex)
 				{
-					Log.Error(ex, "Socket message not handled: " + message);
+					Log.Error(ex, "Socket message not handled: {Message}", message);
 				}
 			}
 		}
