@@ -1,7 +1,0 @@
-#nullable disable
-namespace Speaker.Models
-{
-  public partial class VoiceSpeaker
-  {
-  }
-}
