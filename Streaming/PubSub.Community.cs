@@ -1,13 +1,13 @@
 using TwitchLib.PubSub.Models.Responses;
 
-public class BoundEventArgs : GoalEventArgs
+public class GoalDeletedArgs : GoalEventArgs
 {
-    public BoundEventArgs()
+    public GoalDeletedArgs()
     {
 
     }
 
-    public BoundEventArgs(EventMessage2 b, bool returnNulls) : base(b, returnNulls)
+    public GoalDeletedArgs(EventMessage2 message, bool isTest) : base(message, isTest)
     {
 
     }

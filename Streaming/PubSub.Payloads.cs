@@ -119,7 +119,7 @@ public class GoalContribution
 /// <summary>
 /// The argument of a community goal contribution: the goal's fields, which UserDetails adds the user to.
 /// </summary>
-public class UserBase : GoalEventArgs { }
+public class GoalContributionArgs : GoalEventArgs { }
 
 /// <summary>
 /// raid: raid_update_v2, raid_go_v2, raid_cancel_v2.

@@ -8,13 +8,13 @@ public partial class WebSocketClient
     /// These custom accessors replace the compiler's default ones with a lock-free retry loop.
     /// Every event in this region repeats the same pattern over its own field.
     /// </summary>
-    public event EventHandler<CampaignGoalUpdatedArgs> ValueChanged
+    public event EventHandler<CampaignGoalUpdatedArgs> CharityDonationReceived
     {
         add
         {
             // The field is read without a lock. Concurrent subscribers to this and the other
             // events below never block each other; they only retry.
-            var current = syncHandler;
+            var current = charityDonationHandler;
             EventHandler<CampaignGoalUpdatedArgs> previous;
             do
             {
@@ -23,24 +23,24 @@ public partial class WebSocketClient
                 // retry. The cast throws InvalidCastException if the helper returns any other
                 // delegate type.
                 var combined = (EventHandler<CampaignGoalUpdatedArgs>)CombineHandlers(previous, value);
-                // CompareExchange writes the new list only if syncHandler still holds the
+                // CompareExchange writes the new list only if charityDonationHandler still holds the
                 // snapshot, and it returns whatever the field held. If another thread changed the
                 // field in between, this list was built from stale state. It is then dropped, and
                 // the loop retries from the returned value.
-                current = Interlocked.CompareExchange(ref syncHandler, combined, previous);
+                current = Interlocked.CompareExchange(ref charityDonationHandler, combined, previous);
             } while (current != previous);
         }
         remove
         {
-            var current = syncHandler;
+            var current = charityDonationHandler;
             EventHandler<CampaignGoalUpdatedArgs> previous;
             do
             {
                 previous = current;
-                // This mirrors add: the reduced list is published only if syncHandler is unchanged
+                // This mirrors add: the reduced list is published only if charityDonationHandler is unchanged
                 // since the snapshot. Otherwise the removal is redone against the newer list.
                 var reduced = (EventHandler<CampaignGoalUpdatedArgs>)RemoveHandler(previous, value);
-                current = Interlocked.CompareExchange(ref syncHandler, reduced, previous);
+                current = Interlocked.CompareExchange(ref charityDonationHandler, reduced, previous);
             } while (current != previous);
         }
     }
@@ -49,28 +49,28 @@ public partial class WebSocketClient
     /// Each event needs a field of its own. Sharing one field would mix handler types, so the casts
     /// would fail at runtime.
     /// </summary>
-    public event EventHandler<ShoutoutEvent> Loaded2
+    public event EventHandler<ShoutoutEvent> ShoutoutReceived
     {
         add
         {
-            var current = alertHandler;
+            var current = shoutoutHandler;
             EventHandler<ShoutoutEvent> previous;
             do
             {
                 previous = current;
                 var combined = (EventHandler<ShoutoutEvent>)CombineHandlers(previous, value);
-                current = Interlocked.CompareExchange(ref alertHandler, combined, previous);
+                current = Interlocked.CompareExchange(ref shoutoutHandler, combined, previous);
             } while (current != previous);
         }
         remove
         {
-            var current = alertHandler;
+            var current = shoutoutHandler;
             EventHandler<ShoutoutEvent> previous;
             do
             {
                 previous = current;
                 var reduced = (EventHandler<ShoutoutEvent>)RemoveHandler(previous, value);
-                current = Interlocked.CompareExchange(ref alertHandler, reduced, previous);
+                current = Interlocked.CompareExchange(ref shoutoutHandler, reduced, previous);
             } while (current != previous);
         }
     }

@@ -8,13 +8,13 @@ public partial class WebSocketClient
     /// Each accessor updates its backing field without a lock. It builds the new handler list from
     /// a snapshot and publishes it only if no other thread replaced the field in the meantime.
     /// </summary>
-    public event System.EventHandler<ChannelUpdateEventArgs> FirstEvent
+    public event System.EventHandler<ChannelUpdateEventArgs> ChannelUpdated
     {
         add
         {
             // The field is read only once here. Later passes use the value CompareExchange returns
             // instead of reading the field again.
-            System.EventHandler<ChannelUpdateEventArgs> current = this.firstHandler;
+            System.EventHandler<ChannelUpdateEventArgs> current = this.channelUpdatedHandler;
             System.EventHandler<ChannelUpdateEventArgs> original;
             System.EventHandler<ChannelUpdateEventArgs> combined;
             // The loop ends only when the swap found the exact object it started from. If two
@@ -26,19 +26,19 @@ public partial class WebSocketClient
                 // The combined value is built from original, not from the field, so what gets
                 // published is exactly the snapshot plus value.
                 combined = (System.EventHandler<ChannelUpdateEventArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
-                // CompareExchange stores combined only if firstHandler still holds original, and
+                // CompareExchange stores combined only if channelUpdatedHandler still holds original, and
                 // it always returns what the field held, which seeds the next pass. The loop test
                 // casts to object to force a reference comparison. The delegate equality operators
                 // compare invocation lists, so a different but equal list would end the loop
                 // without the store having happened.
-                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<ChannelUpdateEventArgs>>(ref this.firstHandler, combined, original);
+                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<ChannelUpdateEventArgs>>(ref this.channelUpdatedHandler, combined, original);
             } while ((object)current != (object)original);
         }
         remove
         {
             // Removal follows the same retry rule as add. A stale snapshot is never published, so
             // a concurrent add or remove on this field is not lost.
-            System.EventHandler<ChannelUpdateEventArgs> current = this.firstHandler;
+            System.EventHandler<ChannelUpdateEventArgs> current = this.channelUpdatedHandler;
             System.EventHandler<ChannelUpdateEventArgs> original;
             System.EventHandler<ChannelUpdateEventArgs> remaining;
             do
@@ -48,13 +48,13 @@ public partial class WebSocketClient
                 // it is thrown away and recomputed from the returned value.
                 remaining = (System.EventHandler<ChannelUpdateEventArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
                 // The field is overwritten only while it still holds original.
-                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<ChannelUpdateEventArgs>>(ref this.firstHandler, remaining, original);
+                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<ChannelUpdateEventArgs>>(ref this.channelUpdatedHandler, remaining, original);
             } while ((object)current != (object)original);
         }
     }
 
     /// <summary>
-    /// Same lock-free add/remove pattern as FirstEvent, working on secondHandler.
+    /// Same lock-free add/remove pattern as ChannelUpdated, working on secondHandler.
     /// </summary>
     public event System.EventHandler<SecondEventArgs> SecondEvent
     {
@@ -85,7 +85,7 @@ public partial class WebSocketClient
     }
 
     /// <summary>
-    /// Same lock-free add/remove pattern as FirstEvent, working on thirdHandler.
+    /// Same lock-free add/remove pattern as ChannelUpdated, working on thirdHandler.
     /// </summary>
     public event System.EventHandler<ThirdEventArgs> ThirdEvent
     {
@@ -116,100 +116,100 @@ public partial class WebSocketClient
     }
 
     /// <summary>
-    /// Same lock-free add/remove pattern as FirstEvent, working on fourthHandler.
+    /// Same lock-free add/remove pattern as ChannelUpdated, working on raidUpdatedHandler.
     /// </summary>
-    public event System.EventHandler<RaidEventArgs> FourthEvent
+    public event System.EventHandler<RaidEventArgs> RaidUpdated
     {
         add
         {
-            System.EventHandler<RaidEventArgs> current = this.fourthHandler;
+            System.EventHandler<RaidEventArgs> current = this.raidUpdatedHandler;
             System.EventHandler<RaidEventArgs> original;
             System.EventHandler<RaidEventArgs> combined;
             do
             {
                 original = current;
                 combined = (System.EventHandler<RaidEventArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
-                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RaidEventArgs>>(ref this.fourthHandler, combined, original);
+                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RaidEventArgs>>(ref this.raidUpdatedHandler, combined, original);
             } while ((object)current != (object)original);
         }
         remove
         {
-            System.EventHandler<RaidEventArgs> current = this.fourthHandler;
+            System.EventHandler<RaidEventArgs> current = this.raidUpdatedHandler;
             System.EventHandler<RaidEventArgs> original;
             System.EventHandler<RaidEventArgs> remaining;
             do
             {
                 original = current;
                 remaining = (System.EventHandler<RaidEventArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
-                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RaidEventArgs>>(ref this.fourthHandler, remaining, original);
+                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RaidEventArgs>>(ref this.raidUpdatedHandler, remaining, original);
             } while ((object)current != (object)original);
         }
     }
 
     /// <summary>
-    /// Same lock-free add/remove pattern as FirstEvent, working on fifthHandler.
+    /// Same lock-free add/remove pattern as ChannelUpdated, working on bitsReceivedHandler.
     /// </summary>
-    public event System.EventHandler<BitsReceivedEventArgs> FifthEvent
+    public event System.EventHandler<BitsReceivedEventArgs> BitsReceived
     {
         add
         {
-            System.EventHandler<BitsReceivedEventArgs> current = this.fifthHandler;
+            System.EventHandler<BitsReceivedEventArgs> current = this.bitsReceivedHandler;
             System.EventHandler<BitsReceivedEventArgs> original;
             System.EventHandler<BitsReceivedEventArgs> combined;
             do
             {
                 original = current;
                 combined = (System.EventHandler<BitsReceivedEventArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
-                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<BitsReceivedEventArgs>>(ref this.fifthHandler, combined, original);
+                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<BitsReceivedEventArgs>>(ref this.bitsReceivedHandler, combined, original);
             } while ((object)current != (object)original);
         }
         remove
         {
-            System.EventHandler<BitsReceivedEventArgs> current = this.fifthHandler;
+            System.EventHandler<BitsReceivedEventArgs> current = this.bitsReceivedHandler;
             System.EventHandler<BitsReceivedEventArgs> original;
             System.EventHandler<BitsReceivedEventArgs> remaining;
             do
             {
                 original = current;
                 remaining = (System.EventHandler<BitsReceivedEventArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
-                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<BitsReceivedEventArgs>>(ref this.fifthHandler, remaining, original);
+                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<BitsReceivedEventArgs>>(ref this.bitsReceivedHandler, remaining, original);
             } while ((object)current != (object)original);
         }
     }
 
     /// <summary>
-    /// Same lock-free add/remove pattern as FirstEvent, working on sixthHandler.
+    /// Same lock-free add/remove pattern as ChannelUpdated, working on subscriptionHandler.
     /// </summary>
-    public event System.EventHandler<SubscriptionEvent> SixthEvent
+    public event System.EventHandler<SubscriptionEvent> SubscriptionReceived
     {
         add
         {
-            System.EventHandler<SubscriptionEvent> current = this.sixthHandler;
+            System.EventHandler<SubscriptionEvent> current = this.subscriptionHandler;
             System.EventHandler<SubscriptionEvent> original;
             System.EventHandler<SubscriptionEvent> combined;
             do
             {
                 original = current;
                 combined = (System.EventHandler<SubscriptionEvent>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
-                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<SubscriptionEvent>>(ref this.sixthHandler, combined, original);
+                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<SubscriptionEvent>>(ref this.subscriptionHandler, combined, original);
             } while ((object)current != (object)original);
         }
         remove
         {
-            System.EventHandler<SubscriptionEvent> current = this.sixthHandler;
+            System.EventHandler<SubscriptionEvent> current = this.subscriptionHandler;
             System.EventHandler<SubscriptionEvent> original;
             System.EventHandler<SubscriptionEvent> remaining;
             do
             {
                 original = current;
                 remaining = (System.EventHandler<SubscriptionEvent>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
-                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<SubscriptionEvent>>(ref this.sixthHandler, remaining, original);
+                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<SubscriptionEvent>>(ref this.subscriptionHandler, remaining, original);
             } while ((object)current != (object)original);
         }
     }
 
     /// <summary>
-    /// Same lock-free add/remove pattern as FirstEvent, working on bitsHandler. Any new accessor
+    /// Same lock-free add/remove pattern as ChannelUpdated, working on bitsHandler. Any new accessor
     /// must read and swap one and the same field, or the retry test never sees the other thread's
     /// change.
     /// </summary>
@@ -242,94 +242,94 @@ public partial class WebSocketClient
     }
 
     /// <summary>
-    /// Same lock-free add/remove pattern as FirstEvent, working on channelHandler.
+    /// Same lock-free add/remove pattern as ChannelUpdated, working on rewardUpdatedHandler.
     /// </summary>
-    public event System.EventHandler<RewardUpdatedArgs> EighthEvent
+    public event System.EventHandler<RewardUpdatedArgs> RewardUpdated
     {
         add
         {
-            System.EventHandler<RewardUpdatedArgs> current = this.channelHandler;
+            System.EventHandler<RewardUpdatedArgs> current = this.rewardUpdatedHandler;
             System.EventHandler<RewardUpdatedArgs> original;
             System.EventHandler<RewardUpdatedArgs> combined;
             do
             {
                 original = current;
                 combined = (System.EventHandler<RewardUpdatedArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
-                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardUpdatedArgs>>(ref this.channelHandler, combined, original);
+                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardUpdatedArgs>>(ref this.rewardUpdatedHandler, combined, original);
             } while ((object)current != (object)original);
         }
         remove
         {
-            System.EventHandler<RewardUpdatedArgs> current = this.channelHandler;
+            System.EventHandler<RewardUpdatedArgs> current = this.rewardUpdatedHandler;
             System.EventHandler<RewardUpdatedArgs> original;
             System.EventHandler<RewardUpdatedArgs> remaining;
             do
             {
                 original = current;
                 remaining = (System.EventHandler<RewardUpdatedArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
-                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardUpdatedArgs>>(ref this.channelHandler, remaining, original);
+                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardUpdatedArgs>>(ref this.rewardUpdatedHandler, remaining, original);
             } while ((object)current != (object)original);
         }
     }
 
     /// <summary>
-    /// Same lock-free add/remove pattern as FirstEvent, working on ninthHandler.
+    /// Same lock-free add/remove pattern as ChannelUpdated, working on rewardDeletedHandler.
     /// </summary>
-    public event System.EventHandler<RewardUpdateArgs> NinthEvent
+    public event System.EventHandler<RewardDeletedArgs> RewardDeleted
     {
         add
         {
-            System.EventHandler<RewardUpdateArgs> current = this.ninthHandler;
-            System.EventHandler<RewardUpdateArgs> original;
-            System.EventHandler<RewardUpdateArgs> combined;
+            System.EventHandler<RewardDeletedArgs> current = this.rewardDeletedHandler;
+            System.EventHandler<RewardDeletedArgs> original;
+            System.EventHandler<RewardDeletedArgs> combined;
             do
             {
                 original = current;
-                combined = (System.EventHandler<RewardUpdateArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
-                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardUpdateArgs>>(ref this.ninthHandler, combined, original);
+                combined = (System.EventHandler<RewardDeletedArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
+                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardDeletedArgs>>(ref this.rewardDeletedHandler, combined, original);
             } while ((object)current != (object)original);
         }
         remove
         {
-            System.EventHandler<RewardUpdateArgs> current = this.ninthHandler;
-            System.EventHandler<RewardUpdateArgs> original;
-            System.EventHandler<RewardUpdateArgs> remaining;
+            System.EventHandler<RewardDeletedArgs> current = this.rewardDeletedHandler;
+            System.EventHandler<RewardDeletedArgs> original;
+            System.EventHandler<RewardDeletedArgs> remaining;
             do
             {
                 original = current;
-                remaining = (System.EventHandler<RewardUpdateArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
-                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardUpdateArgs>>(ref this.ninthHandler, remaining, original);
+                remaining = (System.EventHandler<RewardDeletedArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
+                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardDeletedArgs>>(ref this.rewardDeletedHandler, remaining, original);
             } while ((object)current != (object)original);
         }
     }
 
     /// <summary>
-    /// Same lock-free add/remove pattern as FirstEvent, working on reconnectHandler.
+    /// Same lock-free add/remove pattern as ChannelUpdated, working on rewardCreatedHandler.
     /// </summary>
-    public event System.EventHandler<RewardCreatedArgs> TenthEvent
+    public event System.EventHandler<RewardCreatedArgs> RewardCreated
     {
         add
         {
-            System.EventHandler<RewardCreatedArgs> current = this.reconnectHandler;
+            System.EventHandler<RewardCreatedArgs> current = this.rewardCreatedHandler;
             System.EventHandler<RewardCreatedArgs> original;
             System.EventHandler<RewardCreatedArgs> combined;
             do
             {
                 original = current;
                 combined = (System.EventHandler<RewardCreatedArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
-                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardCreatedArgs>>(ref this.reconnectHandler, combined, original);
+                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardCreatedArgs>>(ref this.rewardCreatedHandler, combined, original);
             } while ((object)current != (object)original);
         }
         remove
         {
-            System.EventHandler<RewardCreatedArgs> current = this.reconnectHandler;
+            System.EventHandler<RewardCreatedArgs> current = this.rewardCreatedHandler;
             System.EventHandler<RewardCreatedArgs> original;
             System.EventHandler<RewardCreatedArgs> remaining;
             do
             {
                 original = current;
                 remaining = (System.EventHandler<RewardCreatedArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
-                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardCreatedArgs>>(ref this.reconnectHandler, remaining, original);
+                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardCreatedArgs>>(ref this.rewardCreatedHandler, remaining, original);
             } while ((object)current != (object)original);
         }
     }

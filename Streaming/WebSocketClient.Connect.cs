@@ -33,9 +33,9 @@ public partial class WebSocketClient
         failed?.Invoke(this, exception);
     }
 
-    public void RaiseStopped()
+    public void RaiseSocketOpened()
     {
-        stopped?.Invoke(this, EventArgs.Empty);
+        socketOpened?.Invoke(this, EventArgs.Empty);
     }
 
     private void RaiseMessageReceived(JObject message)
@@ -43,9 +43,9 @@ public partial class WebSocketClient
         messageReceived?.Invoke(this, message);
     }
 
-    private void RaiseResponseReceived(JObject response)
+    private void RaiseMessageSent(JObject response)
     {
-        responseReceived?.Invoke(this, response);
+        messageSent?.Invoke(this, response);
     }
 
     public async Task<bool> ConnectAsync()

@@ -8,14 +8,14 @@ public partial class WebSocketClient
 	/// Every event in this file uses the same lock-free accessor pattern. Any thread can add or
 	/// remove handlers without taking a lock, and one caller's change never overwrites another's.
 	/// </summary>
-	public event EventHandler<ProgressArgs> Changed
+	public event EventHandler<ProgressArgs> HypeTrainUpdated
 	{
 		add
 		{
 			EventHandler<ProgressArgs> eventHandler = null;
 			// Snapshot of the backing field. The new list is built only from this copy, never from
 			// the live field.
-			EventHandler<ProgressArgs> eventHandler2 = changedHandler;
+			EventHandler<ProgressArgs> eventHandler2 = hypeTrainUpdatedHandler;
 			// There is no retry limit. The loop repeats only while other threads keep changing
 			// this same field between the snapshot and the exchange.
 			while (true)
@@ -26,7 +26,7 @@ public partial class WebSocketClient
 				EventHandler<ProgressArgs> value2 = (EventHandler<ProgressArgs>)CombineHandlers(eventHandler, value);
 				// Stores value2 only if the field still holds the snapshot. Either way, it returns
 				// what the field held.
-				eventHandler2 = Interlocked.CompareExchange(ref changedHandler, value2, eventHandler);
+				eventHandler2 = Interlocked.CompareExchange(ref hypeTrainUpdatedHandler, value2, eventHandler);
 				// A match means no other thread got in first, so the store took effect. Otherwise
 				// eventHandler2 already holds the newer list, and the next pass rebuilds from it
 				// without rereading the field. Example: threads A and B both snapshot list L. A
@@ -44,12 +44,12 @@ public partial class WebSocketClient
 		remove
 		{
 			EventHandler<ProgressArgs> eventHandler = null;
-			EventHandler<ProgressArgs> eventHandler2 = changedHandler;
+			EventHandler<ProgressArgs> eventHandler2 = hypeTrainUpdatedHandler;
 			while (true)
 			{
 				eventHandler = eventHandler2;
 				EventHandler<ProgressArgs> value2 = (EventHandler<ProgressArgs>)RemoveHandler(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref changedHandler, value2, eventHandler);
+				eventHandler2 = Interlocked.CompareExchange(ref hypeTrainUpdatedHandler, value2, eventHandler);
 				if (eventHandler2 == eventHandler)
 				{
 					break;
@@ -59,7 +59,7 @@ public partial class WebSocketClient
 	}
 
 	/// <summary>
-	/// Same add/remove retry pattern as Changed, on loadedHandler.
+	/// Same add/remove retry pattern as HypeTrainUpdated, on loadedHandler.
 	/// </summary>
 	public event EventHandler<LoadedArgs> Loaded
 	{
@@ -96,20 +96,19 @@ public partial class WebSocketClient
 	}
 
 	/// <summary>
-	/// Backed by authHandler, whose name does not follow the event name. Any code that raises this
-	/// event must read that field.
+	/// Same retry pattern, on goalUpdatedHandler.
 	/// </summary>
-	public event EventHandler<GoalEventArgsVariantB> Saved
+	public event EventHandler<GoalUpdatedArgs> CommunityGoalUpdated
 	{
 		add
 		{
-			EventHandler<GoalEventArgsVariantB> eventHandler = null;
-			EventHandler<GoalEventArgsVariantB> eventHandler2 = authHandler;
+			EventHandler<GoalUpdatedArgs> eventHandler = null;
+			EventHandler<GoalUpdatedArgs> eventHandler2 = goalUpdatedHandler;
 			while (true)
 			{
 				eventHandler = eventHandler2;
-				EventHandler<GoalEventArgsVariantB> value2 = (EventHandler<GoalEventArgsVariantB>)CombineHandlers(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref authHandler, value2, eventHandler);
+				EventHandler<GoalUpdatedArgs> value2 = (EventHandler<GoalUpdatedArgs>)CombineHandlers(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref goalUpdatedHandler, value2, eventHandler);
 				if (eventHandler2 == eventHandler)
 				{
 					break;
@@ -118,13 +117,13 @@ public partial class WebSocketClient
 		}
 		remove
 		{
-			EventHandler<GoalEventArgsVariantB> eventHandler = null;
-			EventHandler<GoalEventArgsVariantB> eventHandler2 = authHandler;
+			EventHandler<GoalUpdatedArgs> eventHandler = null;
+			EventHandler<GoalUpdatedArgs> eventHandler2 = goalUpdatedHandler;
 			while (true)
 			{
 				eventHandler = eventHandler2;
-				EventHandler<GoalEventArgsVariantB> value2 = (EventHandler<GoalEventArgsVariantB>)RemoveHandler(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref authHandler, value2, eventHandler);
+				EventHandler<GoalUpdatedArgs> value2 = (EventHandler<GoalUpdatedArgs>)RemoveHandler(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref goalUpdatedHandler, value2, eventHandler);
 				if (eventHandler2 == eventHandler)
 				{
 					break;
@@ -134,19 +133,19 @@ public partial class WebSocketClient
 	}
 
 	/// <summary>
-	/// Same retry pattern, on closedHandler.
+	/// Same retry pattern, on goalDeletedHandler.
 	/// </summary>
-	public event EventHandler<BoundEventArgs> Closed3
+	public event EventHandler<GoalDeletedArgs> CommunityGoalDeleted
 	{
 		add
 		{
-			EventHandler<BoundEventArgs> eventHandler = null;
-			EventHandler<BoundEventArgs> eventHandler2 = closedHandler;
+			EventHandler<GoalDeletedArgs> eventHandler = null;
+			EventHandler<GoalDeletedArgs> eventHandler2 = goalDeletedHandler;
 			while (true)
 			{
 				eventHandler = eventHandler2;
-				EventHandler<BoundEventArgs> value2 = (EventHandler<BoundEventArgs>)CombineHandlers(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref closedHandler, value2, eventHandler);
+				EventHandler<GoalDeletedArgs> value2 = (EventHandler<GoalDeletedArgs>)CombineHandlers(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref goalDeletedHandler, value2, eventHandler);
 				if (eventHandler2 == eventHandler)
 				{
 					break;
@@ -155,13 +154,13 @@ public partial class WebSocketClient
 		}
 		remove
 		{
-			EventHandler<BoundEventArgs> eventHandler = null;
-			EventHandler<BoundEventArgs> eventHandler2 = closedHandler;
+			EventHandler<GoalDeletedArgs> eventHandler = null;
+			EventHandler<GoalDeletedArgs> eventHandler2 = goalDeletedHandler;
 			while (true)
 			{
 				eventHandler = eventHandler2;
-				EventHandler<BoundEventArgs> value2 = (EventHandler<BoundEventArgs>)RemoveHandler(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref closedHandler, value2, eventHandler);
+				EventHandler<GoalDeletedArgs> value2 = (EventHandler<GoalDeletedArgs>)RemoveHandler(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref goalDeletedHandler, value2, eventHandler);
 				if (eventHandler2 == eventHandler)
 				{
 					break;
@@ -171,19 +170,19 @@ public partial class WebSocketClient
 	}
 
 	/// <summary>
-	/// Same retry pattern, on openedHandler.
+	/// Same retry pattern, on goalCreatedHandler.
 	/// </summary>
-	public event EventHandler<GoalEventArgsVariantA> Opened
+	public event EventHandler<GoalCreatedArgs> CommunityGoalCreated
 	{
 		add
 		{
-			EventHandler<GoalEventArgsVariantA> eventHandler = null;
-			EventHandler<GoalEventArgsVariantA> eventHandler2 = openedHandler;
+			EventHandler<GoalCreatedArgs> eventHandler = null;
+			EventHandler<GoalCreatedArgs> eventHandler2 = goalCreatedHandler;
 			while (true)
 			{
 				eventHandler = eventHandler2;
-				EventHandler<GoalEventArgsVariantA> value2 = (EventHandler<GoalEventArgsVariantA>)CombineHandlers(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref openedHandler, value2, eventHandler);
+				EventHandler<GoalCreatedArgs> value2 = (EventHandler<GoalCreatedArgs>)CombineHandlers(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref goalCreatedHandler, value2, eventHandler);
 				if (eventHandler2 == eventHandler)
 				{
 					break;
@@ -192,13 +191,13 @@ public partial class WebSocketClient
 		}
 		remove
 		{
-			EventHandler<GoalEventArgsVariantA> eventHandler = null;
-			EventHandler<GoalEventArgsVariantA> eventHandler2 = openedHandler;
+			EventHandler<GoalCreatedArgs> eventHandler = null;
+			EventHandler<GoalCreatedArgs> eventHandler2 = goalCreatedHandler;
 			while (true)
 			{
 				eventHandler = eventHandler2;
-				EventHandler<GoalEventArgsVariantA> value2 = (EventHandler<GoalEventArgsVariantA>)RemoveHandler(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref openedHandler, value2, eventHandler);
+				EventHandler<GoalCreatedArgs> value2 = (EventHandler<GoalCreatedArgs>)RemoveHandler(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref goalCreatedHandler, value2, eventHandler);
 				if (eventHandler2 == eventHandler)
 				{
 					break;
@@ -245,19 +244,19 @@ public partial class WebSocketClient
 	}
 
 	/// <summary>
-	/// Backed by hypeTrainHandler, whose name differs from the event name.
+	/// Same retry pattern, on goalContributionHandler.
 	/// </summary>
-	public event EventHandler<UserBase> Started2
+	public event EventHandler<GoalContributionArgs> CommunityGoalContribution
 	{
 		add
 		{
-			EventHandler<UserBase> eventHandler = null;
-			EventHandler<UserBase> eventHandler2 = hypeTrainHandler;
+			EventHandler<GoalContributionArgs> eventHandler = null;
+			EventHandler<GoalContributionArgs> eventHandler2 = goalContributionHandler;
 			while (true)
 			{
 				eventHandler = eventHandler2;
-				EventHandler<UserBase> value2 = (EventHandler<UserBase>)CombineHandlers(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref hypeTrainHandler, value2, eventHandler);
+				EventHandler<GoalContributionArgs> value2 = (EventHandler<GoalContributionArgs>)CombineHandlers(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref goalContributionHandler, value2, eventHandler);
 				if (eventHandler2 == eventHandler)
 				{
 					break;
@@ -266,13 +265,13 @@ public partial class WebSocketClient
 		}
 		remove
 		{
-			EventHandler<UserBase> eventHandler = null;
-			EventHandler<UserBase> eventHandler2 = hypeTrainHandler;
+			EventHandler<GoalContributionArgs> eventHandler = null;
+			EventHandler<GoalContributionArgs> eventHandler2 = goalContributionHandler;
 			while (true)
 			{
 				eventHandler = eventHandler2;
-				EventHandler<UserBase> value2 = (EventHandler<UserBase>)RemoveHandler(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref hypeTrainHandler, value2, eventHandler);
+				EventHandler<GoalContributionArgs> value2 = (EventHandler<GoalContributionArgs>)RemoveHandler(eventHandler, value);
+				eventHandler2 = Interlocked.CompareExchange(ref goalContributionHandler, value2, eventHandler);
 				if (eventHandler2 == eventHandler)
 				{
 					break;
@@ -282,19 +281,19 @@ public partial class WebSocketClient
 	}
 
 	/// <summary>
-	/// Backed by raidHandler, whose name differs from the event name.
+	/// Same retry pattern, on raidCancelledHandler.
 	/// </summary>
-	public event EventHandler<RaidEventArgs> Stopped2
+	public event EventHandler<RaidEventArgs> RaidCancelled
 	{
 		add
 		{
 			EventHandler<RaidEventArgs> eventHandler = null;
-			EventHandler<RaidEventArgs> eventHandler2 = raidHandler;
+			EventHandler<RaidEventArgs> eventHandler2 = raidCancelledHandler;
 			while (true)
 			{
 				eventHandler = eventHandler2;
 				EventHandler<RaidEventArgs> value2 = (EventHandler<RaidEventArgs>)CombineHandlers(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref raidHandler, value2, eventHandler);
+				eventHandler2 = Interlocked.CompareExchange(ref raidCancelledHandler, value2, eventHandler);
 				if (eventHandler2 == eventHandler)
 				{
 					break;
@@ -304,12 +303,12 @@ public partial class WebSocketClient
 		remove
 		{
 			EventHandler<RaidEventArgs> eventHandler = null;
-			EventHandler<RaidEventArgs> eventHandler2 = raidHandler;
+			EventHandler<RaidEventArgs> eventHandler2 = raidCancelledHandler;
 			while (true)
 			{
 				eventHandler = eventHandler2;
 				EventHandler<RaidEventArgs> value2 = (EventHandler<RaidEventArgs>)RemoveHandler(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref raidHandler, value2, eventHandler);
+				eventHandler2 = Interlocked.CompareExchange(ref raidCancelledHandler, value2, eventHandler);
 				if (eventHandler2 == eventHandler)
 				{
 					break;

@@ -48,21 +48,21 @@ public partial class WebSocketClient {
         var type = (string)message["type"];
         switch (topic) {
             case PubSubTopics.BroadcastSettingsUpdate:
-                firstHandler?.Invoke(this, new ChannelUpdateEventArgs(message.ToObject<ChannelUpdateEvent>()));
+                channelUpdatedHandler?.Invoke(this, new ChannelUpdateEventArgs(message.ToObject<ChannelUpdateEvent>()));
                 break;
             case PubSubTopics.Raid:
                 // raid_update_v2 and raid_go_v2 tell of a raid under way, raid_cancel_v2 of one called off.
                 var raid = message.ToObject<RaidPayload>();
                 if (raid.type == HypeTrainState.Cancel)
-                    raidHandler?.Invoke(this, new RaidEventArgs(raid, false));
+                    raidCancelledHandler?.Invoke(this, new RaidEventArgs(raid, false));
                 else if (raid.type != HypeTrainState.Unknown)
-                    fourthHandler?.Invoke(this, new RaidEventArgs(raid, false));
+                    raidUpdatedHandler?.Invoke(this, new RaidEventArgs(raid, false));
                 break;
             case PubSubTopics.ChannelBitsEventsV2:
-                fifthHandler?.Invoke(this, new BitsReceivedEventArgs(message.ToObject<ChatMessageEnvelope>()));
+                bitsReceivedHandler?.Invoke(this, new BitsReceivedEventArgs(message.ToObject<ChatMessageEnvelope>()));
                 break;
             case PubSubTopics.ChannelSubscribeEventsV1:
-                sixthHandler?.Invoke(this, new SubscriptionEvent(message.ToObject<SubscriptionPayload>()));
+                subscriptionHandler?.Invoke(this, new SubscriptionEvent(message.ToObject<SubscriptionPayload>()));
                 break;
             case PubSubTopics.CommunityPointsChannelV1:
                 RoutePointsMessage(type, message.ToObject<EventMessage2>());
@@ -73,15 +73,15 @@ public partial class WebSocketClient {
             case PubSubTopics.CharityCampaignDonationEventsV1:
                 var update = message.ToObject<DonationGoalUpdate>();
                 if (type == "charity_campaign_donation")
-                    syncHandler?.Invoke(this, new CampaignGoalUpdatedArgs(update));
+                    charityDonationHandler?.Invoke(this, new CampaignGoalUpdatedArgs(update));
                 else if (type == "charity_campaign_status")
-                    closedHandler2?.Invoke(this, new CampaignGoalProgressArgs(update));
+                    charityProgressHandler?.Invoke(this, new CampaignGoalProgressArgs(update));
                 break;
             case PubSubTopics.Shoutout:
-                alertHandler?.Invoke(this, new ShoutoutEvent(message.ToObject<ShoutoutMessage>()));
+                shoutoutHandler?.Invoke(this, new ShoutoutEvent(message.ToObject<ShoutoutMessage>()));
                 break;
             case PubSubTopics.Following:
-                topicReceivedHandler?.Invoke(this, new UserEventArgs(message.ToObject<UserPayload>()));
+                followedHandler?.Invoke(this, new UserEventArgs(message.ToObject<UserPayload>()));
                 break;
         }
     }
@@ -89,25 +89,25 @@ public partial class WebSocketClient {
     private void RoutePointsMessage(string type, EventMessage2 message) {
         switch (type) {
             case "custom-reward-created":
-                reconnectHandler?.Invoke(this, new RewardCreatedArgs(message));
+                rewardCreatedHandler?.Invoke(this, new RewardCreatedArgs(message));
                 break;
             case "custom-reward-updated":
-                channelHandler?.Invoke(this, new RewardUpdatedArgs(message));
+                rewardUpdatedHandler?.Invoke(this, new RewardUpdatedArgs(message));
                 break;
             case "custom-reward-deleted":
-                ninthHandler?.Invoke(this, new RewardUpdateArgs(message));
+                rewardDeletedHandler?.Invoke(this, new RewardDeletedArgs(message));
                 break;
             case "community-goal-created":
-                openedHandler?.Invoke(this, new GoalEventArgsVariantA(message, false));
+                goalCreatedHandler?.Invoke(this, new GoalCreatedArgs(message, false));
                 break;
             case "community-goal-updated":
-                authHandler?.Invoke(this, new GoalEventArgsVariantB(message, false));
+                goalUpdatedHandler?.Invoke(this, new GoalUpdatedArgs(message, false));
                 break;
             case "community-goal-deleted":
-                closedHandler?.Invoke(this, new BoundEventArgs(message, false));
+                goalDeletedHandler?.Invoke(this, new GoalDeletedArgs(message, false));
                 break;
             case "community-goal-contribution":
-                hypeTrainHandler?.Invoke(this, new UserDetails(message, false));
+                goalContributionHandler?.Invoke(this, new UserDetails(message, false));
                 break;
         }
     }
@@ -118,14 +118,14 @@ public partial class WebSocketClient {
         switch (type) {
             case "hype-train-progression":
                 observers.Add(new ParticipantUser { Id = report.UserId, Login = report.UserLogin, DisplayName = report.UserDisplayName });
-                changedHandler?.Invoke(this, new GuildProgress(progress.Level.Value, progress.Value, progress.Level.Goal, progress.Goal, progress.Total, state, observers));
+                hypeTrainUpdatedHandler?.Invoke(this, new GuildProgress(progress.Level.Value, progress.Value, progress.Level.Goal, progress.Goal, progress.Total, state, observers));
                 break;
             case "hype-train-level-up":
-                changedHandler?.Invoke(this, new LevelChangedArgs(progress.Level.Value, observers.Count, progress.Value, progress.Level.Goal, progress.Goal, progress.Total));
+                hypeTrainUpdatedHandler?.Invoke(this, new LevelChangedArgs(progress.Level.Value, observers.Count, progress.Value, progress.Level.Goal, progress.Goal, progress.Total));
                 break;
             case "hype-train-conductor-update":
                 state = report.User;
-                changedHandler?.Invoke(this, new MemberProgress(state.Id, state.Login, state.DisplayName, progress.Level.Value, observers.Count, progress.Value, progress.Level.Goal, progress.Goal, progress.Total));
+                hypeTrainUpdatedHandler?.Invoke(this, new MemberProgress(state.Id, state.Login, state.DisplayName, progress.Level.Value, observers.Count, progress.Value, progress.Level.Goal, progress.Goal, progress.Total));
                 break;
         }
     }

@@ -302,29 +302,29 @@ public partial class WebSocketClient
     /// <summary>
     /// This uses the same lock-free add and remove as Connected, on its own field.
     /// </summary>
-    public event EventHandler<CampaignGoalProgressArgs> Closed4
+    public event EventHandler<CampaignGoalProgressArgs> CharityCampaignProgressed
     {
         add
         {
-            EventHandler<CampaignGoalProgressArgs> current = closedHandler2;
+            EventHandler<CampaignGoalProgressArgs> current = charityProgressHandler;
             EventHandler<CampaignGoalProgressArgs> previous;
             do
             {
                 previous = current;
                 var combined = (EventHandler<CampaignGoalProgressArgs>)CombineHandlers(previous, value);
-                current = Interlocked.CompareExchange(ref closedHandler2, combined, previous);
+                current = Interlocked.CompareExchange(ref charityProgressHandler, combined, previous);
             }
             while (current != previous);
         }
         remove
         {
-            EventHandler<CampaignGoalProgressArgs> current = closedHandler2;
+            EventHandler<CampaignGoalProgressArgs> current = charityProgressHandler;
             EventHandler<CampaignGoalProgressArgs> previous;
             do
             {
                 previous = current;
                 var remaining = (EventHandler<CampaignGoalProgressArgs>)RemoveHandler(previous, value);
-                current = Interlocked.CompareExchange(ref closedHandler2, remaining, previous);
+                current = Interlocked.CompareExchange(ref charityProgressHandler, remaining, previous);
             }
             while (current != previous);
         }

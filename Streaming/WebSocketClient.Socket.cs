@@ -150,7 +150,7 @@ public partial class WebSocketClient
         try
         {
             socket!.Send(message.ToString(Formatting.None));
-            RaiseResponseReceived(message);
+            RaiseMessageSent(message);
         }
         catch (WebSocketException ex)
         {
@@ -186,7 +186,7 @@ public partial class WebSocketClient
         connectedAt = DateTime.Now;
         IsListening = true;
         Task.Run(HeartbeatLoop);
-        RaiseStopped();
+        RaiseSocketOpened();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -18,33 +18,33 @@ public partial class WebSocketClient
     private bool isListening;
     private int reconnectAttempts;
     private EventHandler<object?>? messageReceived;
-    private EventHandler<object?>? responseReceived;
+    private EventHandler<object?>? messageSent;
     private WS.WebSocket? socket;
     private CancellationTokenSource? cancellationSource;
     private Channel<QueuedMessage>? messageChannel;
     private EventHandler? opened;
     private EventHandler<WebSocketCloseStatus>? closed;
-    private EventHandler? stopped;
+    private EventHandler? socketOpened;
     private EventHandler<Exception>? failed;
-    private EventHandler<UserEventArgs>? topicReceivedHandler;
-    private EventHandler<ChannelUpdateEventArgs>? firstHandler;
+    private EventHandler<UserEventArgs>? followedHandler;
+    private EventHandler<ChannelUpdateEventArgs>? channelUpdatedHandler;
     private EventHandler<SecondEventArgs>? secondHandler;
     private EventHandler<ThirdEventArgs>? thirdHandler;
-    private EventHandler<RaidEventArgs>? fourthHandler;
-    private EventHandler<BitsReceivedEventArgs>? fifthHandler;
-    private EventHandler<SubscriptionEvent>? sixthHandler;
+    private EventHandler<RaidEventArgs>? raidUpdatedHandler;
+    private EventHandler<BitsReceivedEventArgs>? bitsReceivedHandler;
+    private EventHandler<SubscriptionEvent>? subscriptionHandler;
     private EventHandler<SeventhEventArgs>? bitsHandler;
-    private EventHandler<RewardUpdatedArgs>? channelHandler;
-    private EventHandler<RewardUpdateArgs>? ninthHandler;
-    private EventHandler<RewardCreatedArgs>? reconnectHandler;
-    private EventHandler<ProgressArgs>? changedHandler;
+    private EventHandler<RewardUpdatedArgs>? rewardUpdatedHandler;
+    private EventHandler<RewardDeletedArgs>? rewardDeletedHandler;
+    private EventHandler<RewardCreatedArgs>? rewardCreatedHandler;
+    private EventHandler<ProgressArgs>? hypeTrainUpdatedHandler;
     private EventHandler<LoadedArgs>? loadedHandler;
-    private EventHandler<GoalEventArgsVariantB>? authHandler;
-    private EventHandler<BoundEventArgs>? closedHandler;
-    private EventHandler<GoalEventArgsVariantA>? openedHandler;
+    private EventHandler<GoalUpdatedArgs>? goalUpdatedHandler;
+    private EventHandler<GoalDeletedArgs>? goalDeletedHandler;
+    private EventHandler<GoalCreatedArgs>? goalCreatedHandler;
     private EventHandler<PollEventArgs>? pollHandler;
-    private EventHandler<UserBase>? hypeTrainHandler;
-    private EventHandler<RaidEventArgs>? raidHandler;
+    private EventHandler<GoalContributionArgs>? goalContributionHandler;
+    private EventHandler<RaidEventArgs>? raidCancelledHandler;
     private EventHandler<FailedEventArgs>? failedHandler;
     private EventHandler<CommerceEventArgs>? commerceHandler;
     private EventHandler<ConnectionArgs>? connectedHandler;
@@ -56,9 +56,9 @@ public partial class WebSocketClient
     private EventHandler<StateArgs>? noticeHandler;
     private EventHandler<SessionArgs>? resumedHandler;
     private EventHandler<SessionArgs>? resetHandler;
-    private EventHandler<CampaignGoalProgressArgs>? closedHandler2;
-    private EventHandler<CampaignGoalUpdatedArgs>? syncHandler;
-    private EventHandler<ShoutoutEvent>? alertHandler;
+    private EventHandler<CampaignGoalProgressArgs>? charityProgressHandler;
+    private EventHandler<CampaignGoalUpdatedArgs>? charityDonationHandler;
+    private EventHandler<ShoutoutEvent>? shoutoutHandler;
     private EventHandler<SavedArgs>? claimHandler;
     private EventHandler<ClosedArgs>? closedHandler3;
     private EventHandler<AlertEventArgs>? cheerHandler;
@@ -123,16 +123,16 @@ public partial class WebSocketClient
     /// Every event uses custom accessors that go through the compare-exchange helpers instead of
     /// the compiler-generated ones.
     /// </summary>
-    public event EventHandler<object?>? Opened2
+    public event EventHandler<object?>? MessageReceived
     {
         add => AddHandlerTo(ref messageReceived, value);
         remove => RemoveHandlerFrom(ref messageReceived, value);
     }
 
-    public event EventHandler<object?>? ResponseReceived
+    public event EventHandler<object?>? MessageSent
     {
-        add => AddHandlerTo(ref responseReceived, value);
-        remove => RemoveHandlerFrom(ref responseReceived, value);
+        add => AddHandlerTo(ref messageSent, value);
+        remove => RemoveHandlerFrom(ref messageSent, value);
     }
 
     public event EventHandler? Closing
@@ -147,10 +147,10 @@ public partial class WebSocketClient
         remove => RemoveHandlerFrom(ref closed, value);
     }
 
-    public event EventHandler? Reconnecting
+    public event EventHandler? SocketOpened
     {
-        add => AddHandlerTo(ref stopped, value);
-        remove => RemoveHandlerFrom(ref stopped, value);
+        add => AddHandlerTo(ref socketOpened, value);
+        remove => RemoveHandlerFrom(ref socketOpened, value);
     }
 
     public event EventHandler<Exception>? Failed
@@ -159,10 +159,10 @@ public partial class WebSocketClient
         remove => RemoveHandlerFrom(ref failed, value);
     }
 
-    public event EventHandler<UserEventArgs>? TopicReceived
+    public event EventHandler<UserEventArgs>? Followed
     {
-        add => AddHandlerTo(ref topicReceivedHandler, value);
-        remove => RemoveHandlerFrom(ref topicReceivedHandler, value);
+        add => AddHandlerTo(ref followedHandler, value);
+        remove => RemoveHandlerFrom(ref followedHandler, value);
     }
     #endregion
 

@@ -28,9 +28,9 @@ public class PubSubRoutingTests
     }
 
     [Fact]
-    public async Task ChannelUpdateRaisesFirstEventWithOldAndNewGame()
+    public async Task ChannelUpdateRaisesChannelUpdatedWithOldAndNewGame()
     {
-        var raised = await Route((c, add) => c.FirstEvent += (_, e) => add("first", e), Envelope("broadcast-settings-update.1",
+        var raised = await Route((c, add) => c.ChannelUpdated += (_, e) => add("updated", e), Envelope("broadcast-settings-update.1",
             """{"channel_id":"1","type":"broadcast_settings_update","channel":"chan","old_status":"Old title","status":"New title","old_game":"Old Game","game":"New Game","old_game_id":11,"game_id":22}"""));
         var args = (ChannelUpdateEventArgs)Assert.Single(raised).Args;
         Assert.Equal(("1", "chan", "New title", "Old title"), (args.ChannelId, args.Channel, args.Status, args.OldStatus));
@@ -39,12 +39,12 @@ public class PubSubRoutingTests
     }
 
     [Fact]
-    public async Task RaidsUnderWayRaiseFourthEventAndACancelledRaidStopped2()
+    public async Task RaidsUnderWayRaiseRaidUpdatedAndACancelledRaidRaidCancelled()
     {
         var client = await PubSubTests.ConnectAsync();
         var raised = new List<(string Event, RaidEventArgs Args)>();
-        client.FourthEvent += (_, e) => raised.Add(("fourth", e));
-        client.Stopped2 += (_, e) => raised.Add(("stopped", e));
+        client.RaidUpdated += (_, e) => raised.Add(("updated", e));
+        client.RaidCancelled += (_, e) => raised.Add(("cancelled", e));
         var raw = PubSubTests.RawMessages(client);
         client.AddPendingEntry("201");
         client.BuildAndSendPayload("token");
@@ -59,7 +59,7 @@ public class PubSubRoutingTests
         await raw(m => ((string)m["data"]?["message"])?.Contains("\"raid_update\"") == true);
         client.CloseSocket();
 
-        Assert.Equal(new[] { "fourth", "fourth", "stopped" }, raised.Select(r => r.Event));
+        Assert.Equal(new[] { "updated", "updated", "cancelled" }, raised.Select(r => r.Event));
         Assert.Equal(new[] { HypeTrainState.Update, HypeTrainState.Go, HypeTrainState.Cancel }, raised.Select(r => r.Args.Kind));
         var update = raised[0].Args;
         Assert.Equal((Guid.Parse(id), 42, "301", "target", "Target", false), (update.Id, update.Viewers, update.TargetUserId, update.TargetUsername, update.TargetDisplayName, update.IsTest));
@@ -67,9 +67,9 @@ public class PubSubRoutingTests
     }
 
     [Fact]
-    public async Task BitsRaiseFifthEvent()
+    public async Task BitsRaiseBitsReceived()
     {
-        var raised = await Route((c, add) => c.FifthEvent += (_, e) => add("fifth", e), Envelope("channel-bits-events-v2.1",
+        var raised = await Route((c, add) => c.BitsReceived += (_, e) => add("bits", e), Envelope("channel-bits-events-v2.1",
             """{"data":{"user_name":"cheerer","channel_name":"chan","user_id":"5","channel_id":"1","time":"2017-02-09T13:23:58.168Z","chat_message":"cheer100 hype","bits_used":100,"total_bits_used":2500,"is_anonymous":false,"context":"cheer","badge_entitlement":null},"version":"1.0","message_type":"bits_event","message_id":"8145728a4"}"""));
         var args = (BitsReceivedEventArgs)Assert.Single(raised).Args;
         Assert.Equal(("cheerer", "5", "chan", 100, 2500, "cheer", "cheer100 hype"), (args.UserName, args.UserId, args.ChannelName, args.Bits, args.TotalBits, args.Context, args.Message));
@@ -77,9 +77,9 @@ public class PubSubRoutingTests
     }
 
     [Fact]
-    public async Task SubscriptionsRaiseSixthEventWithTierAndContext()
+    public async Task SubscriptionsRaiseSubscriptionReceivedWithTierAndContext()
     {
-        var raised = await Route((c, add) => c.SixthEvent += (_, e) => add("sixth", e),
+        var raised = await Route((c, add) => c.SubscriptionReceived += (_, e) => add("subscription", e),
             Envelope("channel-subscribe-events-v1.1", """{"user_name":"tww2","display_name":"TWW2","channel_name":"chan","user_id":"13","channel_id":"1","time":"2015-12-19T16:39:57-08:00","sub_plan":"2000","sub_plan_name":"Channel Subscription (chan)","cumulative_months":9,"streak_months":3,"context":"resub","is_gift":false,"sub_message":{"message":"A Twitch baby is born! KappaHD","emotes":[{"start":23,"end":29,"id":2867}]}}"""),
             Envelope("channel-subscribe-events-v1.1", """{"user_name":"giver","display_name":"Giver","channel_name":"chan","user_id":"14","channel_id":"1","time":"2015-12-19T16:39:57-08:00","sub_plan":"1000","sub_plan_name":"Channel Subscription (chan)","months":0,"context":"subgift","is_gift":true,"sub_message":{"message":"","emotes":null},"recipient_id":"19","recipient_user_name":"forstycup","recipient_display_name":"Forstycup","multi_month_duration":1}"""),
             Envelope("channel-subscribe-events-v1.1", """{"user_name":"prime","display_name":"Prime","channel_name":"chan","user_id":"15","channel_id":"1","time":"2015-12-19T16:39:57-08:00","sub_plan":"Prime","sub_plan_name":"Channel Subscription (chan)","cumulative_months":1,"streak_months":1,"context":"sub","is_gift":false,"sub_message":{"message":"","emotes":null}}"""),
@@ -98,9 +98,9 @@ public class PubSubRoutingTests
     {
         var raised = await Route((c, add) =>
             {
-                c.TenthEvent += (_, e) => add("created", e);
-                c.EighthEvent += (_, e) => add("updated", e);
-                c.NinthEvent += (_, e) => add("deleted", e);
+                c.RewardCreated += (_, e) => add("created", e);
+                c.RewardUpdated += (_, e) => add("updated", e);
+                c.RewardDeleted += (_, e) => add("deleted", e);
             },
             Envelope("community-points-channel-v1.1", $$$"""{"type":"custom-reward-created","data":{"timestamp":"2020-10-10T19:13:30Z","new_reward":{{{Reward}}}}}"""),
             Envelope("community-points-channel-v1.1", $$$"""{"type":"custom-reward-updated","data":{"timestamp":"2020-10-10T19:13:31Z","updated_reward":{{{Reward}}}}}"""),
@@ -111,7 +111,7 @@ public class PubSubRoutingTests
         Assert.Equal(("1", 2000, "r1", "Hydrate", "Drink water", true, 300), (created.ChannelId, created.Cost, created.RewardId, created.Title, created.Prompt, created.InputRequired, created.GlobalCooldown));
         var updated = (RewardUpdatedArgs)raised[1].Args;
         Assert.Equal(("#81AEFF", true, true, false, 300), (updated.BackgroundColor, updated.Enabled, updated.Paused, updated.SubOnly, updated.GlobalCooldown));
-        var deleted = (Twitch.PubSub.Responses.RewardUpdateArgs)raised[2].Args;
+        var deleted = (Twitch.PubSub.Responses.RewardDeletedArgs)raised[2].Args;
         Assert.Equal(("r1", true, true, 300), (deleted.RewardId, deleted.IsInputRequired, deleted.IsPaused, deleted.GlobalCooldown));
         Assert.Equal(new DateTime(2020, 10, 10, 19, 13, 32, DateTimeKind.Utc), deleted.UpdatedAt.ToUniversalTime());
     }
@@ -123,19 +123,19 @@ public class PubSubRoutingTests
     {
         var raised = await Route((c, add) =>
             {
-                c.Opened += (_, e) => add("created", e);
-                c.Saved += (_, e) => add("updated", e);
-                c.Closed3 += (_, e) => add("deleted", e);
-                c.Started2 += (_, e) => add("contribution", e);
+                c.CommunityGoalCreated += (_, e) => add("created", e);
+                c.CommunityGoalUpdated += (_, e) => add("updated", e);
+                c.CommunityGoalDeleted += (_, e) => add("deleted", e);
+                c.CommunityGoalContribution += (_, e) => add("contribution", e);
             },
             Envelope("community-points-channel-v1.1", $$$"""{"type":"community-goal-created","data":{"timestamp":"2021-01-01T00:00:00Z","community_goal":{{{Goal}}}}}"""),
             Envelope("community-points-channel-v1.1", $$$"""{"type":"community-goal-updated","data":{"timestamp":"2021-01-01T00:00:01Z","community_goal":{{{Goal}}}}}"""),
             Envelope("community-points-channel-v1.1", $$$"""{"type":"community-goal-deleted","data":{"timestamp":"2021-01-01T00:00:02Z","community_goal":{{{Goal}}}}}"""),
             Envelope("community-points-channel-v1.1", $$$"""{"type":"community-goal-contribution","data":{"timestamp":"2021-01-01T00:00:03Z","contribution":{"channel_id":"1","goal":{{{Goal}}},"user":{"id":"7","login":"fan","display_name":"Fan"},"amount":250,"stream_contribution":250,"total_contribution":500} }}"""));
         Assert.Equal(new[] { "created", "updated", "deleted", "contribution" }, raised.Select(r => r.Event));
-        Assert.IsType<GoalEventArgsVariantA>(raised[0].Args);
-        Assert.IsType<GoalEventArgsVariantB>(raised[1].Args);
-        var deleted = Assert.IsType<BoundEventArgs>(raised[2].Args);
+        Assert.IsType<GoalCreatedArgs>(raised[0].Args);
+        Assert.IsType<GoalUpdatedArgs>(raised[1].Args);
+        var deleted = Assert.IsType<GoalDeletedArgs>(raised[2].Args);
         Assert.Equal(("1", "g1", "Marathon", "Stream for a day", true, 100000, 2500, 7, false), (deleted.ChannelId, deleted.Id, deleted.Title, deleted.Description, deleted.InStock, deleted.Amount, deleted.Contributed, deleted.Duration, deleted.IsTest));
         var contribution = Assert.IsType<UserDetails>(raised[3].Args);
         Assert.Equal(("7", "fan", "Fan", "1", "g1", 2500), (contribution.UserId, contribution.UserName, contribution.DisplayName, contribution.ChannelId, contribution.Id, contribution.Contributed));
@@ -145,9 +145,9 @@ public class PubSubRoutingTests
         $$$"""{"level":{"value":{{{level}}},"goal":{{{goal}}},"rewards":[]},"value":{{{value}}},"goal":{{{goal}}},"total":{{{total}}},"remaining_seconds":250}""";
 
     [Fact]
-    public async Task HypeTrainMessagesRaiseChangedWithContributorsAndConductor()
+    public async Task HypeTrainMessagesRaiseHypeTrainUpdatedWithContributorsAndConductor()
     {
-        var raised = await Route((c, add) => c.Changed += (_, e) => add("changed", e),
+        var raised = await Route((c, add) => c.HypeTrainUpdated += (_, e) => add("hype train", e),
             Envelope("hype-train-events-v1.1", $$$"""{"type":"hype-train-progression","data":{"user_id":"1","user_login":"a","user_display_name":"A","sequence_id":1,"action":"CHEER","source":"BITS","quantity":100,"progress":{{{HypeProgress(2, 400, 1800, 2000)}}}}}"""),
             Envelope("hype-train-events-v1.1", """{"type":"hype-train-conductor-update","data":{"source":"BITS","user":{"id":"2","login":"b","display_name":"B","profile_image_url":""},"participations":{"BITS.CHEER":1500}}}"""),
             Envelope("hype-train-events-v1.1", $$$"""{"type":"hype-train-progression","data":{"user_id":"2","user_login":"b","user_display_name":"B","sequence_id":2,"action":"CHEER","source":"BITS","quantity":1500,"progress":{{{HypeProgress(2, 1500, 1800, 3100)}}}}}"""),
@@ -168,12 +168,12 @@ public class PubSubRoutingTests
     }
 
     [Fact]
-    public async Task CharityDonationRaisesValueChangedAndStatusClosed4()
+    public async Task CharityDonationRaisesCharityDonationReceivedAndStatusCharityCampaignProgressed()
     {
         var raised = await Route((c, add) =>
             {
-                c.ValueChanged += (_, e) => add("donation", e);
-                c.Closed4 += (_, e) => add("status", e);
+                c.CharityDonationReceived += (_, e) => add("donation", e);
+                c.CharityCampaignProgressed += (_, e) => add("status", e);
             },
             Envelope("charity-campaign-donation-events-v1.1", """{"type":"charity_campaign_donation","campaign_id":"c1","campaign_currency":"USD","donation_total":2500,"goal_target":10000}"""),
             Envelope("charity-campaign-donation-events-v1.1", """{"type":"charity_campaign_status","campaign_id":"c1","campaign_currency":"USD","donation_total":3000,"goal_target":10000}"""));
@@ -184,9 +184,9 @@ public class PubSubRoutingTests
     }
 
     [Fact]
-    public async Task ShoutoutRaisesLoaded2WithASizedProfileImage()
+    public async Task ShoutoutRaisesShoutoutReceivedWithASizedProfileImage()
     {
-        var raised = await Route((c, add) => c.Loaded2 += (_, e) => add("shoutout", e), Envelope("shoutout.1",
+        var raised = await Route((c, add) => c.ShoutoutReceived += (_, e) => add("shoutout", e), Envelope("shoutout.1",
             """{"type":"create","data":{"broadcasterUserID":"1","targetUserID":"2","targetLogin":"friend","targetUserProfileImageURL":"https://static-cdn.jtvnw.net/jtv_user_pictures/abc-profile_image-%dx%d.png","sourceUserID":"1","sourceLogin":"me","shoutoutID":"s1","targetUserDisplayName":"Friend","targetUserCTAInfo":"","targetUserPrimaryColorHex":"9147FF"}}"""));
         var args = (ShoutoutEvent)Assert.Single(raised).Args;
         Assert.Equal(("s1", "1", "2", "friend", "Friend", "9147FF", "1", "me"), (args.ShoutoutId, args.BroadcasterUserId, args.TargetUserId, args.TargetLogin, args.TargetUserDisplayName, args.TargetUserPrimaryColorHex, args.SourceUserId, args.SourceLogin));
@@ -194,9 +194,9 @@ public class PubSubRoutingTests
     }
 
     [Fact]
-    public async Task FollowRaisesTopicReceived()
+    public async Task FollowRaisesFollowed()
     {
-        var raised = await Route((c, add) => c.TopicReceived += (_, e) => add("follow", e), Envelope("following.1",
+        var raised = await Route((c, add) => c.Followed += (_, e) => add("follow", e), Envelope("following.1",
             """{"display_name":"Follower","username":"follower","user_id":"9"}"""));
         var args = (UserEventArgs)Assert.Single(raised).Args;
         Assert.Equal(("9", "follower", "Follower", false), (args.UserId, args.UserName, args.DisplayName, args.IsTest));
@@ -205,7 +205,7 @@ public class PubSubRoutingTests
     [Fact]
     public async Task BrokenOrUnroutedMessagesAreSkippedAndTheNextStillArrives()
     {
-        var raised = await Route((c, add) => c.TopicReceived += (_, e) => add("follow", e),
+        var raised = await Route((c, add) => c.Followed += (_, e) => add("follow", e),
             Envelope("following.1", "{\"display_name\":"),
             "{\"type\":\"MESSAGE\",\"data\":{}}",
             Envelope("video-playback-by-id.1", """{"type":"viewcount","server_time":1603128256.3,"viewers":12}"""),

@@ -34,7 +34,7 @@ public class PubSubTests
     internal static Func<Func<JObject, bool>, Task<JObject>> RawMessages(WebSocketClient client)
     {
         var received = new System.Collections.Concurrent.BlockingCollection<JObject>();
-        client.Opened2 += (_, message) => received.Add((JObject)message);
+        client.MessageReceived += (_, message) => received.Add((JObject)message);
         return match => Task.Run(() =>
         {
             while (received.TryTake(out var message, Wait))
@@ -53,7 +53,7 @@ public class PubSubTests
         _ = Server.Value;
         var client = new WebSocketClient();
         var opened = new TaskCompletionSource();
-        client.Reconnecting += (_, _) => opened.TrySetResult();
+        client.SocketOpened += (_, _) => opened.TrySetResult();
         Assert.True(await client.ConnectAsync());
         await opened.Task.WaitAsync(Wait);
         Assert.True(client.IsListening);

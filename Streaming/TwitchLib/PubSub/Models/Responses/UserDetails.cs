@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 namespace TwitchLib.PubSub.Models.Responses
 {
-	public class UserDetails : UserBase
+	public class UserDetails : GoalContributionArgs
 	{
 		private string _userId;
 		private string _userName;

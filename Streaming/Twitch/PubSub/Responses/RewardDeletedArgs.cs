@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 
 namespace Twitch.PubSub.Responses
 {
-  public class RewardUpdateArgs : EventArgs
+  public class RewardDeletedArgs : EventArgs
   {
     [JsonProperty("dateTime")]
     public DateTime UpdatedAt { get; set; }
@@ -31,8 +31,8 @@ namespace Twitch.PubSub.Responses
     public int GlobalCooldown { get; set; }
 
 
-    public RewardUpdateArgs() { }
-    public RewardUpdateArgs(EventMessage2 data)
+    public RewardDeletedArgs() { }
+    public RewardDeletedArgs(EventMessage2 data)
     {
       this.UpdatedAt = data.Data.Timestamp;
       this.ChannelId = data.Data.Reward.ChannelId;
