@@ -10,12 +10,12 @@ using WebSocketSharp;
 
 public partial class WebSocketClient
 {
-    private HashSet<ParticipantUser> observers = new HashSet<ParticipantUser>();
+    private HashSet<ParticipantUser> hypeTrainContributors = new HashSet<ParticipantUser>();
 
-    private string pendingText = string.Empty;
-    private readonly List<string> logLines = new List<string>();
+    private string authToken = string.Empty;
+    private readonly List<string> topics = new List<string>();
 
-    private readonly SemaphoreSlim sendLock = new SemaphoreSlim(1);
+    private readonly SemaphoreSlim connectLock = new SemaphoreSlim(1);
 
     public void RaiseOpened()
     {
@@ -51,7 +51,7 @@ public partial class WebSocketClient
     public async Task<bool> ConnectAsync()
     {
         TaskCompletionSource<bool> opened = new TaskCompletionSource<bool>();
-        await sendLock.WaitAsync();
+        await connectLock.WaitAsync();
 
         try
         {
@@ -62,7 +62,7 @@ public partial class WebSocketClient
 
             Logger.Debug("ConnectAsync: PubSub already connected. Disconnect first.");
             Logger.Debug("ConnectAsync: connecting.");
-            logLines.Clear();
+            topics.Clear();
 
             cancellationSource = new CancellationTokenSource();
 
@@ -80,7 +80,7 @@ public partial class WebSocketClient
             await opened.Task;
 
             // Fire off a task to keep track of the queued messages. Execute this async and never await the results.
-            Task.Factory.StartNew(StartAsync, TaskCreationOptions.LongRunning);
+            Task.Factory.StartNew(ReadMessagesAsync, TaskCreationOptions.LongRunning);
         }
         catch (WebSocketException weEx)
         {
@@ -113,7 +113,7 @@ public partial class WebSocketClient
         }
         finally
         {
-            sendLock.Release();
+            connectLock.Release();
         }
 
         LatestConnectionLoginResponse = 200;

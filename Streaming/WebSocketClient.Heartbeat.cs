@@ -24,7 +24,7 @@ public partial class WebSocketClient
 			}
 			if (Clock.GetNow() > connectedAt.AddMinutes(3.0))
 			{
-				if (!await ConnectAttempt())
+				if (!await PingAsync())
 				{
 					CloseSocket();
 					return;
@@ -33,7 +33,7 @@ public partial class WebSocketClient
 			}
 			else if (Clock.GetNow() > lastMessageAt.AddSeconds(30.0))
 			{
-				if (!await ConnectAttempt())
+				if (!await PingAsync())
 				{
 					CloseSocket();
 					return;
@@ -42,17 +42,17 @@ public partial class WebSocketClient
 		}
 	}
 
-	private async Task<bool> ConnectAttempt()
+	private async Task<bool> PingAsync()
 	{
 		if (!IsListening)
 		{
 			return true;
 		}
-		closeTaskSource = new TaskCompletionSource<bool>();
+		pongSource = new TaskCompletionSource<bool>();
 		OnHeartbeatElapsed(null, null);
 		using (CancellationTokenSource cancelSource = new CancellationTokenSource())
 		{
-			Task<bool> waitTask = closeTaskSource.Task;
+			Task<bool> waitTask = pongSource.Task;
 			Task completed = await Task.WhenAny(waitTask, Task.Delay(5000, cancelSource.Token));
 			if (completed != waitTask)
 			{
@@ -61,7 +61,7 @@ public partial class WebSocketClient
 			}
 			Logger.Verbose(Module.p<string>(-1360278118));
 			cancelSource.Cancel();
-			closeTaskSource = null;
+			pongSource = null;
 		}
 		return true;
 	}

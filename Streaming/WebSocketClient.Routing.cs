@@ -6,7 +6,7 @@ using Twitch.PubSub.Responses;
 using TwitchLib.PubSub.Models.Responses;
 
 public partial class WebSocketClient {
-    private async Task StartAsync() {
+    private async Task ReadMessagesAsync() {
         while (await messageChannel.Reader.WaitToReadAsync()) {
             while (messageChannel.Reader.TryRead(out var request)) {
                 RaiseMessageReceived(request.Message);
@@ -21,7 +21,7 @@ public partial class WebSocketClient {
         try {
             switch ((string)request.Message["type"]) {
                 case "PONG":
-                    closeTaskSource?.TrySetResult(true);
+                    pongSource?.TrySetResult(true);
                     break;
                 case "RECONNECT":
                     CloseSocket();
@@ -112,20 +112,20 @@ public partial class WebSocketClient {
         }
     }
 
-    // Contributors gather in observers and the conductor in state; a conductor update carries no progress, so the last one stands.
+    // Contributors gather in hypeTrainContributors and the conductor in hypeTrainConductor; a conductor update carries no progress, so the last one stands.
     private void RouteHypeTrainMessage(string type, ContributionReport report) {
         var progress = hypeTrainProgress = report.Progress ?? hypeTrainProgress;
         switch (type) {
             case "hype-train-progression":
-                observers.Add(new ParticipantUser { Id = report.UserId, Login = report.UserLogin, DisplayName = report.UserDisplayName });
-                hypeTrainUpdatedHandler?.Invoke(this, new GuildProgress(progress.Level.Value, progress.Value, progress.Level.Goal, progress.Goal, progress.Total, state, observers));
+                hypeTrainContributors.Add(new ParticipantUser { Id = report.UserId, Login = report.UserLogin, DisplayName = report.UserDisplayName });
+                hypeTrainUpdatedHandler?.Invoke(this, new GuildProgress(progress.Level.Value, progress.Value, progress.Level.Goal, progress.Goal, progress.Total, hypeTrainConductor, hypeTrainContributors));
                 break;
             case "hype-train-level-up":
-                hypeTrainUpdatedHandler?.Invoke(this, new LevelChangedArgs(progress.Level.Value, observers.Count, progress.Value, progress.Level.Goal, progress.Goal, progress.Total));
+                hypeTrainUpdatedHandler?.Invoke(this, new LevelChangedArgs(progress.Level.Value, hypeTrainContributors.Count, progress.Value, progress.Level.Goal, progress.Goal, progress.Total));
                 break;
             case "hype-train-conductor-update":
-                state = report.User;
-                hypeTrainUpdatedHandler?.Invoke(this, new MemberProgress(state.Id, state.Login, state.DisplayName, progress.Level.Value, observers.Count, progress.Value, progress.Level.Goal, progress.Goal, progress.Total));
+                hypeTrainConductor = report.User;
+                hypeTrainUpdatedHandler?.Invoke(this, new MemberProgress(hypeTrainConductor.Id, hypeTrainConductor.Login, hypeTrainConductor.DisplayName, progress.Level.Value, hypeTrainContributors.Count, progress.Value, progress.Level.Goal, progress.Goal, progress.Total));
                 break;
         }
     }

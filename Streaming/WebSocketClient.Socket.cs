@@ -27,98 +27,98 @@ public partial class WebSocketClient
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void AddAdsManagerEntry(string id)
     {
-        logLines.Add($"ads-manager.{id}");
+        topics.Add($"ads-manager.{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddNoticeEntry(string id)
+    public void AddFriendsListEntry(string id)
     {
-        logLines.Add($"friends-list.{id}");
-        logLines.Add($"pv_redux.{id}");
+        topics.Add($"friends-list.{id}");
+        topics.Add($"pv_redux.{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddWarningEntry(string id)
+    public void AddUserPropertiesEntry(string id)
     {
-        logLines.Add($"user-properties-update.{id}");
+        topics.Add($"user-properties-update.{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddInfoEntry(string id)
+    public void AddSubscriptionsEntry(string id)
     {
-        logLines.Add($"channel-subscribe-events-v1.{id}");
+        topics.Add($"channel-subscribe-events-v1.{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddDebugEntry(string id)
+    public void AddCommunityPointsEntry(string id)
     {
-        logLines.Add($"community-points-channel-v1.{id}");
+        topics.Add($"community-points-channel-v1.{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddErrorEntry(string id)
+    public void AddModeratorActionsEntry(string id)
     {
-        logLines.Add($"chat_moderator_actions.{id}");
+        topics.Add($"chat_moderator_actions.{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddFatalEntry(string id)
+    public void AddCheerEventsEntry(string id)
     {
-        logLines.Add($"channel-cheer-events.{id}");
+        topics.Add($"channel-cheer-events.{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddVerboseEntry(string id)
+    public void AddDropEventsEntry(string id)
     {
-        logLines.Add($"channel-drop-events.{id}");
+        topics.Add($"channel-drop-events.{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddSuccessEntry(string id)
+    public void AddUserPointsEntry(string id)
     {
-        logLines.Add($"community-points-user-v1.{id}");
+        topics.Add($"community-points-user-v1.{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddRetryEntry(string id)
+    public void AddUserPredictionsEntry(string id)
     {
-        logLines.Add($"predictions-user-v1.{id}");
+        topics.Add($"predictions-user-v1.{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddPendingEntry(string id)
+    public void AddRaidEntry(string id)
     {
-        logLines.Add($"raid.{id}");
+        topics.Add($"raid.{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddSkippedEntry(string id)
+    public void AddBitsEntry(string id)
     {
-        logLines.Add($"channel-bits-events-v2.{id}");
+        topics.Add($"channel-bits-events-v2.{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddClosingEntry(string id)
+    public void AddAutomodEntry(string id)
     {
-        logLines.Add($"automod.{id}");
+        topics.Add($"automod.{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddPairEntry(string id)
+    public void AddWhispersEntry(string id)
     {
-        logLines.Add($"whispers.{id}");
+        topics.Add($"whispers.{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void AddStatusEntry(string id)
+    public void AddVideoPlaybackEntry(string id)
     {
-        logLines.Add($"video-playback-by-id.{id}");
+        topics.Add($"video-playback-by-id.{id}");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void BuildAndSendPayload(string authToken)
     {
-        Logger.Debug("Listening to {Count} topics", logLines.Count);
+        Logger.Debug("Listening to {Count} topics", topics.Count);
         JObject request = new JObject();
         request.Add("type", "LISTEN");
         request.Add(
@@ -127,7 +127,7 @@ public partial class WebSocketClient
             {
                 {
                     "topics",
-                    new JArray(logLines)
+                    new JArray(topics)
                 },
                 {
                     "auth_token",

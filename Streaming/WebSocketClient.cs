@@ -66,11 +66,11 @@ public partial class WebSocketClient
     private EventHandler<ClearedArgs>? clearedHandler;
     private EventHandler<CheerEventArgs>? startedHandler2;
     private EventHandler<ExtensionEventArgs>? closeHandler;
-    private TaskCompletionSource<bool>? closeTaskSource;
+    private TaskCompletionSource<bool>? pongSource;
     private DateTime connectedAt;
     private DateTime lastMessageAt;
     private int pingAttempts;
-    private ParticipantUser? state;
+    private ParticipantUser? hypeTrainConductor;
     private int listenNonce;
     private int unlistenNonce;
     private int sendCount;
@@ -114,8 +114,8 @@ public partial class WebSocketClient
 
     public string? AuthToken
     {
-        get => pendingText;
-        set => pendingText = value;
+        get => authToken;
+        set => authToken = value;
     }
 
     #region Events

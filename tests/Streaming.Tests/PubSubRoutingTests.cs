@@ -46,7 +46,7 @@ public class PubSubRoutingTests
         client.RaidUpdated += (_, e) => raised.Add(("updated", e));
         client.RaidCancelled += (_, e) => raised.Add(("cancelled", e));
         var raw = PubSubTests.RawMessages(client);
-        client.AddPendingEntry("201");
+        client.AddRaidEntry("201");
         client.BuildAndSendPayload("token");
         await raw(m => (string)m["type"] == "RESPONSE");
 

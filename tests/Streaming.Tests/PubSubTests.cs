@@ -60,10 +60,10 @@ public class PubSubTests
         Assert.Equal(Server.Value.Url, client.Endpoint);
 
         var raw = RawMessages(client);
-        client.AddPendingEntry("101");
-        client.AddSkippedEntry("101");
-        client.AddDebugEntry("101");
-        client.AddPairEntry("101");
+        client.AddRaidEntry("101");
+        client.AddBitsEntry("101");
+        client.AddCommunityPointsEntry("101");
+        client.AddWhispersEntry("101");
         client.BuildAndSendPayload("token");
         var response = await raw(m => (string)m["type"] == "RESPONSE");
         Assert.Equal("", (string)response["error"]);
@@ -85,7 +85,7 @@ public class PubSubTests
         var failed = new TaskCompletionSource<Exception>();
         client.Failed += (_, e) => failed.TrySetResult(e);
         var raw = RawMessages(client);
-        client.AddInfoEntry("102");
+        client.AddSubscriptionsEntry("102");
         client.BuildAndSendPayload("");
         var response = await raw(m => (string)m["type"] == "RESPONSE");
         Assert.Equal("ERR_BADAUTH", (string)response["error"]);
@@ -98,7 +98,7 @@ public class PubSubTests
     public async Task PingIsAnsweredWithPong()
     {
         var client = await ConnectAsync();
-        Assert.True(await Private<Task<bool>>(client, "ConnectAttempt"));
+        Assert.True(await Private<Task<bool>>(client, "PingAsync"));
         Assert.True(client.IsSocketOpen);
         client.CloseSocket();
     }
