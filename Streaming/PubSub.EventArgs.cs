@@ -3,7 +3,7 @@ using System;
 // Argument classes that only the event declarations name; nothing says what they hold.
 public class SecondEventArgs : EventArgs { }
 public class ThirdEventArgs : EventArgs { }
-public class SeventhEventArgs : EventArgs { }
+public class BitsEventArgs : EventArgs { }
 public class LoadedArgs : EventArgs { }
 public class PollEventArgs : EventArgs { }
 public class FailedEventArgs : EventArgs { }

@@ -76,30 +76,30 @@ public partial class WebSocketClient
     }
 
     /// <summary>
-    /// Same lock-free add/remove loop, over claimHandler.
+    /// Same lock-free add/remove loop, over savedHandler.
     /// </summary>
-    public event EventHandler<SavedArgs> Saved2
+    public event EventHandler<SavedArgs> Saved
     {
         add
         {
-            var current = claimHandler;
+            var current = savedHandler;
             EventHandler<SavedArgs> previous;
             do
             {
                 previous = current;
                 var combined = (EventHandler<SavedArgs>)CombineHandlers(previous, value);
-                current = Interlocked.CompareExchange(ref claimHandler, combined, previous);
+                current = Interlocked.CompareExchange(ref savedHandler, combined, previous);
             } while (current != previous);
         }
         remove
         {
-            var current = claimHandler;
+            var current = savedHandler;
             EventHandler<SavedArgs> previous;
             do
             {
                 previous = current;
                 var reduced = (EventHandler<SavedArgs>)RemoveHandler(previous, value);
-                current = Interlocked.CompareExchange(ref claimHandler, reduced, previous);
+                current = Interlocked.CompareExchange(ref savedHandler, reduced, previous);
             } while (current != previous);
         }
     }
@@ -134,59 +134,59 @@ public partial class WebSocketClient
     }
 
     /// <summary>
-    /// Same lock-free add/remove loop, over cheerHandler.
+    /// Same lock-free add/remove loop, over alertReceivedHandler.
     /// </summary>
-    public event EventHandler<AlertEventArgs> Opened3
+    public event EventHandler<AlertEventArgs> AlertReceived
     {
         add
         {
-            var current = cheerHandler;
+            var current = alertReceivedHandler;
             EventHandler<AlertEventArgs> previous;
             do
             {
                 previous = current;
                 var combined = (EventHandler<AlertEventArgs>)CombineHandlers(previous, value);
-                current = Interlocked.CompareExchange(ref cheerHandler, combined, previous);
+                current = Interlocked.CompareExchange(ref alertReceivedHandler, combined, previous);
             } while (current != previous);
         }
         remove
         {
-            var current = cheerHandler;
+            var current = alertReceivedHandler;
             EventHandler<AlertEventArgs> previous;
             do
             {
                 previous = current;
                 var reduced = (EventHandler<AlertEventArgs>)RemoveHandler(previous, value);
-                current = Interlocked.CompareExchange(ref cheerHandler, reduced, previous);
+                current = Interlocked.CompareExchange(ref alertReceivedHandler, reduced, previous);
             } while (current != previous);
         }
     }
 
     /// <summary>
-    /// Same lock-free add/remove loop, over extensionHandler.
+    /// Same lock-free add/remove loop, over claimReceivedHandler.
     /// </summary>
-    public event EventHandler<ClaimEventArgs> Failed2
+    public event EventHandler<ClaimEventArgs> ClaimReceived
     {
         add
         {
-            var current = extensionHandler;
+            var current = claimReceivedHandler;
             EventHandler<ClaimEventArgs> previous;
             do
             {
                 previous = current;
                 var combined = (EventHandler<ClaimEventArgs>)CombineHandlers(previous, value);
-                current = Interlocked.CompareExchange(ref extensionHandler, combined, previous);
+                current = Interlocked.CompareExchange(ref claimReceivedHandler, combined, previous);
             } while (current != previous);
         }
         remove
         {
-            var current = extensionHandler;
+            var current = claimReceivedHandler;
             EventHandler<ClaimEventArgs> previous;
             do
             {
                 previous = current;
                 var reduced = (EventHandler<ClaimEventArgs>)RemoveHandler(previous, value);
-                current = Interlocked.CompareExchange(ref extensionHandler, reduced, previous);
+                current = Interlocked.CompareExchange(ref claimReceivedHandler, reduced, previous);
             } while (current != previous);
         }
     }
@@ -221,59 +221,59 @@ public partial class WebSocketClient
     }
 
     /// <summary>
-    /// Same lock-free add/remove loop, over startedHandler2.
+    /// Same lock-free add/remove loop, over cheerReceivedHandler.
     /// </summary>
-    public event EventHandler<CheerEventArgs> Started
+    public event EventHandler<CheerEventArgs> CheerReceived
     {
         add
         {
-            var current = startedHandler2;
+            var current = cheerReceivedHandler;
             EventHandler<CheerEventArgs> previous;
             do
             {
                 previous = current;
                 var combined = (EventHandler<CheerEventArgs>)CombineHandlers(previous, value);
-                current = Interlocked.CompareExchange(ref startedHandler2, combined, previous);
+                current = Interlocked.CompareExchange(ref cheerReceivedHandler, combined, previous);
             } while (current != previous);
         }
         remove
         {
-            var current = startedHandler2;
+            var current = cheerReceivedHandler;
             EventHandler<CheerEventArgs> previous;
             do
             {
                 previous = current;
                 var reduced = (EventHandler<CheerEventArgs>)RemoveHandler(previous, value);
-                current = Interlocked.CompareExchange(ref startedHandler2, reduced, previous);
+                current = Interlocked.CompareExchange(ref cheerReceivedHandler, reduced, previous);
             } while (current != previous);
         }
     }
 
     /// <summary>
-    /// Same lock-free add/remove loop, over closeHandler.
+    /// Same lock-free add/remove loop, over extensionReceivedHandler.
     /// </summary>
-    public event EventHandler<ExtensionEventArgs> Stopped
+    public event EventHandler<ExtensionEventArgs> ExtensionReceived
     {
         add
         {
-            var current = closeHandler;
+            var current = extensionReceivedHandler;
             EventHandler<ExtensionEventArgs> previous;
             do
             {
                 previous = current;
                 var combined = (EventHandler<ExtensionEventArgs>)CombineHandlers(previous, value);
-                current = Interlocked.CompareExchange(ref closeHandler, combined, previous);
+                current = Interlocked.CompareExchange(ref extensionReceivedHandler, combined, previous);
             } while (current != previous);
         }
         remove
         {
-            var current = closeHandler;
+            var current = extensionReceivedHandler;
             EventHandler<ExtensionEventArgs> previous;
             do
             {
                 previous = current;
                 var reduced = (EventHandler<ExtensionEventArgs>)RemoveHandler(previous, value);
-                current = Interlocked.CompareExchange(ref closeHandler, reduced, previous);
+                current = Interlocked.CompareExchange(ref extensionReceivedHandler, reduced, previous);
             } while (current != previous);
         }
     }

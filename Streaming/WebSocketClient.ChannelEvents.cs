@@ -213,30 +213,30 @@ public partial class WebSocketClient
     /// must read and swap one and the same field, or the retry test never sees the other thread's
     /// change.
     /// </summary>
-    public event System.EventHandler<SeventhEventArgs> SeventhEvent
+    public event System.EventHandler<BitsEventArgs> BitsEvent
     {
         add
         {
-            System.EventHandler<SeventhEventArgs> current = this.bitsHandler;
-            System.EventHandler<SeventhEventArgs> original;
-            System.EventHandler<SeventhEventArgs> combined;
+            System.EventHandler<BitsEventArgs> current = this.bitsHandler;
+            System.EventHandler<BitsEventArgs> original;
+            System.EventHandler<BitsEventArgs> combined;
             do
             {
                 original = current;
-                combined = (System.EventHandler<SeventhEventArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
-                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<SeventhEventArgs>>(ref this.bitsHandler, combined, original);
+                combined = (System.EventHandler<BitsEventArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
+                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<BitsEventArgs>>(ref this.bitsHandler, combined, original);
             } while ((object)current != (object)original);
         }
         remove
         {
-            System.EventHandler<SeventhEventArgs> current = this.bitsHandler;
-            System.EventHandler<SeventhEventArgs> original;
-            System.EventHandler<SeventhEventArgs> remaining;
+            System.EventHandler<BitsEventArgs> current = this.bitsHandler;
+            System.EventHandler<BitsEventArgs> original;
+            System.EventHandler<BitsEventArgs> remaining;
             do
             {
                 original = current;
-                remaining = (System.EventHandler<SeventhEventArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
-                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<SeventhEventArgs>>(ref this.bitsHandler, remaining, original);
+                remaining = (System.EventHandler<BitsEventArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
+                current = System.Threading.Interlocked.CompareExchange<System.EventHandler<BitsEventArgs>>(ref this.bitsHandler, remaining, original);
             } while ((object)current != (object)original);
         }
     }

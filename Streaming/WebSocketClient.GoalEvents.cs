@@ -355,9 +355,9 @@ public partial class WebSocketClient
 	}
 
 	/// <summary>
-	/// Backed by commerceHandler, whose name differs from the event name.
+	/// Same retry pattern, on commerceHandler.
 	/// </summary>
-	public event EventHandler<CommerceEventArgs> Resized
+	public event EventHandler<CommerceEventArgs> CommerceReceived
 	{
 		add
 		{

@@ -54,7 +54,7 @@ public partial class WebSocketClient
     /// This uses the same retry loop as Connected. Its backing field belongs to this event alone,
     /// so it never contends with updates to the others.
     /// </summary>
-    public event EventHandler<CreatorGoalEventArgs> Disconnected
+    public event EventHandler<CreatorGoalEventArgs> CreatorGoalReceived
     {
         add
         {
@@ -85,7 +85,7 @@ public partial class WebSocketClient
     /// <summary>
     /// This uses the same lock-free add and remove as Connected, on its own field.
     /// </summary>
-    public event EventHandler<ChatEventArgs> DataReceived
+    public event EventHandler<ChatEventArgs> ChatReceived
     {
         add
         {
@@ -116,7 +116,7 @@ public partial class WebSocketClient
     /// <summary>
     /// This uses the same lock-free add and remove as Connected, on its own field.
     /// </summary>
-    public event EventHandler<BroadcastEventArgs> ErrorRaised
+    public event EventHandler<BroadcastEventArgs> BroadcastReceived
     {
         add
         {
@@ -147,7 +147,7 @@ public partial class WebSocketClient
     /// <summary>
     /// This uses the same lock-free add and remove as Connected, on its own field.
     /// </summary>
-    public event EventHandler<StateArgs> Started3
+    public event EventHandler<StateArgs> Started
     {
         add
         {
@@ -178,7 +178,7 @@ public partial class WebSocketClient
     /// <summary>
     /// This uses the same lock-free add and remove as Connected, on its own field.
     /// </summary>
-    public event EventHandler<StateArgs> Stopped3
+    public event EventHandler<StateArgs> Stopped
     {
         add
         {

@@ -33,7 +33,7 @@ public partial class WebSocketClient
     private EventHandler<RaidEventArgs>? raidUpdatedHandler;
     private EventHandler<BitsReceivedEventArgs>? bitsReceivedHandler;
     private EventHandler<SubscriptionEvent>? subscriptionHandler;
-    private EventHandler<SeventhEventArgs>? bitsHandler;
+    private EventHandler<BitsEventArgs>? bitsHandler;
     private EventHandler<RewardUpdatedArgs>? rewardUpdatedHandler;
     private EventHandler<RewardDeletedArgs>? rewardDeletedHandler;
     private EventHandler<RewardCreatedArgs>? rewardCreatedHandler;
@@ -59,13 +59,13 @@ public partial class WebSocketClient
     private EventHandler<CampaignGoalProgressArgs>? charityProgressHandler;
     private EventHandler<CampaignGoalUpdatedArgs>? charityDonationHandler;
     private EventHandler<ShoutoutEvent>? shoutoutHandler;
-    private EventHandler<SavedArgs>? claimHandler;
+    private EventHandler<SavedArgs>? savedHandler;
     private EventHandler<ClosedArgs>? closedHandler3;
-    private EventHandler<AlertEventArgs>? cheerHandler;
-    private EventHandler<ClaimEventArgs>? extensionHandler;
+    private EventHandler<AlertEventArgs>? alertReceivedHandler;
+    private EventHandler<ClaimEventArgs>? claimReceivedHandler;
     private EventHandler<ClearedArgs>? clearedHandler;
-    private EventHandler<CheerEventArgs>? startedHandler2;
-    private EventHandler<ExtensionEventArgs>? closeHandler;
+    private EventHandler<CheerEventArgs>? cheerReceivedHandler;
+    private EventHandler<ExtensionEventArgs>? extensionReceivedHandler;
     private TaskCompletionSource<bool>? pongSource;
     private DateTime connectedAt;
     private DateTime lastMessageAt;
