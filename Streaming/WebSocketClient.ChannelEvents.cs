@@ -25,7 +25,7 @@ public partial class WebSocketClient
                 original = current;
                 // The combined value is built from original, not from the field, so what gets
                 // published is exactly the snapshot plus value.
-                combined = (System.EventHandler<ChannelUpdateEventArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
+                combined = (System.EventHandler<ChannelUpdateEventArgs>)CombineHandlers(original, value);
                 // CompareExchange stores combined only if channelUpdatedHandler still holds original, and
                 // it always returns what the field held, which seeds the next pass. The loop test
                 // casts to object to force a reference comparison. The delegate equality operators
@@ -46,7 +46,7 @@ public partial class WebSocketClient
                 original = current;
                 // As on the add path, remaining is derived from the snapshot. If the swap fails,
                 // it is thrown away and recomputed from the returned value.
-                remaining = (System.EventHandler<ChannelUpdateEventArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
+                remaining = (System.EventHandler<ChannelUpdateEventArgs>)RemoveHandler(original, value);
                 // The field is overwritten only while it still holds original.
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<ChannelUpdateEventArgs>>(ref this.channelUpdatedHandler, remaining, original);
             } while ((object)current != (object)original);
@@ -66,7 +66,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                combined = (System.EventHandler<SecondEventArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
+                combined = (System.EventHandler<SecondEventArgs>)CombineHandlers(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<SecondEventArgs>>(ref this.secondHandler, combined, original);
             } while ((object)current != (object)original);
         }
@@ -78,7 +78,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                remaining = (System.EventHandler<SecondEventArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
+                remaining = (System.EventHandler<SecondEventArgs>)RemoveHandler(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<SecondEventArgs>>(ref this.secondHandler, remaining, original);
             } while ((object)current != (object)original);
         }
@@ -97,7 +97,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                combined = (System.EventHandler<ThirdEventArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
+                combined = (System.EventHandler<ThirdEventArgs>)CombineHandlers(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<ThirdEventArgs>>(ref this.thirdHandler, combined, original);
             } while ((object)current != (object)original);
         }
@@ -109,7 +109,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                remaining = (System.EventHandler<ThirdEventArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
+                remaining = (System.EventHandler<ThirdEventArgs>)RemoveHandler(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<ThirdEventArgs>>(ref this.thirdHandler, remaining, original);
             } while ((object)current != (object)original);
         }
@@ -128,7 +128,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                combined = (System.EventHandler<RaidEventArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
+                combined = (System.EventHandler<RaidEventArgs>)CombineHandlers(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RaidEventArgs>>(ref this.raidUpdatedHandler, combined, original);
             } while ((object)current != (object)original);
         }
@@ -140,7 +140,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                remaining = (System.EventHandler<RaidEventArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
+                remaining = (System.EventHandler<RaidEventArgs>)RemoveHandler(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RaidEventArgs>>(ref this.raidUpdatedHandler, remaining, original);
             } while ((object)current != (object)original);
         }
@@ -159,7 +159,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                combined = (System.EventHandler<BitsReceivedEventArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
+                combined = (System.EventHandler<BitsReceivedEventArgs>)CombineHandlers(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<BitsReceivedEventArgs>>(ref this.bitsReceivedHandler, combined, original);
             } while ((object)current != (object)original);
         }
@@ -171,7 +171,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                remaining = (System.EventHandler<BitsReceivedEventArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
+                remaining = (System.EventHandler<BitsReceivedEventArgs>)RemoveHandler(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<BitsReceivedEventArgs>>(ref this.bitsReceivedHandler, remaining, original);
             } while ((object)current != (object)original);
         }
@@ -190,7 +190,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                combined = (System.EventHandler<SubscriptionEvent>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
+                combined = (System.EventHandler<SubscriptionEvent>)CombineHandlers(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<SubscriptionEvent>>(ref this.subscriptionHandler, combined, original);
             } while ((object)current != (object)original);
         }
@@ -202,7 +202,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                remaining = (System.EventHandler<SubscriptionEvent>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
+                remaining = (System.EventHandler<SubscriptionEvent>)RemoveHandler(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<SubscriptionEvent>>(ref this.subscriptionHandler, remaining, original);
             } while ((object)current != (object)original);
         }
@@ -223,7 +223,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                combined = (System.EventHandler<BitsEventArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
+                combined = (System.EventHandler<BitsEventArgs>)CombineHandlers(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<BitsEventArgs>>(ref this.bitsHandler, combined, original);
             } while ((object)current != (object)original);
         }
@@ -235,7 +235,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                remaining = (System.EventHandler<BitsEventArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
+                remaining = (System.EventHandler<BitsEventArgs>)RemoveHandler(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<BitsEventArgs>>(ref this.bitsHandler, remaining, original);
             } while ((object)current != (object)original);
         }
@@ -254,7 +254,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                combined = (System.EventHandler<RewardUpdatedArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
+                combined = (System.EventHandler<RewardUpdatedArgs>)CombineHandlers(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardUpdatedArgs>>(ref this.rewardUpdatedHandler, combined, original);
             } while ((object)current != (object)original);
         }
@@ -266,7 +266,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                remaining = (System.EventHandler<RewardUpdatedArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
+                remaining = (System.EventHandler<RewardUpdatedArgs>)RemoveHandler(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardUpdatedArgs>>(ref this.rewardUpdatedHandler, remaining, original);
             } while ((object)current != (object)original);
         }
@@ -285,7 +285,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                combined = (System.EventHandler<RewardDeletedArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
+                combined = (System.EventHandler<RewardDeletedArgs>)CombineHandlers(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardDeletedArgs>>(ref this.rewardDeletedHandler, combined, original);
             } while ((object)current != (object)original);
         }
@@ -297,7 +297,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                remaining = (System.EventHandler<RewardDeletedArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
+                remaining = (System.EventHandler<RewardDeletedArgs>)RemoveHandler(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardDeletedArgs>>(ref this.rewardDeletedHandler, remaining, original);
             } while ((object)current != (object)original);
         }
@@ -316,7 +316,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                combined = (System.EventHandler<RewardCreatedArgs>)CombineHandlers((System.Delegate)original, (System.Delegate)value);
+                combined = (System.EventHandler<RewardCreatedArgs>)CombineHandlers(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardCreatedArgs>>(ref this.rewardCreatedHandler, combined, original);
             } while ((object)current != (object)original);
         }
@@ -328,7 +328,7 @@ public partial class WebSocketClient
             do
             {
                 original = current;
-                remaining = (System.EventHandler<RewardCreatedArgs>)RemoveHandler((System.Delegate)original, (System.Delegate)value);
+                remaining = (System.EventHandler<RewardCreatedArgs>)RemoveHandler(original, value);
                 current = System.Threading.Interlocked.CompareExchange<System.EventHandler<RewardCreatedArgs>>(ref this.rewardCreatedHandler, remaining, original);
             } while ((object)current != (object)original);
         }

@@ -12,27 +12,27 @@ public partial class WebSocketClient
 	{
 		add
 		{
-			EventHandler<ProgressArgs> eventHandler = null;
+			EventHandler<ProgressArgs> previous = null;
 			// Snapshot of the backing field. The new list is built only from this copy, never from
 			// the live field.
-			EventHandler<ProgressArgs> eventHandler2 = hypeTrainUpdatedHandler;
+			EventHandler<ProgressArgs> current = hypeTrainUpdatedHandler;
 			// There is no retry limit. The loop repeats only while other threads keep changing
 			// this same field between the snapshot and the exchange.
 			while (true)
 			{
-				eventHandler = eventHandler2;
+				previous = current;
 				// This result reflects the snapshot only. If another thread has changed the field
 				// since then, it is stale and must not be stored.
-				EventHandler<ProgressArgs> value2 = (EventHandler<ProgressArgs>)CombineHandlers(eventHandler, value);
-				// Stores value2 only if the field still holds the snapshot. Either way, it returns
+				EventHandler<ProgressArgs> combined = (EventHandler<ProgressArgs>)CombineHandlers(previous, value);
+				// Stores combined only if the field still holds the snapshot. Either way, it returns
 				// what the field held.
-				eventHandler2 = Interlocked.CompareExchange(ref hypeTrainUpdatedHandler, value2, eventHandler);
+				current = Interlocked.CompareExchange(ref hypeTrainUpdatedHandler, combined, previous);
 				// A match means no other thread got in first, so the store took effect. Otherwise
-				// eventHandler2 already holds the newer list, and the next pass rebuilds from it
+				// current already holds the newer list, and the next pass rebuilds from it
 				// without rereading the field. Example: threads A and B both snapshot list L. A
 				// stores L+a, so B's exchange returns L+a instead of L. B then retries and stores
 				// L+a+b, so handler a is kept.
-				if (eventHandler2 == eventHandler)
+				if (current == previous)
 				{
 					break;
 				}
@@ -43,14 +43,14 @@ public partial class WebSocketClient
 		// add.
 		remove
 		{
-			EventHandler<ProgressArgs> eventHandler = null;
-			EventHandler<ProgressArgs> eventHandler2 = hypeTrainUpdatedHandler;
+			EventHandler<ProgressArgs> previous = null;
+			EventHandler<ProgressArgs> current = hypeTrainUpdatedHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<ProgressArgs> value2 = (EventHandler<ProgressArgs>)RemoveHandler(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref hypeTrainUpdatedHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<ProgressArgs> remaining = (EventHandler<ProgressArgs>)RemoveHandler(previous, value);
+				current = Interlocked.CompareExchange(ref hypeTrainUpdatedHandler, remaining, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -65,14 +65,14 @@ public partial class WebSocketClient
 	{
 		add
 		{
-			EventHandler<LoadedArgs> eventHandler = null;
-			EventHandler<LoadedArgs> eventHandler2 = loadedHandler;
+			EventHandler<LoadedArgs> previous = null;
+			EventHandler<LoadedArgs> current = loadedHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<LoadedArgs> value2 = (EventHandler<LoadedArgs>)CombineHandlers(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref loadedHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<LoadedArgs> combined = (EventHandler<LoadedArgs>)CombineHandlers(previous, value);
+				current = Interlocked.CompareExchange(ref loadedHandler, combined, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -80,14 +80,14 @@ public partial class WebSocketClient
 		}
 		remove
 		{
-			EventHandler<LoadedArgs> eventHandler = null;
-			EventHandler<LoadedArgs> eventHandler2 = loadedHandler;
+			EventHandler<LoadedArgs> previous = null;
+			EventHandler<LoadedArgs> current = loadedHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<LoadedArgs> value2 = (EventHandler<LoadedArgs>)RemoveHandler(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref loadedHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<LoadedArgs> remaining = (EventHandler<LoadedArgs>)RemoveHandler(previous, value);
+				current = Interlocked.CompareExchange(ref loadedHandler, remaining, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -102,14 +102,14 @@ public partial class WebSocketClient
 	{
 		add
 		{
-			EventHandler<GoalUpdatedArgs> eventHandler = null;
-			EventHandler<GoalUpdatedArgs> eventHandler2 = goalUpdatedHandler;
+			EventHandler<GoalUpdatedArgs> previous = null;
+			EventHandler<GoalUpdatedArgs> current = goalUpdatedHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<GoalUpdatedArgs> value2 = (EventHandler<GoalUpdatedArgs>)CombineHandlers(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref goalUpdatedHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<GoalUpdatedArgs> combined = (EventHandler<GoalUpdatedArgs>)CombineHandlers(previous, value);
+				current = Interlocked.CompareExchange(ref goalUpdatedHandler, combined, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -117,14 +117,14 @@ public partial class WebSocketClient
 		}
 		remove
 		{
-			EventHandler<GoalUpdatedArgs> eventHandler = null;
-			EventHandler<GoalUpdatedArgs> eventHandler2 = goalUpdatedHandler;
+			EventHandler<GoalUpdatedArgs> previous = null;
+			EventHandler<GoalUpdatedArgs> current = goalUpdatedHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<GoalUpdatedArgs> value2 = (EventHandler<GoalUpdatedArgs>)RemoveHandler(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref goalUpdatedHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<GoalUpdatedArgs> remaining = (EventHandler<GoalUpdatedArgs>)RemoveHandler(previous, value);
+				current = Interlocked.CompareExchange(ref goalUpdatedHandler, remaining, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -139,14 +139,14 @@ public partial class WebSocketClient
 	{
 		add
 		{
-			EventHandler<GoalDeletedArgs> eventHandler = null;
-			EventHandler<GoalDeletedArgs> eventHandler2 = goalDeletedHandler;
+			EventHandler<GoalDeletedArgs> previous = null;
+			EventHandler<GoalDeletedArgs> current = goalDeletedHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<GoalDeletedArgs> value2 = (EventHandler<GoalDeletedArgs>)CombineHandlers(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref goalDeletedHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<GoalDeletedArgs> combined = (EventHandler<GoalDeletedArgs>)CombineHandlers(previous, value);
+				current = Interlocked.CompareExchange(ref goalDeletedHandler, combined, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -154,14 +154,14 @@ public partial class WebSocketClient
 		}
 		remove
 		{
-			EventHandler<GoalDeletedArgs> eventHandler = null;
-			EventHandler<GoalDeletedArgs> eventHandler2 = goalDeletedHandler;
+			EventHandler<GoalDeletedArgs> previous = null;
+			EventHandler<GoalDeletedArgs> current = goalDeletedHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<GoalDeletedArgs> value2 = (EventHandler<GoalDeletedArgs>)RemoveHandler(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref goalDeletedHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<GoalDeletedArgs> remaining = (EventHandler<GoalDeletedArgs>)RemoveHandler(previous, value);
+				current = Interlocked.CompareExchange(ref goalDeletedHandler, remaining, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -176,14 +176,14 @@ public partial class WebSocketClient
 	{
 		add
 		{
-			EventHandler<GoalCreatedArgs> eventHandler = null;
-			EventHandler<GoalCreatedArgs> eventHandler2 = goalCreatedHandler;
+			EventHandler<GoalCreatedArgs> previous = null;
+			EventHandler<GoalCreatedArgs> current = goalCreatedHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<GoalCreatedArgs> value2 = (EventHandler<GoalCreatedArgs>)CombineHandlers(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref goalCreatedHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<GoalCreatedArgs> combined = (EventHandler<GoalCreatedArgs>)CombineHandlers(previous, value);
+				current = Interlocked.CompareExchange(ref goalCreatedHandler, combined, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -191,14 +191,14 @@ public partial class WebSocketClient
 		}
 		remove
 		{
-			EventHandler<GoalCreatedArgs> eventHandler = null;
-			EventHandler<GoalCreatedArgs> eventHandler2 = goalCreatedHandler;
+			EventHandler<GoalCreatedArgs> previous = null;
+			EventHandler<GoalCreatedArgs> current = goalCreatedHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<GoalCreatedArgs> value2 = (EventHandler<GoalCreatedArgs>)RemoveHandler(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref goalCreatedHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<GoalCreatedArgs> remaining = (EventHandler<GoalCreatedArgs>)RemoveHandler(previous, value);
+				current = Interlocked.CompareExchange(ref goalCreatedHandler, remaining, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -213,14 +213,14 @@ public partial class WebSocketClient
 	{
 		add
 		{
-			EventHandler<PollEventArgs> eventHandler = null;
-			EventHandler<PollEventArgs> eventHandler2 = pollHandler;
+			EventHandler<PollEventArgs> previous = null;
+			EventHandler<PollEventArgs> current = pollHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<PollEventArgs> value2 = (EventHandler<PollEventArgs>)CombineHandlers(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref pollHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<PollEventArgs> combined = (EventHandler<PollEventArgs>)CombineHandlers(previous, value);
+				current = Interlocked.CompareExchange(ref pollHandler, combined, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -228,14 +228,14 @@ public partial class WebSocketClient
 		}
 		remove
 		{
-			EventHandler<PollEventArgs> eventHandler = null;
-			EventHandler<PollEventArgs> eventHandler2 = pollHandler;
+			EventHandler<PollEventArgs> previous = null;
+			EventHandler<PollEventArgs> current = pollHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<PollEventArgs> value2 = (EventHandler<PollEventArgs>)RemoveHandler(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref pollHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<PollEventArgs> remaining = (EventHandler<PollEventArgs>)RemoveHandler(previous, value);
+				current = Interlocked.CompareExchange(ref pollHandler, remaining, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -250,14 +250,14 @@ public partial class WebSocketClient
 	{
 		add
 		{
-			EventHandler<GoalContributionArgs> eventHandler = null;
-			EventHandler<GoalContributionArgs> eventHandler2 = goalContributionHandler;
+			EventHandler<GoalContributionArgs> previous = null;
+			EventHandler<GoalContributionArgs> current = goalContributionHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<GoalContributionArgs> value2 = (EventHandler<GoalContributionArgs>)CombineHandlers(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref goalContributionHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<GoalContributionArgs> combined = (EventHandler<GoalContributionArgs>)CombineHandlers(previous, value);
+				current = Interlocked.CompareExchange(ref goalContributionHandler, combined, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -265,14 +265,14 @@ public partial class WebSocketClient
 		}
 		remove
 		{
-			EventHandler<GoalContributionArgs> eventHandler = null;
-			EventHandler<GoalContributionArgs> eventHandler2 = goalContributionHandler;
+			EventHandler<GoalContributionArgs> previous = null;
+			EventHandler<GoalContributionArgs> current = goalContributionHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<GoalContributionArgs> value2 = (EventHandler<GoalContributionArgs>)RemoveHandler(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref goalContributionHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<GoalContributionArgs> remaining = (EventHandler<GoalContributionArgs>)RemoveHandler(previous, value);
+				current = Interlocked.CompareExchange(ref goalContributionHandler, remaining, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -287,14 +287,14 @@ public partial class WebSocketClient
 	{
 		add
 		{
-			EventHandler<RaidEventArgs> eventHandler = null;
-			EventHandler<RaidEventArgs> eventHandler2 = raidCancelledHandler;
+			EventHandler<RaidEventArgs> previous = null;
+			EventHandler<RaidEventArgs> current = raidCancelledHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<RaidEventArgs> value2 = (EventHandler<RaidEventArgs>)CombineHandlers(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref raidCancelledHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<RaidEventArgs> combined = (EventHandler<RaidEventArgs>)CombineHandlers(previous, value);
+				current = Interlocked.CompareExchange(ref raidCancelledHandler, combined, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -302,14 +302,14 @@ public partial class WebSocketClient
 		}
 		remove
 		{
-			EventHandler<RaidEventArgs> eventHandler = null;
-			EventHandler<RaidEventArgs> eventHandler2 = raidCancelledHandler;
+			EventHandler<RaidEventArgs> previous = null;
+			EventHandler<RaidEventArgs> current = raidCancelledHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<RaidEventArgs> value2 = (EventHandler<RaidEventArgs>)RemoveHandler(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref raidCancelledHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<RaidEventArgs> remaining = (EventHandler<RaidEventArgs>)RemoveHandler(previous, value);
+				current = Interlocked.CompareExchange(ref raidCancelledHandler, remaining, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -324,14 +324,14 @@ public partial class WebSocketClient
 	{
 		add
 		{
-			EventHandler<FailedEventArgs> eventHandler = null;
-			EventHandler<FailedEventArgs> eventHandler2 = failedHandler;
+			EventHandler<FailedEventArgs> previous = null;
+			EventHandler<FailedEventArgs> current = failedHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<FailedEventArgs> value2 = (EventHandler<FailedEventArgs>)CombineHandlers(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref failedHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<FailedEventArgs> combined = (EventHandler<FailedEventArgs>)CombineHandlers(previous, value);
+				current = Interlocked.CompareExchange(ref failedHandler, combined, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -339,14 +339,14 @@ public partial class WebSocketClient
 		}
 		remove
 		{
-			EventHandler<FailedEventArgs> eventHandler = null;
-			EventHandler<FailedEventArgs> eventHandler2 = failedHandler;
+			EventHandler<FailedEventArgs> previous = null;
+			EventHandler<FailedEventArgs> current = failedHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<FailedEventArgs> value2 = (EventHandler<FailedEventArgs>)RemoveHandler(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref failedHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<FailedEventArgs> remaining = (EventHandler<FailedEventArgs>)RemoveHandler(previous, value);
+				current = Interlocked.CompareExchange(ref failedHandler, remaining, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -361,14 +361,14 @@ public partial class WebSocketClient
 	{
 		add
 		{
-			EventHandler<CommerceEventArgs> eventHandler = null;
-			EventHandler<CommerceEventArgs> eventHandler2 = commerceHandler;
+			EventHandler<CommerceEventArgs> previous = null;
+			EventHandler<CommerceEventArgs> current = commerceHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<CommerceEventArgs> value2 = (EventHandler<CommerceEventArgs>)CombineHandlers(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref commerceHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<CommerceEventArgs> combined = (EventHandler<CommerceEventArgs>)CombineHandlers(previous, value);
+				current = Interlocked.CompareExchange(ref commerceHandler, combined, previous);
+				if (current == previous)
 				{
 					break;
 				}
@@ -376,14 +376,14 @@ public partial class WebSocketClient
 		}
 		remove
 		{
-			EventHandler<CommerceEventArgs> eventHandler = null;
-			EventHandler<CommerceEventArgs> eventHandler2 = commerceHandler;
+			EventHandler<CommerceEventArgs> previous = null;
+			EventHandler<CommerceEventArgs> current = commerceHandler;
 			while (true)
 			{
-				eventHandler = eventHandler2;
-				EventHandler<CommerceEventArgs> value2 = (EventHandler<CommerceEventArgs>)RemoveHandler(eventHandler, value);
-				eventHandler2 = Interlocked.CompareExchange(ref commerceHandler, value2, eventHandler);
-				if (eventHandler2 == eventHandler)
+				previous = current;
+				EventHandler<CommerceEventArgs> remaining = (EventHandler<CommerceEventArgs>)RemoveHandler(previous, value);
+				current = Interlocked.CompareExchange(ref commerceHandler, remaining, previous);
+				if (current == previous)
 				{
 					break;
 				}
