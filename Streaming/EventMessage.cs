@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using PollStatus = Poll_Status;
 
 public class EventMessage : EventBase
 {

@@ -1,4 +1,4 @@
-public enum Poll_Status : int
+public enum PollStatus : int
 {
 	Unknown = 0,
 	Create = 1,
