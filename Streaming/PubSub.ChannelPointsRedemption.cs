@@ -25,7 +25,7 @@ public class RewardCreatedArgs : EventArgs
 
     }
 
-    public RewardCreatedArgs(EventMessage2 b)
+    public RewardCreatedArgs(CommunityPointsMessage b)
     {
         DateTime = b.Data.Timestamp;
        ChannelId = b.Data.Reward.ChannelId;

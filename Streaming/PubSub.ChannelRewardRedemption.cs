@@ -44,7 +44,7 @@ public class RewardUpdatedArgs : EventArgs
 
     }
 
-    public RewardUpdatedArgs(EventMessage2 b)
+    public RewardUpdatedArgs(CommunityPointsMessage b)
     {
         DateTime = b.Data.Timestamp;
         ChannelId = b.Data.UpdatedReward.ChannelId;

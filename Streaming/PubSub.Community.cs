@@ -7,7 +7,7 @@ public class GoalDeletedArgs : GoalEventArgs
 
     }
 
-    public GoalDeletedArgs(EventMessage2 message, bool isTest) : base(message, isTest)
+    public GoalDeletedArgs(CommunityPointsMessage message, bool isTest) : base(message, isTest)
     {
 
     }

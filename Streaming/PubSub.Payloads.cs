@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using TwitchLib.PubSub.Models.Responses;
 
-// The inner messages of Twitch PubSub topics, with the members that 009's constructors read.
+// The inner messages of Twitch PubSub topics, with the members that the event arguments' constructors read.
 
 internal static class Clock
 {
@@ -13,7 +13,7 @@ internal static class Clock
 /// <summary>
 /// community-points-channel-v1: custom rewards and community goals.
 /// </summary>
-public class EventMessage2 : EventBase
+public class CommunityPointsMessage : EventBase
 {
     [JsonProperty("data")]
     public CommunityPointsData Data { get; set; }
@@ -35,7 +35,7 @@ public class CommunityPointsData
     public CustomReward UpdatedReward { get; set; }
 
     [JsonProperty("community_goal")]
-    public ChannelPointReward CommunityGoal { get; set; }
+    public CommunityGoal CommunityGoal { get; set; }
 
     [JsonProperty("contribution")]
     public GoalContribution Contribution { get; set; }
@@ -110,7 +110,7 @@ public class GoalContribution
     public string ChannelId { get; set; }
 
     [JsonProperty("goal")]
-    public ChannelPointReward Goal { get; set; }
+    public CommunityGoal Goal { get; set; }
 
     [JsonProperty("user")]
     public ParticipantUser User { get; set; }
@@ -130,17 +130,17 @@ public class RaidPayload
     public string Kind { get; set; }
 
     [JsonIgnore]
-    public HypeTrainState type
+    public RaidState type
     {
         get
         {
             if (Kind == "raid_update_v2")
-                return HypeTrainState.Update;
+                return RaidState.Update;
             if (Kind == "raid_go_v2")
-                return HypeTrainState.Go;
+                return RaidState.Go;
             if (Kind == "raid_cancel_v2")
-                return HypeTrainState.Cancel;
-            return HypeTrainState.Unknown;
+                return RaidState.Cancel;
+            return RaidState.Unknown;
         }
     }
 

@@ -43,7 +43,7 @@ public class RaidEventArgs : EventArgs
   /// Gets the raid events type.
   /// </summary>
   [JsonProperty("type")]
-  public HypeTrainState Kind { get; set; }
+  public RaidState Kind { get; set; }
 
   /// <summary>
   /// Gets the number of viewers.

@@ -53,9 +53,9 @@ public partial class WebSocketClient {
             case PubSubTopics.Raid:
                 // raid_update_v2 and raid_go_v2 tell of a raid under way, raid_cancel_v2 of one called off.
                 var raid = message.ToObject<RaidPayload>();
-                if (raid.type == HypeTrainState.Cancel)
+                if (raid.type == RaidState.Cancel)
                     raidCancelledHandler?.Invoke(this, new RaidEventArgs(raid, false));
-                else if (raid.type != HypeTrainState.Unknown)
+                else if (raid.type != RaidState.Unknown)
                     raidUpdatedHandler?.Invoke(this, new RaidEventArgs(raid, false));
                 break;
             case PubSubTopics.ChannelBitsEventsV2:
@@ -65,7 +65,7 @@ public partial class WebSocketClient {
                 subscriptionHandler?.Invoke(this, new SubscriptionEvent(message.ToObject<SubscriptionPayload>()));
                 break;
             case PubSubTopics.CommunityPointsChannelV1:
-                RoutePointsMessage(type, message.ToObject<EventMessage2>());
+                RoutePointsMessage(type, message.ToObject<CommunityPointsMessage>());
                 break;
             case PubSubTopics.HypeTrainEventsV1:
                 RouteHypeTrainMessage(type, message["data"].ToObject<ContributionReport>());
@@ -86,7 +86,7 @@ public partial class WebSocketClient {
         }
     }
 
-    private void RoutePointsMessage(string type, EventMessage2 message) {
+    private void RoutePointsMessage(string type, CommunityPointsMessage message) {
         switch (type) {
             case "custom-reward-created":
                 rewardCreatedHandler?.Invoke(this, new RewardCreatedArgs(message));
@@ -118,14 +118,14 @@ public partial class WebSocketClient {
         switch (type) {
             case "hype-train-progression":
                 hypeTrainContributors.Add(new ParticipantUser { Id = report.UserId, Login = report.UserLogin, DisplayName = report.UserDisplayName });
-                hypeTrainUpdatedHandler?.Invoke(this, new GuildProgress(progress.Level.Value, progress.Value, progress.Level.Goal, progress.Goal, progress.Total, hypeTrainConductor, hypeTrainContributors));
+                hypeTrainUpdatedHandler?.Invoke(this, new HypeTrainProgress(progress.Level.Value, progress.Value, progress.Level.Goal, progress.Goal, progress.Total, hypeTrainConductor, hypeTrainContributors));
                 break;
             case "hype-train-level-up":
                 hypeTrainUpdatedHandler?.Invoke(this, new LevelChangedArgs(progress.Level.Value, hypeTrainContributors.Count, progress.Value, progress.Level.Goal, progress.Goal, progress.Total));
                 break;
             case "hype-train-conductor-update":
                 hypeTrainConductor = report.User;
-                hypeTrainUpdatedHandler?.Invoke(this, new MemberProgress(hypeTrainConductor.Id, hypeTrainConductor.Login, hypeTrainConductor.DisplayName, progress.Level.Value, hypeTrainContributors.Count, progress.Value, progress.Level.Goal, progress.Goal, progress.Total));
+                hypeTrainUpdatedHandler?.Invoke(this, new ConductorProgress(hypeTrainConductor.Id, hypeTrainConductor.Login, hypeTrainConductor.DisplayName, progress.Level.Value, hypeTrainContributors.Count, progress.Value, progress.Level.Goal, progress.Goal, progress.Total));
                 break;
         }
     }

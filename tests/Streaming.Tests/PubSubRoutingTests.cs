@@ -60,7 +60,7 @@ public class PubSubRoutingTests
         client.CloseSocket();
 
         Assert.Equal(new[] { "updated", "updated", "cancelled" }, raised.Select(r => r.Event));
-        Assert.Equal(new[] { HypeTrainState.Update, HypeTrainState.Go, HypeTrainState.Cancel }, raised.Select(r => r.Args.Kind));
+        Assert.Equal(new[] { RaidState.Update, RaidState.Go, RaidState.Cancel }, raised.Select(r => r.Args.Kind));
         var update = raised[0].Args;
         Assert.Equal((Guid.Parse(id), 42, "301", "target", "Target", false), (update.Id, update.Viewers, update.TargetUserId, update.TargetUsername, update.TargetDisplayName, update.IsTest));
         Assert.Equal("https://static-cdn.jtvnw.net/jtv_user_pictures/abc-profile_image-150x150.png", update.TargetProfileImage);
@@ -155,12 +155,12 @@ public class PubSubRoutingTests
             Envelope("hype-train-events-v1.1", $$$"""{"type":"hype-train-level-up","data":{"time_to_expire":1603128256000,"progress":{{{HypeProgress(3, 100, 2100, 3900)}}}}}"""),
             Envelope("hype-train-events-v1.1", """{"type":"hype-train-end","data":{"ended_at":1603128366000,"ending_reason":"COMPLETED"}}"""));
         Assert.Equal(5, raised.Count);
-        var first = Assert.IsType<GuildProgress>(raised[0].Args);
+        var first = Assert.IsType<HypeTrainProgress>(raised[0].Args);
         Assert.Equal((2, 400, 1800, 2000, 400m / 1800, 1), (first.Level, first.LevelTotal, first.LevelGoal, first.Total, first.Percent, first.ContributorCount));
         Assert.Null(first.Conductor.Id);
-        var conductor = Assert.IsType<MemberProgress>(raised[1].Args);
+        var conductor = Assert.IsType<ConductorProgress>(raised[1].Args);
         Assert.Equal(("2", "b", "B", 2, 1, 400m / 1800), (conductor.UserId, conductor.UserName, conductor.UserDisplay, conductor.Level, conductor.Contributors, conductor.Percent));
-        var last = Assert.IsType<GuildProgress>(raised[3].Args);
+        var last = Assert.IsType<HypeTrainProgress>(raised[3].Args);
         Assert.Equal((2, 1600m / 1800, "2"), (last.ContributorCount, last.Percent, last.Conductor.Id));
         Assert.Equal(new[] { "a", "b" }, last.Contributors.Select(c => c.Name).Order());
         var levelUp = Assert.IsType<LevelChangedArgs>(raised[4].Args);

@@ -32,7 +32,7 @@ namespace Twitch.PubSub.Responses
 
 
     public RewardDeletedArgs() { }
-    public RewardDeletedArgs(EventMessage2 data)
+    public RewardDeletedArgs(CommunityPointsMessage data)
     {
       this.UpdatedAt = data.Data.Timestamp;
       this.ChannelId = data.Data.Reward.ChannelId;

@@ -5,7 +5,7 @@ namespace TwitchLib.PubSub.Models.Responses
 		public GoalCreatedArgs()
 		{
 		}
-		public GoalCreatedArgs(EventMessage2 message, bool isTest)
+		public GoalCreatedArgs(CommunityPointsMessage message, bool isTest)
 			: base(message, isTest)
 		{
 		}

@@ -137,7 +137,7 @@ namespace TwitchLib.PubSub.Models.Responses
 		public GoalEventArgs()
 		{
 		}
-		public GoalEventArgs(EventMessage2 message, bool isTest)
+		public GoalEventArgs(CommunityPointsMessage message, bool isTest)
 		{
 			Timestamp = message.Data.Timestamp;
 			ChannelId = message.Data.CommunityGoal.ChannelId;

@@ -5,7 +5,7 @@ namespace TwitchLib.PubSub.Models.Responses
 		public GoalUpdatedArgs()
 		{
 		}
-		public GoalUpdatedArgs(EventMessage2 message, bool isTest)
+		public GoalUpdatedArgs(CommunityPointsMessage message, bool isTest)
 			: base(message, isTest)
 		{
 		}

@@ -45,7 +45,7 @@ namespace TwitchLib.PubSub.Models.Responses
 		public UserDetails()
 		{
 		}
-		public UserDetails(EventMessage2 message, bool isTest)
+		public UserDetails(CommunityPointsMessage message, bool isTest)
 		{
 			Timestamp = message.Data.Timestamp;
 			ChannelId = message.Data.Contribution.ChannelId;

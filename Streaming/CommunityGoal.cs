@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-public class ChannelPointReward
+public class CommunityGoal
 {
     /// <summary>
     /// Goal ID

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-public class GuildProgress : ProgressArgs {
+public class HypeTrainProgress : ProgressArgs {
     public class Contributor {
         readonly string _id;
 
@@ -74,9 +74,9 @@ public class GuildProgress : ProgressArgs {
     [JsonProperty("percent")]
     public decimal Percent => _percent;
 
-    public GuildProgress() { }
+    public HypeTrainProgress() { }
 
-    public GuildProgress(int level, int levelTotal, int levelGoal, int totalGoal, int total, ParticipantUser conductor, HashSet<ParticipantUser> contributors) {
+    public HypeTrainProgress(int level, int levelTotal, int levelGoal, int totalGoal, int total, ParticipantUser conductor, HashSet<ParticipantUser> contributors) {
         Level = level;
         LevelTotal = levelTotal;
         TotalGoal = totalGoal;
@@ -154,7 +154,7 @@ public class LevelChangedArgs : ProgressArgs {
     }
 }
 
-public class MemberProgress : ProgressArgs {
+public class ConductorProgress : ProgressArgs {
     string _userId;
 
     [JsonProperty("userId")]
@@ -205,9 +205,9 @@ public class MemberProgress : ProgressArgs {
     [JsonProperty("percent")]
     public decimal Percent => _percent;
 
-    public MemberProgress() { }
+    public ConductorProgress() { }
 
-    public MemberProgress(string userId, string userName, string userDisplay, int level, int contributors, int levelTotal, int levelGoal, int totalGoal, int total) {
+    public ConductorProgress(string userId, string userName, string userDisplay, int level, int contributors, int levelTotal, int levelGoal, int totalGoal, int total) {
         UserId = userId;
         UserName = userName;
         UserDisplay = userDisplay;

@@ -1,4 +1,4 @@
-public enum HypeTrainState : int
+public enum RaidState : int
 {
 	Unknown = 0,
 	Update = 1,
