@@ -130,7 +130,7 @@ public partial class WebSocketClient {
         }
     }
 
-    private async Task HandleRequest() {
+    private async Task SendEmptyListenAsync() {
         var request = new JObject();
 
         request["type"] = "LISTEN";

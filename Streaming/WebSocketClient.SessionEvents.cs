@@ -182,25 +182,25 @@ public partial class WebSocketClient
     {
         add
         {
-            EventHandler<StateArgs> current = stateHandler;
+            EventHandler<StateArgs> current = stoppedHandler;
             EventHandler<StateArgs> previous;
             do
             {
                 previous = current;
                 var combined = (EventHandler<StateArgs>)CombineHandlers(previous, value);
-                current = Interlocked.CompareExchange(ref stateHandler, combined, previous);
+                current = Interlocked.CompareExchange(ref stoppedHandler, combined, previous);
             }
             while (current != previous);
         }
         remove
         {
-            EventHandler<StateArgs> current = stateHandler;
+            EventHandler<StateArgs> current = stoppedHandler;
             EventHandler<StateArgs> previous;
             do
             {
                 previous = current;
                 var remaining = (EventHandler<StateArgs>)RemoveHandler(previous, value);
-                current = Interlocked.CompareExchange(ref stateHandler, remaining, previous);
+                current = Interlocked.CompareExchange(ref stoppedHandler, remaining, previous);
             }
             while (current != previous);
         }
@@ -213,25 +213,25 @@ public partial class WebSocketClient
     {
         add
         {
-            EventHandler<StateArgs> current = noticeHandler;
+            EventHandler<StateArgs> current = pausedHandler;
             EventHandler<StateArgs> previous;
             do
             {
                 previous = current;
                 var combined = (EventHandler<StateArgs>)CombineHandlers(previous, value);
-                current = Interlocked.CompareExchange(ref noticeHandler, combined, previous);
+                current = Interlocked.CompareExchange(ref pausedHandler, combined, previous);
             }
             while (current != previous);
         }
         remove
         {
-            EventHandler<StateArgs> current = noticeHandler;
+            EventHandler<StateArgs> current = pausedHandler;
             EventHandler<StateArgs> previous;
             do
             {
                 previous = current;
                 var remaining = (EventHandler<StateArgs>)RemoveHandler(previous, value);
-                current = Interlocked.CompareExchange(ref noticeHandler, remaining, previous);
+                current = Interlocked.CompareExchange(ref pausedHandler, remaining, previous);
             }
             while (current != previous);
         }

@@ -52,8 +52,8 @@ public partial class WebSocketClient
     private EventHandler<ChatEventArgs>? chatHandler;
     private EventHandler<BroadcastEventArgs>? broadcastHandler;
     private EventHandler<StateArgs>? startedHandler;
-    private EventHandler<StateArgs>? stateHandler;
-    private EventHandler<StateArgs>? noticeHandler;
+    private EventHandler<StateArgs>? stoppedHandler;
+    private EventHandler<StateArgs>? pausedHandler;
     private EventHandler<SessionArgs>? resumedHandler;
     private EventHandler<SessionArgs>? resetHandler;
     private EventHandler<CampaignGoalProgressArgs>? charityProgressHandler;
