@@ -167,9 +167,9 @@ public class BitsReceivedEventArgs : EventArgs
     {
     }
 
-    public BitsReceivedEventArgs(ChatMessageEnvelope b)
+    public BitsReceivedEventArgs(BitsMessage b)
     {
-        ChatMessageData data = b.Data;
+        BitsMessageData data = b.Data;
         Timestamp = data.Time;
         UserId = data.UserId;
         UserName = data.UserName;

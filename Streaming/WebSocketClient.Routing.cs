@@ -59,7 +59,7 @@ public partial class WebSocketClient {
                     raidUpdatedHandler?.Invoke(this, new RaidEventArgs(raid, false));
                 break;
             case PubSubTopics.ChannelBitsEventsV2:
-                bitsReceivedHandler?.Invoke(this, new BitsReceivedEventArgs(message.ToObject<ChatMessageEnvelope>()));
+                bitsReceivedHandler?.Invoke(this, new BitsReceivedEventArgs(message.ToObject<BitsMessage>()));
                 break;
             case PubSubTopics.ChannelSubscribeEventsV1:
                 subscriptionHandler?.Invoke(this, new SubscriptionEvent(message.ToObject<SubscriptionPayload>()));

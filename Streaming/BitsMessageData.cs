@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 
-public class ChatMessageData
+public class BitsMessageData
 {
     [JsonProperty("user_name")]
     public string UserName { get; set; }

@@ -1,0 +1,6 @@
+using Newtonsoft.Json;
+
+public class BitsMessage : EventBase {
+    [JsonProperty("data")]
+    public BitsMessageData Data { get; set; }
+}

@@ -1,6 +1,0 @@
-using Newtonsoft.Json;
-
-public class ChatMessageEnvelope : EventBase {
-    [JsonProperty("data")]
-    public ChatMessageData Data { get; set; }
-}
