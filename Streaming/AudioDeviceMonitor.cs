@@ -11,14 +11,14 @@ public class AudioDeviceMonitor : IMMNotificationClient
 
     private readonly MMDeviceEnumerator _enumerator;
 
-    public event EventHandler DeviceListChanged;
-    public event EventHandler DefaultDeviceChanged;
-    public event EventHandler<LabelledId> DeviceAdded;
+    public event EventHandler RenderDeviceListChanged;
+    public event EventHandler CaptureDeviceListChanged;
     public event EventHandler<LabelledId> RenderDeviceAdded;
-    public event EventHandler<LabelledId> DeviceRemoved;
+    public event EventHandler<LabelledId> CaptureDeviceAdded;
+    public event EventHandler<LabelledId> RenderDeviceRemoved;
     public event EventHandler<LabelledId> CaptureDeviceRemoved;
-    public event EventHandler<LabelledId> DeviceStateChanged;
-    public event EventHandler<LabelledId> DeviceStateUpdated;
+    public event EventHandler<LabelledId> RenderDeviceStateChanged;
+    public event EventHandler<LabelledId> CaptureDeviceStateChanged;
 
     public AudioDeviceMonitor()
     {
@@ -44,7 +44,7 @@ public class AudioDeviceMonitor : IMMNotificationClient
         {
             Label = "No audio",
             Identifier = Guid.Empty,
-            IsHidden = true,
+            IsActive = true,
 
         });
 
@@ -58,7 +58,7 @@ public class AudioDeviceMonitor : IMMNotificationClient
                 {
                     Label = device.FriendlyName,
                     Identifier = id,
-                    IsHidden = device.State == DeviceState.Active
+                    IsActive = device.State == DeviceState.Active
                 };
 
                 RenderDevices.Add(deviceData);
@@ -75,7 +75,7 @@ public class AudioDeviceMonitor : IMMNotificationClient
         {
             Label = "No audio",
             Identifier = Guid.Empty,
-            IsHidden = true,
+            IsActive = true,
 
         });
 
@@ -89,7 +89,7 @@ public class AudioDeviceMonitor : IMMNotificationClient
                 {
                     Label = device.FriendlyName,
                     Identifier = id,
-                    IsHidden = device.State == DeviceState.Active
+                    IsActive = device.State == DeviceState.Active
                 };
                 CaptureDevices.Add(deviceData);
             }
@@ -107,20 +107,20 @@ public class AudioDeviceMonitor : IMMNotificationClient
         {
             Label = device.FriendlyName,
             Identifier = id,
-            IsHidden = device.State == DeviceState.Active
+            IsActive = device.State == DeviceState.Active
         };
 
         if (device.DataFlow == DataFlow.Render)
         {
             RenderDevices.Add(deviceData);
-            DeviceAdded?.Invoke(this, deviceData);
-            DeviceListChanged?.Invoke(this, EventArgs.Empty);
+            RenderDeviceAdded?.Invoke(this, deviceData);
+            RenderDeviceListChanged?.Invoke(this, EventArgs.Empty);
         }
         else if (device.DataFlow == DataFlow.Capture)
         {
             CaptureDevices.Add(deviceData);
-            RenderDeviceAdded?.Invoke(this, deviceData);
-            DefaultDeviceChanged?.Invoke(this, EventArgs.Empty);
+            CaptureDeviceAdded?.Invoke(this, deviceData);
+            CaptureDeviceListChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 
@@ -139,14 +139,14 @@ public class AudioDeviceMonitor : IMMNotificationClient
         if (device.DataFlow == DataFlow.Render)
         {
             RenderDevices.Remove(deviceData);
-            DeviceRemoved?.Invoke(this, deviceData);
-            DeviceListChanged?.Invoke(this, EventArgs.Empty);
+            RenderDeviceRemoved?.Invoke(this, deviceData);
+            RenderDeviceListChanged?.Invoke(this, EventArgs.Empty);
         }
         else if (device.DataFlow == DataFlow.Capture)
         {
             CaptureDevices.Remove(deviceData);
             CaptureDeviceRemoved?.Invoke(this, deviceData);
-            DefaultDeviceChanged?.Invoke(this, EventArgs.Empty);
+            CaptureDeviceListChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 
@@ -161,8 +161,8 @@ public class AudioDeviceMonitor : IMMNotificationClient
             LabelledId renderingDevice = RenderDevices.FirstOrDefault(d => d.Identifier == id);
             if (renderingDevice != null)
             {
-                renderingDevice.IsHidden = newState == DeviceState.Active;
-                DeviceStateChanged?.Invoke(this, renderingDevice);
+                renderingDevice.IsActive = newState == DeviceState.Active;
+                RenderDeviceStateChanged?.Invoke(this, renderingDevice);
             }
             else
             {
@@ -170,20 +170,20 @@ public class AudioDeviceMonitor : IMMNotificationClient
                 {
                     Label = device.FriendlyName,
                     Identifier = id,
-                    IsHidden = device.State == DeviceState.Active
+                    IsActive = device.State == DeviceState.Active
                 };
                 RenderDevices.Add(deviceData);
-                DeviceAdded?.Invoke(this, deviceData);
+                RenderDeviceAdded?.Invoke(this, deviceData);
             }
-            DeviceListChanged?.Invoke(this, EventArgs.Empty);
+            RenderDeviceListChanged?.Invoke(this, EventArgs.Empty);
         }
         else if (device.DataFlow == DataFlow.Capture)
         {
             LabelledId captureDevice = CaptureDevices.FirstOrDefault(d => d.Identifier == id);
             if (captureDevice != null)
             {
-                captureDevice.IsHidden = newState == DeviceState.Active;
-                DeviceStateUpdated?.Invoke(this, captureDevice);
+                captureDevice.IsActive = newState == DeviceState.Active;
+                CaptureDeviceStateChanged?.Invoke(this, captureDevice);
             }
             else
             {
@@ -191,12 +191,12 @@ public class AudioDeviceMonitor : IMMNotificationClient
                 {
                     Label = device.FriendlyName,
                     Identifier = id,
-                    IsHidden = device.State == DeviceState.Active
+                    IsActive = device.State == DeviceState.Active
                 };
                 CaptureDevices.Add(deviceData);
-                RenderDeviceAdded?.Invoke(this, deviceData);
+                CaptureDeviceAdded?.Invoke(this, deviceData);
             }
-            DefaultDeviceChanged?.Invoke(this, EventArgs.Empty);
+            CaptureDeviceListChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 

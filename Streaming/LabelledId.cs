@@ -4,11 +4,11 @@ public class LabelledId
 {
     public string Label { get; set; }
     public Guid? Identifier { get; set; }
-    public bool IsHidden { get; set; }
+    public bool IsActive { get; set; }
 
     public override string ToString()
     {
-        return Concatenate(Label, IsHidden ? "" : " (Output)");
+        return Concatenate(Label, IsActive ? "" : " (Output)");
     }
 
     internal static string Concatenate(string first, string second)

@@ -14,7 +14,7 @@ public class AudioDeviceMonitorTests
         foreach (var (list, flow) in new[] { (monitor.RenderDevices, DataFlow.Render), (monitor.CaptureDevices, DataFlow.Capture) })
         {
             var first = list.First();
-            Assert.Equal(("No audio", Guid.Empty, true), (first.Label, first.Identifier.Value, first.IsHidden));
+            Assert.Equal(("No audio", Guid.Empty, true), (first.Label, first.Identifier.Value, first.IsActive));
             var endpoints = enumerator.EnumerateAudioEndPoints(flow, DeviceState.All).ToList();
             Assert.NotEmpty(endpoints);
             Assert.Equal(endpoints.Select(d => (d.FriendlyName, (Guid?)GuidOf(d.ID))), list.Skip(1).Select(d => (d.Label, d.Identifier)));
@@ -26,17 +26,17 @@ public class AudioDeviceMonitorTests
     {
         var monitor = new AudioDeviceMonitor();
         var raised = new List<string>();
-        monitor.DeviceAdded += (_, d) => raised.Add("DeviceAdded " + d.Label);
         monitor.RenderDeviceAdded += (_, d) => raised.Add("RenderDeviceAdded " + d.Label);
-        monitor.DeviceListChanged += (_, _) => raised.Add("DeviceListChanged");
-        monitor.DefaultDeviceChanged += (_, _) => raised.Add("DefaultDeviceChanged");
+        monitor.CaptureDeviceAdded += (_, d) => raised.Add("CaptureDeviceAdded " + d.Label);
+        monitor.RenderDeviceListChanged += (_, _) => raised.Add("RenderDeviceListChanged");
+        monitor.CaptureDeviceListChanged += (_, _) => raised.Add("CaptureDeviceListChanged");
 
         string headphones = MMDeviceEnumerator.AddEndpoint(DataFlow.Render, "Headphones");
         string headset = MMDeviceEnumerator.AddEndpoint(DataFlow.Capture, "Headset");
 
         Assert.Equal(GuidOf(headphones), monitor.RenderDevices.Last().Identifier);
         Assert.Equal(GuidOf(headset), monitor.CaptureDevices.Last().Identifier);
-        Assert.Equal(new[] { "DeviceAdded Headphones", "DeviceListChanged", "RenderDeviceAdded Headset", "DefaultDeviceChanged" }, raised);
+        Assert.Equal(new[] { "RenderDeviceAdded Headphones", "RenderDeviceListChanged", "CaptureDeviceAdded Headset", "CaptureDeviceListChanged" }, raised);
         MMDeviceEnumerator.RemoveEndpoint(headphones);
         MMDeviceEnumerator.RemoveEndpoint(headset);
     }
@@ -48,17 +48,17 @@ public class AudioDeviceMonitorTests
         string headset = MMDeviceEnumerator.AddEndpoint(DataFlow.Capture, "Headset");
         var monitor = new AudioDeviceMonitor();
         var raised = new List<string>();
-        monitor.DeviceRemoved += (_, d) => raised.Add("DeviceRemoved " + d.Label);
+        monitor.RenderDeviceRemoved += (_, d) => raised.Add("RenderDeviceRemoved " + d.Label);
         monitor.CaptureDeviceRemoved += (_, d) => raised.Add("CaptureDeviceRemoved " + d.Label);
-        monitor.DeviceListChanged += (_, _) => raised.Add("DeviceListChanged");
-        monitor.DefaultDeviceChanged += (_, _) => raised.Add("DefaultDeviceChanged");
+        monitor.RenderDeviceListChanged += (_, _) => raised.Add("RenderDeviceListChanged");
+        monitor.CaptureDeviceListChanged += (_, _) => raised.Add("CaptureDeviceListChanged");
 
         MMDeviceEnumerator.RemoveEndpoint(headphones);
         MMDeviceEnumerator.RemoveEndpoint(headset);
 
         Assert.DoesNotContain(monitor.RenderDevices, d => d.Identifier == GuidOf(headphones));
         Assert.DoesNotContain(monitor.CaptureDevices, d => d.Identifier == GuidOf(headset));
-        Assert.Equal(new[] { "DeviceRemoved Headphones", "DeviceListChanged", "CaptureDeviceRemoved Headset", "DefaultDeviceChanged" }, raised);
+        Assert.Equal(new[] { "RenderDeviceRemoved Headphones", "RenderDeviceListChanged", "CaptureDeviceRemoved Headset", "CaptureDeviceListChanged" }, raised);
     }
 
     [Fact]
@@ -68,29 +68,29 @@ public class AudioDeviceMonitorTests
         string headset = MMDeviceEnumerator.AddEndpoint(DataFlow.Capture, "Headset");
         var monitor = new AudioDeviceMonitor();
         var raised = new List<string>();
-        monitor.DeviceStateChanged += (_, d) => raised.Add("DeviceStateChanged " + d.Label);
-        monitor.DeviceStateUpdated += (_, d) => raised.Add("DeviceStateUpdated " + d.Label);
-        monitor.DeviceAdded += (_, d) => raised.Add("DeviceAdded " + d.Label);
-        monitor.DeviceListChanged += (_, _) => raised.Add("DeviceListChanged");
-        monitor.DefaultDeviceChanged += (_, _) => raised.Add("DefaultDeviceChanged");
+        monitor.RenderDeviceStateChanged += (_, d) => raised.Add("RenderDeviceStateChanged " + d.Label);
+        monitor.CaptureDeviceStateChanged += (_, d) => raised.Add("CaptureDeviceStateChanged " + d.Label);
+        monitor.RenderDeviceAdded += (_, d) => raised.Add("RenderDeviceAdded " + d.Label);
+        monitor.RenderDeviceListChanged += (_, _) => raised.Add("RenderDeviceListChanged");
+        monitor.CaptureDeviceListChanged += (_, _) => raised.Add("CaptureDeviceListChanged");
         var headphonesEntry = monitor.RenderDevices.Single(d => d.Identifier == GuidOf(headphones));
         var headsetEntry = monitor.CaptureDevices.Single(d => d.Identifier == GuidOf(headset));
-        Assert.True(headphonesEntry.IsHidden);
+        Assert.True(headphonesEntry.IsActive);
 
         MMDeviceEnumerator.SetEndpointState(headphones, DeviceState.Unplugged);
         MMDeviceEnumerator.SetEndpointState(headset, DeviceState.Disabled);
         monitor.RenderDevices.Remove(headphonesEntry);
         MMDeviceEnumerator.SetEndpointState(headphones, DeviceState.Active);
 
-        Assert.False(headsetEntry.IsHidden);
-        Assert.True(monitor.RenderDevices.Single(d => d.Identifier == GuidOf(headphones)).IsHidden);
+        Assert.False(headsetEntry.IsActive);
+        Assert.True(monitor.RenderDevices.Single(d => d.Identifier == GuidOf(headphones)).IsActive);
         Assert.Equal(new[]
         {
-            "DeviceStateChanged Headphones", "DeviceListChanged",
-            "DeviceStateUpdated Headset", "DefaultDeviceChanged",
-            "DeviceAdded Headphones", "DeviceListChanged"
+            "RenderDeviceStateChanged Headphones", "RenderDeviceListChanged",
+            "CaptureDeviceStateChanged Headset", "CaptureDeviceListChanged",
+            "RenderDeviceAdded Headphones", "RenderDeviceListChanged"
         }, raised);
-        Assert.False(headphonesEntry.IsHidden);
+        Assert.False(headphonesEntry.IsActive);
         MMDeviceEnumerator.RemoveEndpoint(headphones);
         MMDeviceEnumerator.RemoveEndpoint(headset);
     }

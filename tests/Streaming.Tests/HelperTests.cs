@@ -50,7 +50,7 @@ public class HelperTests
     public void LabelledIdMarksVisibleOutputs()
     {
         Assert.Equal("Speakers (Output)", new LabelledId { Label = "Speakers" }.ToString());
-        Assert.Equal("No audio", new LabelledId { Label = "No audio", IsHidden = true }.ToString());
+        Assert.Equal("No audio", new LabelledId { Label = "No audio", IsActive = true }.ToString());
     }
 
     [Fact]
