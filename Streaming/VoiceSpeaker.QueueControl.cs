@@ -48,8 +48,8 @@ public partial class VoiceSpeaker
 
     public void Pause()
     {
-        idleSignal.Set();
-        if (!IsPaused)
+        pauseSignal.Set();
+        if (!IsSpeaking)
         {
             SetState(State.Paused);
         }
@@ -57,9 +57,9 @@ public partial class VoiceSpeaker
 
     public void Resume()
     {
-        if (!idleSignal.IsSet) return;
-        idleSignal.Reset();
-        if (!IsPaused)
+        if (!pauseSignal.IsSet) return;
+        pauseSignal.Reset();
+        if (!IsSpeaking)
         {
             SetState(State.Waiting);
         }
@@ -88,7 +88,7 @@ public partial class VoiceSpeaker
     public StatusFlags RemoveMatching(Func<SpeechItem, bool> predicate)
     {
         StatusFlags result = new StatusFlags();
-        bool pausePrior = idleSignal.IsSet;
+        bool pausePrior = pauseSignal.IsSet;
         if (!pausePrior) Pause();
 
         foreach (var speechItem in pending)

@@ -40,7 +40,7 @@ public partial class VoiceSpeaker
     {
         PrintLine(ConcatStrings(voiceType.ToString(), ""));
         SetState(State.Speaking);
-        OpenGate(pauseSignal);
+        OpenGate(speakingSignal);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -48,15 +48,15 @@ public partial class VoiceSpeaker
     {
         PrintLine(ConcatStrings(voiceType.ToString(), ""));
         speakingCompletedHandler?.Invoke(this, currentRequest);
-        SetState(IsIdle ? State.Paused : State.Waiting);
-        CloseGate(pauseSignal);
+        SetState(IsPaused ? State.Paused : State.Waiting);
+        CloseGate(speakingSignal);
     }
 
     ~VoiceSpeaker()
     {
     }
 
-    private bool HasEngines
+    private bool IsAnyEngineSpeaking
     {
         get
         {
@@ -68,7 +68,7 @@ public partial class VoiceSpeaker
     {
         while (!cancelSource.IsCancellationRequested)
         {
-            if (idleSignal.IsSet || !pending.TryDequeue(out SpeechItem item))
+            if (pauseSignal.IsSet || !pending.TryDequeue(out SpeechItem item))
             {
                 await Task.Delay(20);
                 continue;

@@ -18,8 +18,8 @@ public partial class VoiceSpeaker
     private readonly CancellationTokenSource cancellationSource;
     private SpeechItem currentRequest;
     private State state;
-    private readonly ManualResetEventSlim idleSignal;
     private readonly ManualResetEventSlim pauseSignal;
+    private readonly ManualResetEventSlim speakingSignal;
 
     private EventHandler<SpeechItem> queuedHandler;
     private EventHandler<SpeechItem> speakingCompletedHandler;
@@ -64,8 +64,8 @@ public partial class VoiceSpeaker
         remove { Unsubscribe(ref stateChangedHandler, value); }
     }
 
-    public bool IsIdle => idleSignal.IsSet;
     public bool IsPaused => pauseSignal.IsSet;
+    public bool IsSpeaking => speakingSignal.IsSet;
 
     public List<VoiceType> VoiceTypes => activeVoices.Keys.ToList();
     private readonly Dictionary<VoiceType, ISpeechEngine> activeVoices = new Dictionary<VoiceType, ISpeechEngine>();
@@ -75,8 +75,8 @@ public partial class VoiceSpeaker
         random = new Random(DateTime.Now.Millisecond);
         voices = new List<VoiceDescriptor>();
         pending = new ConcurrentQueue<SpeechItem>();
-        idleSignal = new ManualResetEventSlim(false);
         pauseSignal = new ManualResetEventSlim(false);
+        speakingSignal = new ManualResetEventSlim(false);
         cancellationSource = new CancellationTokenSource();
         worker = new Thread(ProcessQueueAsync);
         worker.Start();
