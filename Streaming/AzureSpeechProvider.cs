@@ -134,7 +134,7 @@ internal class AzureSpeechProvider : SpeechPlayer
                 item.AudioFormat = waveFormat;
                 item.AudioData = audioBytes;
                 bufferedWaveProvider.AddSamples(memoryStream.GetBuffer(), 0, (int)memoryStream.Length);
-                PlayOnDefaultDevice(bufferedWaveProvider, VoiceType.MicrosoftAzure, item.GroupId, item.Volume);
+                PlayOnDefaultDevice(bufferedWaveProvider, VoiceType.MicrosoftAzure, item.DeviceId, item.Volume);
             }
         }
     }

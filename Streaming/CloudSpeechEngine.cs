@@ -124,7 +124,7 @@ internal class CloudSpeechEngine : SpeechPlayer
 
         waveProvide.AddSamples(buffer.GetBuffer(), 0, (int) buffer.Length);
 
-        PlayOnDefaultDevice(waveProvide, VoiceType.CereVoiceCloud, input.GroupId, input.Volume);
+        PlayOnDefaultDevice(waveProvide, VoiceType.CereVoiceCloud, input.DeviceId, input.Volume);
         buffer.Dispose();
     }
 }

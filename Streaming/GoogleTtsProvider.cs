@@ -116,7 +116,7 @@ internal class GoogleTtsProvider : SpeechPlayer
             provider.BufferLength = (int)ms.Length;
             provider.AddSamples(bytes, 0, (int)ms.Length);
 
-            PlayOnDefaultDevice(provider, VoiceType.Google, item.GroupId, item.Volume);
+            PlayOnDefaultDevice(provider, VoiceType.Google, item.DeviceId, item.Volume);
         }
     }
 }

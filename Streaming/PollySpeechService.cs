@@ -125,7 +125,7 @@ internal class PollySpeechService : SpeechPlayer
                 waveProvider.AddSamples(memoryStream.GetBuffer(), 0, (int)memoryStream.Length);
                 speakRequest.AudioFormat = waveFormat;
                 speakRequest.AudioData = audioData;
-                PlayOnDefaultDevice(waveProvider, VoiceType.AmazonPolly, speakRequest.GroupId, speakRequest.Volume);
+                PlayOnDefaultDevice(waveProvider, VoiceType.AmazonPolly, speakRequest.DeviceId, speakRequest.Volume);
             }
         }
     }

@@ -122,7 +122,7 @@ internal class SapiVoiceProvider : SpeechPlayer
 
         Voice.AudioFormat = WaveObj;
         Voice.AudioData = bytes;
-        PlayOnDefaultDevice(PlayThisSound, VoiceType.SAPI5, Voice.GroupId, Voice.Volume);
+        PlayOnDefaultDevice(PlayThisSound, VoiceType.SAPI5, Voice.DeviceId, Voice.Volume);
     }
 
     internal static SpeechSynthesizer CreateSynthesizer()

@@ -10,7 +10,7 @@ public class SpeechItem
 
     public DateTime CreatedAt { get; private set; }
     public Guid Id { get; private set; }
-    public Guid? GroupId { get; set; }
+    public Guid? DeviceId { get; set; }
     public string Text { get; set; }
     public string Label { get; set; }
     public string VoiceName => Voice_.Name;
@@ -19,31 +19,31 @@ public class SpeechItem
     public double Rate { get; set; }
     public float Volume { get; set; }
     public double Pitch { get; set; }
-    public bool IsEnabled { get; set; }
+    public bool IsSsml { get; set; }
     public string Filename { get; set; }
-    public object TranscriptionsStream { get; set; }
+    public object UserData { get; set; }
     public int Priority { get; set; }
     public int MaximumWaitingStreamQueueCount { get; set; }
     public int MarkupLength { get; set; }
     public int TextOffset { get; set; }
     public string ErrorMessage { get; set; }
-    internal bool IsCached { get; set; }
+    internal bool IsCancelled { get; set; }
     public NAudio.Wave.WaveFormat AudioFormat { get; set; }
     public byte[] AudioData { get; set; }
 
     public SpeechItem(
-        string text, bool isEnabled, VoiceDescriptor voice, double rate = 1.0, float volume = 1.0f, double pitch = 1.0, Guid? groupId = null, object transcriptionsStream = null)
+        string text, bool isSsml, VoiceDescriptor voice, double rate = 1.0, float volume = 1.0f, double pitch = 1.0, Guid? deviceId = null, object userData = null)
     {
         Text = text;
         Id = Guid.NewGuid();
-        GroupId = groupId;
-        IsEnabled = isEnabled;
+        DeviceId = deviceId;
+        IsSsml = isSsml;
         Voice_ = voice;
         Rate = rate;
         Volume = volume;
         Pitch = pitch;
         CreatedAt = DateTime.UtcNow;
-        TranscriptionsStream = transcriptionsStream;
+        UserData = userData;
     }
 
     public override string ToString()
@@ -55,6 +55,6 @@ public class SpeechItem
             Rate,
             Volume,
             Pitch,
-            IsEnabled ? Methods.Constant(StringConstant.TEXT_TRUE) : "");
+            IsSsml ? Methods.Constant(StringConstant.TEXT_TRUE) : "");
     }
 }

@@ -54,7 +54,7 @@ internal class TtsMonsterSpeaker : SpeechPlayer
         item.AudioData = buffer;
         PlayOnDefaultDevice(provider,
             VoiceType.TtsMonster,
-            item.GroupId,
+            item.DeviceId,
             item.Volume);
         stream.Dispose();
     }

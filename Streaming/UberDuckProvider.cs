@@ -57,7 +57,7 @@ internal class UberDuckProvider : SpeechPlayer
         bufferedWaveProvider.AddSamples(di, 0, (int)stream.Length);
         dto.AudioFormat = waveFormat;
         dto.AudioData = di;
-        base.PlayOnDefaultDevice(bufferedWaveProvider, VoiceType.UberDuck, dto.GroupId, dto.Volume);
+        base.PlayOnDefaultDevice(bufferedWaveProvider, VoiceType.UberDuck, dto.DeviceId, dto.Volume);
         stream.Dispose();
     }
 

@@ -17,7 +17,7 @@ public class VoiceDescriptor
     public VoiceType Provider { get; set; }
     public object Source { get; set; }
     public string Detail { get; set; }
-    public bool IsDefault { get; set; }
+    public bool IsDisabled { get; set; }
 
     public VoiceDescriptor(System.Speech.Synthesis.VoiceInfo voice)
     {

@@ -46,7 +46,7 @@ public partial class VoiceSpeaker
     }
     async Task PlayVoiceAsync(SpeechItem item)
     {
-        if (item.IsCached)
+        if (item.IsCancelled)
         {
             cancelledHandler?.Invoke(this, item);
             return;

@@ -6,16 +6,16 @@ using Speaker.Models;
 
 public partial class VoiceSpeaker
 {
-    public ItemScale GetRandomProfile(double volume = 1d, double speed = 1d)
+    public VoiceProfile GetRandomProfile(double volume = 1d, double speed = 1d)
     {
         VoiceDescriptor voice = FindVoice(string.Empty, true);
 
         RandomizeParameters(true, voice.Provider, ref volume, ref speed);
 
-        return new ItemScale(voice, volume, 1d, speed);
+        return new VoiceProfile(voice, volume, 1d, speed);
     }
 
-    public void Speak(string text, string voiceName, double volume = 1d, float pitch = 1f, double speed = 1d, Guid? callbackId = null, object userSpeakData = null)
+    public void Speak(string text, string voiceName, double volume = 1d, float pitch = 1f, double speed = 1d, Guid? deviceId = null, object userSpeakData = null)
     {
         bool isSsml = string.Equals("SSML", voiceName, StringComparison.OrdinalIgnoreCase);
         VoiceDescriptor voice = FindVoice(voiceName, isSsml);
@@ -23,7 +23,7 @@ public partial class VoiceSpeaker
             RandomizeParameters(isSsml, voice.Provider, ref volume, ref speed);
         text = text.Replace("\"", "");
         text = text.Replace("'", "");
-        SpeechItem speechItem = new SpeechItem(text, isSsml, voice, volume, pitch, speed, callbackId, userSpeakData);
+        SpeechItem speechItem = new SpeechItem(text, isSsml, voice, volume, pitch, speed, deviceId, userSpeakData);
 
         QueueSpeech(speechItem);
     }
@@ -95,16 +95,16 @@ public partial class VoiceSpeaker
         {
             if (predicate(speechItem))
             {
-                speechItem.IsCached = true;
-                result.IsActive = true;
-                result.Priority++;
+                speechItem.IsCancelled = true;
+                result.HasCancelledPending = true;
+                result.CancelledCount++;
             }
         }
 
         if (predicate(currentRequest))
         {
             StopAllVoices();
-            result.IsReady = true;
+            result.IsCurrentStopped = true;
         }
 
         if (!pausePrior) Resume();
@@ -132,7 +132,7 @@ public partial class VoiceSpeaker
 
     private VoiceDescriptor SelectAvailableVoice()
     {
-        return ListExtensions.RandomElement(voices.Where(x => !x.IsDefault));
+        return ListExtensions.RandomElement(voices.Where(x => !x.IsDisabled));
     }
 
     private void RandomizeParameters(bool isSsml, VoiceType voiceType, ref double volume, ref double speed)

@@ -111,7 +111,7 @@ public partial class VoiceSpeaker
 
     public void ResetVoices()
     {
-        voices.ForEach(voice => voice.IsDefault = false);
+        voices.ForEach(voice => voice.IsDisabled = false);
     }
 
     public bool SelectVoiceByName(string name)
@@ -119,7 +119,7 @@ public partial class VoiceSpeaker
         VoiceDescriptor voice = voices.FirstOrDefault(item => item.Name == name);
         if (voice != null)
         {
-            voice.IsDefault = true;
+            voice.IsDisabled = true;
             return true;
         }
         return false;
@@ -133,7 +133,7 @@ public partial class VoiceSpeaker
         }
         foreach (VoiceDescriptor item in voices.Where(voice => voice.Detail == id))
         {
-            item.IsDefault = true;
+            item.IsDisabled = true;
         }
         return true;
     }
@@ -153,14 +153,14 @@ public partial class VoiceSpeaker
         {
             foreach (VoiceDescriptor item3 in voices.Where(voice => voice.Detail == item2))
             {
-                item3.IsDefault = true;
+                item3.IsDisabled = true;
             }
         }
     }
 
     public List<VoiceDescriptor> GetDisabledVoices()
     {
-        return voices.Where(voice => voice.IsDefault).ToList();
+        return voices.Where(voice => voice.IsDisabled).ToList();
     }
 
     public void QueueSpeech(SpeechItem item)

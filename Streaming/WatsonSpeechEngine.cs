@@ -122,6 +122,6 @@ class WatsonSpeechEngine : SpeechPlayer {
         textToSpeak.AudioFormat = waveFormat;
         textToSpeak.AudioData = audio;
 
-        PlayOnDefaultDevice(bufferedWaveProvider, Speaker.Enums.VoiceType.Watson, textToSpeak.GroupId, textToSpeak.Volume);
+        PlayOnDefaultDevice(bufferedWaveProvider, Speaker.Enums.VoiceType.Watson, textToSpeak.DeviceId, textToSpeak.Volume);
     }
 }

@@ -97,7 +97,7 @@ internal class WelderiaCloudSpeaker : SpeechPlayer
 
         waveBuffer.AddSamples(outData, 0, (int)outputStream.Length);
 
-        PlayOnDefaultDevice(waveBuffer, VoiceType.WelderiaCloud, request.GroupId, request.Volume);
+        PlayOnDefaultDevice(waveBuffer, VoiceType.WelderiaCloud, request.DeviceId, request.Volume);
 
         outputStream.Dispose();
     }

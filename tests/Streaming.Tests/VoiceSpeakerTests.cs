@@ -210,9 +210,9 @@ public class VoiceSpeakerTests : IAsyncLifetime
         Say("drop me");
         Say("keep me");
         var result = speaker.RemoveMatching(item => item?.Text == "drop me");
-        Assert.True(result.IsActive);
-        Assert.Equal(1, result.Priority);
-        Assert.False(result.IsReady);
+        Assert.True(result.HasCancelledPending);
+        Assert.Equal(1, result.CancelledCount);
+        Assert.False(result.IsCurrentStopped);
         speaker.Resume();
 
         var all = events.WaitFor("Completed keep me");
@@ -228,7 +228,7 @@ public class VoiceSpeakerTests : IAsyncLifetime
         string text = "a long line that would take the audio device a good while to play to its very end";
         speaker.Speak(text, voice);
         AudioDevice.WaitForPlayback(before);
-        Assert.False(speaker.RemoveMatching(item => item.Text == "other").IsReady);
+        Assert.False(speaker.RemoveMatching(item => item.Text == "other").IsCurrentStopped);
         Assert.Equal(State.Speaking, speaker.GetState());
         Assert.False(speaker.TryCancelCurrent(item => item.Text == "other"));
         Assert.True(speaker.TryCancelCurrent(item => item.Text == text));
@@ -288,12 +288,12 @@ public class VoiceSpeakerTests : IAsyncLifetime
         var names = speaker.GetVoices().Select(v => v.Name).Where(n => n != voice).ToList();
         speaker.SelectVoices(names);
 
-        Assert.Equal(voice, speaker.GetRandomProfile().SourceName);
+        Assert.Equal(voice, speaker.GetRandomProfile().VoiceName);
         speaker.Pause();
         speaker.Speak("random", "SSML");
         var item = Assert.Single(speaker.GetPendingUtterances());
         Assert.Equal(voice, item.VoiceName);
-        Assert.True(item.IsEnabled);
+        Assert.True(item.IsSsml);
         Assert.InRange(item.Rate, -2d, 2d);
         // A volume and speed of the caller's own are kept (the item holds them as Rate and Pitch).
         speaker.Speak("chosen", "SSML", 0.5, 1f, 3d);

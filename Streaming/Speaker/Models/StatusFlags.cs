@@ -3,26 +3,26 @@ namespace Speaker.Models
 {
   public class StatusFlags
   {
-    private bool isReady;
-    private bool isActive;
-    private int priority;
+    private bool isCurrentStopped;
+    private bool hasCancelledPending;
+    private int cancelledCount;
 
-    public bool IsReady
+    public bool IsCurrentStopped
     {
-      get => this.isReady;
-      set => this.isReady = value;
+      get => this.isCurrentStopped;
+      set => this.isCurrentStopped = value;
     }
 
-    public bool IsActive
+    public bool HasCancelledPending
     {
-      get => this.isActive;
-      set => this.isActive = value;
+      get => this.hasCancelledPending;
+      set => this.hasCancelledPending = value;
     }
 
-    public int Priority
+    public int CancelledCount
     {
-      get => this.priority;
-      set => this.priority = value;
+      get => this.cancelledCount;
+      set => this.cancelledCount = value;
     }
   }
 }
