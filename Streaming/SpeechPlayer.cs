@@ -16,7 +16,7 @@ internal abstract class SpeechPlayer : ISpeechEngine
 {
 
     public event EventHandler<VoiceType> VoiceStart;
-    public event EventHandler<VoiceType> VoiceUpdated;
+    public event EventHandler<VoiceType> VoiceCompleted;
 
     internal readonly ManualResetEventSlim _waitForPlaybackStopped;
     protected VoiceType CurrentVoice;
@@ -35,18 +35,18 @@ internal abstract class SpeechPlayer : ISpeechEngine
         return _waitForPlaybackStopped.IsSet;
     }
 
-    protected virtual void OnVoiceChanged(VoiceType voice)
+    protected virtual void OnVoiceStarted(VoiceType voice)
     {
         VoiceStart?.Invoke(this, voice);
 
         _waitForPlaybackStopped.Set();
     }
 
-    protected virtual void OnVoiceUpdated(VoiceType voice)
+    protected virtual void OnVoiceCompleted(VoiceType voice)
     {
         _waitForPlaybackStopped.Reset();
 
-        VoiceUpdated?.Invoke(this, voice);
+        VoiceCompleted?.Invoke(this, voice);
     }
 
 
@@ -55,7 +55,7 @@ internal abstract class SpeechPlayer : ISpeechEngine
         Output.PlaybackStopped -= PlaybackStopped;
         Output.Dispose();
         Output = null;
-        OnVoiceUpdated(CurrentVoice);
+        OnVoiceCompleted(CurrentVoice);
         ReadySignal.Set();
     }
 
@@ -81,7 +81,7 @@ internal abstract class SpeechPlayer : ISpeechEngine
         Output.Init(volumeSampleProvider);
         ReadySignal.Reset();
         Output.Play();
-        OnVoiceChanged(voice);
+        OnVoiceStarted(voice);
         ReadySignal.WaitOne();
     }
 

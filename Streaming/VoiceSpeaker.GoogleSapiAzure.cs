@@ -16,7 +16,7 @@ public partial class VoiceSpeaker
 
         var playVoiceGoogle = new GoogleTtsProvider(apiKey);
         playVoiceGoogle.VoiceStart += OnVoiceStarted;
-        playVoiceGoogle.VoiceUpdated += OnVoiceCompleted;
+        playVoiceGoogle.VoiceCompleted += OnVoiceCompleted;
         activeVoices.Add(VoiceType.Google, playVoiceGoogle);
 
         try
@@ -29,7 +29,7 @@ public partial class VoiceSpeaker
             Log.Error(ex.Status.ToString());
             activeVoices.Remove(VoiceType.Google);
             playVoiceGoogle.VoiceStart -= OnVoiceStarted;
-            playVoiceGoogle.VoiceUpdated -= OnVoiceCompleted;
+            playVoiceGoogle.VoiceCompleted -= OnVoiceCompleted;
             return false;
         }
 
@@ -50,7 +50,7 @@ public partial class VoiceSpeaker
 
         var playVoiceSystem = new SapiVoiceProvider();
         playVoiceSystem.VoiceStart += OnVoiceStarted;
-        playVoiceSystem.VoiceUpdated += OnVoiceCompleted;
+        playVoiceSystem.VoiceCompleted += OnVoiceCompleted;
         activeVoices.Add(voiceType, playVoiceSystem);
 
         await RefreshVoicesAsync();
@@ -66,7 +66,7 @@ public partial class VoiceSpeaker
 
         var playVoiceMicrosoft = new AzureSpeechProvider(credential, endpoint);
         playVoiceMicrosoft.VoiceStart += OnVoiceStarted;
-        playVoiceMicrosoft.VoiceUpdated += OnVoiceCompleted;
+        playVoiceMicrosoft.VoiceCompleted += OnVoiceCompleted;
         activeVoices.Add(VoiceType.MicrosoftAzure, playVoiceMicrosoft);
 
         try
@@ -78,7 +78,7 @@ public partial class VoiceSpeaker
             Log.Error(ex, "Speaker. Error Init Microsoft.");
             activeVoices.Remove(VoiceType.MicrosoftAzure);
             playVoiceMicrosoft.VoiceStart -= OnVoiceStarted;
-            playVoiceMicrosoft.VoiceUpdated -= OnVoiceCompleted;
+            playVoiceMicrosoft.VoiceCompleted -= OnVoiceCompleted;
             return false;
         }
 

@@ -15,7 +15,7 @@ public partial class VoiceSpeaker
 		}
 		PollySpeechService amazonPolly = new PollySpeechService(accessKeyId, secretAccessKey);
 		amazonPolly.VoiceStart += new EventHandler<VoiceType>(this.OnVoiceStarted);
-		amazonPolly.VoiceUpdated += new EventHandler<VoiceType>(this.OnVoiceCompleted);
+		amazonPolly.VoiceCompleted += new EventHandler<VoiceType>(this.OnVoiceCompleted);
 		this.activeVoices.Add(VoiceType.AmazonPolly, amazonPolly);
 		try
 		{
@@ -26,7 +26,7 @@ public partial class VoiceSpeaker
 			Log.Error(ex, Module.s<string>(-812287468));
 			this.activeVoices.Remove(VoiceType.AmazonPolly);
 			amazonPolly.VoiceStart -= new EventHandler<VoiceType>(this.OnVoiceStarted);
-			amazonPolly.VoiceUpdated -= new EventHandler<VoiceType>(this.OnVoiceCompleted);
+			amazonPolly.VoiceCompleted -= new EventHandler<VoiceType>(this.OnVoiceCompleted);
 			return false;
 		}
 		return true;
@@ -40,7 +40,7 @@ public partial class VoiceSpeaker
 		}
 		WelderiaCloudSpeaker welderiaCloudSpeaker = new WelderiaCloudSpeaker(apiUser, apiKey);
 		welderiaCloudSpeaker.VoiceStart += new EventHandler<VoiceType>(this.OnVoiceStarted);
-		welderiaCloudSpeaker.VoiceUpdated += new EventHandler<VoiceType>(this.OnVoiceCompleted);
+		welderiaCloudSpeaker.VoiceCompleted += new EventHandler<VoiceType>(this.OnVoiceCompleted);
 		activeVoices.Add(VoiceType.WelderiaCloud, welderiaCloudSpeaker);
 		try
 		{
@@ -52,7 +52,7 @@ public partial class VoiceSpeaker
 			Log.Error(ex, Module.o<string>(1273990071));
 			activeVoices.Remove(VoiceType.WelderiaCloud);
 			welderiaCloudSpeaker.VoiceStart -= new EventHandler<VoiceType>(this.OnVoiceStarted);
-			welderiaCloudSpeaker.VoiceUpdated -= new EventHandler<VoiceType>(this.OnVoiceCompleted);
+			welderiaCloudSpeaker.VoiceCompleted -= new EventHandler<VoiceType>(this.OnVoiceCompleted);
 			return false;
 		}
 		return true;
@@ -65,7 +65,7 @@ public partial class VoiceSpeaker
 		}
 		CloudSpeechEngine cloudSpeechEngine = new CloudSpeechEngine(apiUser, apiKey);
 		cloudSpeechEngine.VoiceStart += new EventHandler<VoiceType>(this.OnVoiceStarted);
-		cloudSpeechEngine.VoiceUpdated += new EventHandler<VoiceType>(this.OnVoiceCompleted);
+		cloudSpeechEngine.VoiceCompleted += new EventHandler<VoiceType>(this.OnVoiceCompleted);
 		activeVoices.Add(VoiceType.CereVoiceCloud, cloudSpeechEngine);
 		try
 		{
@@ -77,7 +77,7 @@ public partial class VoiceSpeaker
 			Log.Error(ex, Module.o<string>(-497260611));
 			activeVoices.Remove(VoiceType.CereVoiceCloud);
 			cloudSpeechEngine.VoiceStart -= new EventHandler<VoiceType>(this.OnVoiceStarted);
-			cloudSpeechEngine.VoiceUpdated -= new EventHandler<VoiceType>(this.OnVoiceCompleted);
+			cloudSpeechEngine.VoiceCompleted -= new EventHandler<VoiceType>(this.OnVoiceCompleted);
 			return false;
 		}
 		return true;

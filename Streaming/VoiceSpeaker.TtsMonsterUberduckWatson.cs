@@ -15,7 +15,7 @@ public partial class VoiceSpeaker
 		}
 		TtsMonsterSpeaker engine = new TtsMonsterSpeaker(endpoint, apiKey);
 		engine.VoiceStart += OnVoiceStarted;
-		engine.VoiceUpdated += OnVoiceCompleted;
+		engine.VoiceCompleted += OnVoiceCompleted;
 		activeVoices.Add(Speaker.Enums.VoiceType.TtsMonster, engine);
 		try
 		{
@@ -26,7 +26,7 @@ public partial class VoiceSpeaker
 			Log.Error(ex, Module.s<string>(1774634189));
 			activeVoices.Remove(Speaker.Enums.VoiceType.TtsMonster);
 			engine.VoiceStart -= OnVoiceStarted;
-			engine.VoiceUpdated -= OnVoiceCompleted;
+			engine.VoiceCompleted -= OnVoiceCompleted;
 			return false;
 		}
 		return true;
@@ -40,7 +40,7 @@ public partial class VoiceSpeaker
 		}
 		UberDuckProvider engine = new UberDuckProvider(endpoint, apiKey, timeout);
 		engine.VoiceStart += OnVoiceStarted;
-		engine.VoiceUpdated += OnVoiceCompleted;
+		engine.VoiceCompleted += OnVoiceCompleted;
 		activeVoices.Add(Speaker.Enums.VoiceType.UberDuck, engine);
 		try
 		{
@@ -51,7 +51,7 @@ public partial class VoiceSpeaker
 			Log.Error(ex, Module.r<string>(1872968330));
 			activeVoices.Remove(Speaker.Enums.VoiceType.UberDuck);
 			engine.VoiceStart -= OnVoiceStarted;
-			engine.VoiceUpdated -= OnVoiceCompleted;
+			engine.VoiceCompleted -= OnVoiceCompleted;
 			return false;
 		}
 		return true;
@@ -65,7 +65,7 @@ public partial class VoiceSpeaker
 		}
 		WatsonSpeechEngine engine = new WatsonSpeechEngine(apiKey);
 		engine.VoiceStart += OnVoiceStarted;
-		engine.VoiceUpdated += OnVoiceCompleted;
+		engine.VoiceCompleted += OnVoiceCompleted;
 		activeVoices.Add(Speaker.Enums.VoiceType.Watson, engine);
 		try
 		{
@@ -76,7 +76,7 @@ public partial class VoiceSpeaker
 			Log.Error(ex, Module.q<string>(919138085));
 			activeVoices.Remove(Speaker.Enums.VoiceType.Watson);
 			engine.VoiceStart -= OnVoiceStarted;
-			engine.VoiceUpdated -= OnVoiceCompleted;
+			engine.VoiceCompleted -= OnVoiceCompleted;
 			return false;
 		}
 		return true;
