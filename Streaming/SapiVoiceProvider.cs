@@ -55,11 +55,11 @@ internal class SapiVoiceProvider : SpeechPlayer
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public override void Speak(SpeechItem Voice)
+    public override void Speak(SpeechItem item)
     {
         InstalledVoice voice = voices.First(delegate(InstalledVoice _)
         {
-            return _.VoiceInfo.Name.Equals(Voice.VoiceName, StringComparison.OrdinalIgnoreCase);
+            return _.VoiceInfo.Name.Equals(item.VoiceName, StringComparison.OrdinalIgnoreCase);
         });
 
         try
@@ -68,16 +68,16 @@ internal class SapiVoiceProvider : SpeechPlayer
         }
         catch (Exception)
         {
-            throw CreateRangeException(ConcatText("voice: ", Voice.VoiceName));
+            throw CreateRangeException(ConcatText("voice: ", item.VoiceName));
         }
 
         // Set the speaking rate using the Rate property
-        SetRate(_synth, (int)Voice.Pitch);
+        SetRate(_synth, (int)item.Pitch);
 
         // Set the speaking volume using the Volume property
         SetVolume(_synth, 100);
 
-        var lastWord = TextExtensions.LastWord(Voice.Text);
+        var lastWord = TextExtensions.LastWord(item.Text);
 
         // Create an SSML document as a string
         var s = CreateStringBuilder();
@@ -88,17 +88,17 @@ internal class SapiVoiceProvider : SpeechPlayer
         AppendText(s, FormatText("<speak version=\"1.0\" xmlns=\"http://www.w3.org/2001/10/synthesis\" xml:lang=\"{0}\">", VoiceCultureInfo));
 
         // Add name as a bookmark at the beginning of the message
-        AppendText(s, ConcatThree("<bookmark mark=\"Name\"/>", VoiceGroups[Math.Clamp((int)Voice.Rate + 2, 0, VoiceGroups.Count - 1)], " foo"));
+        AppendText(s, ConcatThree("<bookmark mark=\"Name\"/>", VoiceGroups[Math.Clamp((int)item.Rate + 2, 0, VoiceGroups.Count - 1)], " foo"));
 
-        Voice.TextOffset = GetBuilderLength(s);
+        item.TextOffset = GetBuilderLength(s);
 
         // Append additional SSML for the message
         AppendText(s, SecurityElement.Escape(lastWord));
         AppendText(s, "");
         AppendText(s, "</speak>");
 
-        Voice.Label = ToText(s);
-        Voice.Priority = GetTextLength(Voice.Text);
+        item.Label = ToText(s);
+        item.Priority = GetTextLength(item.Text);
 
         using MemoryStream outputStream = CreateMemoryStream();
 
@@ -120,9 +120,9 @@ internal class SapiVoiceProvider : SpeechPlayer
 
         AddSamples(PlayThisSound, bytes, 0, bytes.Length);
 
-        Voice.AudioFormat = WaveObj;
-        Voice.AudioData = bytes;
-        PlayOnDefaultDevice(PlayThisSound, VoiceType.SAPI5, Voice.DeviceId, Voice.Volume);
+        item.AudioFormat = WaveObj;
+        item.AudioData = bytes;
+        PlayOnDefaultDevice(PlayThisSound, VoiceType.SAPI5, item.DeviceId, item.Volume);
     }
 
     internal static SpeechSynthesizer CreateSynthesizer()
@@ -130,49 +130,49 @@ internal class SapiVoiceProvider : SpeechPlayer
         return new SpeechSynthesizer();
     }
 
-    internal static void ConfigureDefaultOutput(SpeechSynthesizer b)
+    internal static void ConfigureDefaultOutput(SpeechSynthesizer synth)
     {
-        b.SetOutputToDefaultAudioDevice();
+        synth.SetOutputToDefaultAudioDevice();
     }
 
-    internal static System.Collections.ObjectModel.ReadOnlyCollection<InstalledVoice> LoadInstalledVoices(SpeechSynthesizer b)
+    internal static System.Collections.ObjectModel.ReadOnlyCollection<InstalledVoice> LoadInstalledVoices(SpeechSynthesizer synth)
     {
-        return b.GetInstalledVoices();
+        return synth.GetInstalledVoices();
     }
 
-    internal static System.Speech.Synthesis.VoiceInfo GetVoiceInfo(InstalledVoice b)
+    internal static System.Speech.Synthesis.VoiceInfo GetVoiceInfo(InstalledVoice voice)
     {
-        return b.VoiceInfo;
+        return voice.VoiceInfo;
     }
 
-    internal static string GetVoiceName(System.Speech.Synthesis.VoiceInfo b)
+    internal static string GetVoiceName(System.Speech.Synthesis.VoiceInfo info)
     {
-        return b.Name;
+        return info.Name;
     }
 
-    internal static void SelectVoiceByName(SpeechSynthesizer b, string @as)
+    internal static void SelectVoiceByName(SpeechSynthesizer synth, string name)
     {
-        b.SelectVoice(@as);
+        synth.SelectVoice(name);
     }
 
-    internal static string ConcatText(string b, string @as)
+    internal static string ConcatText(string first, string second)
     {
-        return b + @as;
+        return first + second;
     }
 
-    internal static ArgumentOutOfRangeException CreateRangeException(string b)
+    internal static ArgumentOutOfRangeException CreateRangeException(string message)
     {
-        return new ArgumentOutOfRangeException(b);
+        return new ArgumentOutOfRangeException(message);
     }
 
-    internal static void SetRate(SpeechSynthesizer b, int @as)
+    internal static void SetRate(SpeechSynthesizer synth, int rate)
     {
-        b.Rate = @as;
+        synth.Rate = rate;
     }
 
-    internal static void SetVolume(SpeechSynthesizer b, int @as)
+    internal static void SetVolume(SpeechSynthesizer synth, int volume)
     {
-        b.Volume = @as;
+        synth.Volume = volume;
     }
 
     internal static StringBuilder CreateStringBuilder()
@@ -180,39 +180,39 @@ internal class SapiVoiceProvider : SpeechPlayer
         return new StringBuilder();
     }
 
-    internal static CultureInfo GetCulture(System.Speech.Synthesis.VoiceInfo b)
+    internal static CultureInfo GetCulture(System.Speech.Synthesis.VoiceInfo info)
     {
-        return b.Culture;
+        return info.Culture;
     }
 
-    internal static string FormatText(string b, object @as)
+    internal static string FormatText(string format, object arg)
     {
-        return string.Format(b, @as);
+        return string.Format(format, arg);
     }
 
-    internal static StringBuilder AppendText(StringBuilder b, string @as)
+    internal static StringBuilder AppendText(StringBuilder builder, string text)
     {
-        return b.Append(@as);
+        return builder.Append(text);
     }
 
-    internal static string ConcatThree(string b, string @as, string by)
+    internal static string ConcatThree(string first, string second, string third)
     {
-        return b + @as + by;
+        return first + second + third;
     }
 
-    internal static string ToText(object b)
+    internal static string ToText(object value)
     {
-        return b.ToString();
+        return value.ToString();
     }
 
-    internal static int GetTextLength(string b)
+    internal static int GetTextLength(string text)
     {
-        return b.Length;
+        return text.Length;
     }
 
-    internal static int GetBuilderLength(StringBuilder b)
+    internal static int GetBuilderLength(StringBuilder builder)
     {
-        return b.Length;
+        return builder.Length;
     }
 
     internal static MemoryStream CreateMemoryStream()
@@ -220,61 +220,61 @@ internal class SapiVoiceProvider : SpeechPlayer
         return new MemoryStream();
     }
 
-    internal static SpeechAudioFormatInfo CreateFormatInfo(int b, AudioBitsPerSample @as,
-        AudioChannel by)
+    internal static SpeechAudioFormatInfo CreateFormatInfo(int samplesPerSecond, AudioBitsPerSample bitsPerSample,
+        AudioChannel channel)
     {
-        return new SpeechAudioFormatInfo(b, @as, by);
+        return new SpeechAudioFormatInfo(samplesPerSecond, bitsPerSample, channel);
     }
 
-    internal static void SetOutputToStream(SpeechSynthesizer b, Stream @as,
-        SpeechAudioFormatInfo by)
+    internal static void SetOutputToStream(SpeechSynthesizer synth, Stream stream,
+        SpeechAudioFormatInfo format)
     {
-        b.SetOutputToAudioStream(@as, by);
+        synth.SetOutputToAudioStream(stream, format);
     }
 
-    internal static void SpeakSsml(SpeechSynthesizer b, string @as)
+    internal static void SpeakSsml(SpeechSynthesizer synth, string ssml)
     {
-        b.SpeakSsml(@as);
+        synth.SpeakSsml(ssml);
     }
 
-    internal static long SeekStream(Stream b, long @as, SeekOrigin by)
+    internal static long SeekStream(Stream stream, long offset, SeekOrigin origin)
     {
-        return b.Seek(@as, by);
+        return stream.Seek(offset, origin);
     }
 
-    internal static byte[] GetBufferBytes(MemoryStream b)
+    internal static byte[] GetBufferBytes(MemoryStream stream)
     {
-        return b.ToArray();
+        return stream.ToArray();
     }
 
-    internal static WaveFormat CreateWaveFormat(int b, int @as, int by)
+    internal static WaveFormat CreateWaveFormat(int rate, int bits, int channels)
     {
-        return new WaveFormat(b, @as, by);
+        return new WaveFormat(rate, bits, channels);
     }
 
-    internal static BufferedWaveProvider CreateBufferProvider(WaveFormat b)
+    internal static BufferedWaveProvider CreateBufferProvider(WaveFormat format)
     {
-        return new BufferedWaveProvider(b);
+        return new BufferedWaveProvider(format);
     }
 
-    internal static void SetBufferLength(BufferedWaveProvider b, int @as)
+    internal static void SetBufferLength(BufferedWaveProvider provider, int length)
     {
-        b.BufferLength = @as;
+        provider.BufferLength = length;
     }
 
-    internal static void SetReadFully(BufferedWaveProvider b, bool @as)
+    internal static void SetReadFully(BufferedWaveProvider provider, bool readFully)
     {
-        b.ReadFully = @as;
+        provider.ReadFully = readFully;
     }
 
-    internal static void AddSamples(BufferedWaveProvider b, byte[] @as, int by,
-        int @do)
+    internal static void AddSamples(BufferedWaveProvider provider, byte[] buffer, int offset,
+        int count)
     {
-        b.AddSamples(@as, by, @do);
+        provider.AddSamples(buffer, offset, count);
     }
 
-    internal static void DisposeObject(IDisposable b)
+    internal static void DisposeObject(IDisposable disposable)
     {
-        b.Dispose();
+        disposable.Dispose();
     }
 }

@@ -5,14 +5,14 @@ public class VoiceConfiguration
 {
   public Voice SelectedVoice;
   public Engine SelectedEngine;
-  public VoiceConfiguration(Voice b, string @as)
+  public VoiceConfiguration(Voice voice, string engineName)
   {
-    this.SelectedVoice = b;
-    this.SelectedEngine = FindEngine(@as);
+    this.SelectedVoice = voice;
+    this.SelectedEngine = FindEngine(engineName);
   }
 
-  internal static Engine FindEngine(string b)
+  internal static Engine FindEngine(string name)
   {
-    return Engine.FindValue(b);
+    return Engine.FindValue(name);
   }
 }

@@ -149,11 +149,11 @@ public partial class VoiceSpeaker
         {
             return;
         }
-        foreach (string item2 in ids)
+        foreach (string id in ids)
         {
-            foreach (VoiceDescriptor item3 in voices.Where(voice => voice.Detail == item2))
+            foreach (VoiceDescriptor match in voices.Where(voice => voice.Detail == id))
             {
-                item3.IsDisabled = true;
+                match.IsDisabled = true;
             }
         }
     }

@@ -17,7 +17,7 @@ namespace Speaker.Models
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public InvalidVoiceException(VoiceType voiceType)
-      : base(string.Format("VoiceType '{0}' is either not installed (SAPI needs installing) or unknown", (object) voiceType))
+      : base(string.Format("VoiceType '{0}' is either not installed (SAPI needs installing) or unknown", voiceType))
     {
       this.VoiceType = voiceType;
     }
