@@ -10,26 +10,26 @@ using Speaker.Models;
 
 internal class CloudSpeechEngine : SpeechPlayer
 {
-    private readonly string _apiKey;
+    private readonly string _userName;
 
-    private readonly string _region;
+    private readonly string _password;
 
     private readonly CerevoiceClient _cereVoiceCloudManager;
 
-    public CloudSpeechEngine(string apiKey, string region)
+    public CloudSpeechEngine(string userName, string password)
     {
-        _apiKey = apiKey;
-        _region = region;
+        _userName = userName;
+        _password = password;
         CurrentVoice = VoiceType.CereVoiceCloud;
         _cereVoiceCloudManager = new CerevoiceClient();
     }
 
     public async Task<bool> ValidateCredentialsAsync()
     {
-        return await _cereVoiceCloudManager.AuthenticateAsync(_apiKey, _region);
+        return await _cereVoiceCloudManager.AuthenticateAsync(_userName, _password);
     }
 
-    public async Task ConnectAsync()
+    public async Task LogoutAsync()
     {
         await _cereVoiceCloudManager.LogoutAsync();
     }
@@ -95,8 +95,8 @@ internal class CloudSpeechEngine : SpeechPlayer
 
         if (list.Count > 0)
         {
-            string @string = string.Join(Module.p<string>(736981367), list);
-            contents.Append(Module.q<string>(1780494725) + @string + Module.r<string>(-395218195));
+            string settings = string.Join(Module.p<string>(736981367), list);
+            contents.Append(Module.q<string>(1780494725) + settings + Module.r<string>(-395218195));
             contents.Append(text);
             contents.Append(Module.p<string>(-1879982000));
         }

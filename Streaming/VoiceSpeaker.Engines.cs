@@ -32,10 +32,10 @@ public partial class VoiceSpeaker
             switch (engine)
             {
                 case WelderiaCloudSpeaker welderia:
-                    await welderia.Connect();
+                    await welderia.ValidateSessionAsync();
                     break;
                 case CloudSpeechEngine cloud:
-                    await cloud.ConnectAsync();
+                    await cloud.LogoutAsync();
                     break;
                 default:
                     break;

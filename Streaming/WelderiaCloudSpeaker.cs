@@ -27,7 +27,7 @@ internal class WelderiaCloudSpeaker : SpeechPlayer
         return await _client.LoginAsync(_credentialId, _credentialSecret);
     }
 
-    public async Task Connect()
+    public async Task ValidateSessionAsync()
     {
         await _client.ValidateSessionAsync();
     }
