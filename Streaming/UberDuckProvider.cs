@@ -13,24 +13,24 @@ internal class UberDuckProvider : SpeechPlayer
 
     private string apiSecret;
 
-    private readonly UberduckClient proto;
+    private readonly UberduckClient client;
 
     private List<VoiceModel> voices;
 
-    private int speakPriority = 85;
+    private int minimumQuality = 85;
 
-    public UberDuckProvider(string UberDuck_KEY_ID, string UberDuck_KEY_SECRET, int priority = 85)
+    public UberDuckProvider(string keyId, string keySecret, int minimumQuality = 85)
     {
-        this.apiKey = UberDuck_KEY_ID;
-        this.apiSecret = UberDuck_KEY_SECRET;
-        this.proto = CreateClient(apiKey, apiSecret);
-        this.speakPriority = priority;
+        this.apiKey = keyId;
+        this.apiSecret = keySecret;
+        this.client = CreateClient(apiKey, apiSecret);
+        this.minimumQuality = minimumQuality;
         this.CurrentVoice = VoiceType.UberDuck;
     }
 
     public override async Task<List<VoiceDescriptor>> GetVoicesAsync()
     {
-        voices = await proto.ListVoicesAsync(0).ConfigureAwait(false);
+        voices = await client.ListVoicesAsync(0).ConfigureAwait(false);
         List<VoiceDescriptor> result = new List<VoiceDescriptor>();
         result.AddRange(voices
             .Where(IsOkToSpeak)
@@ -48,20 +48,20 @@ internal class UberDuckProvider : SpeechPlayer
     {
         dto.Priority = dto.Text.Length;
         VoiceModel voice = dto.VoiceSource as VoiceModel;
-        MemoryStream stream = await proto.GenerateSpeechAsync(voice, dto.Text);
-        var di = stream.ToArray();
+        MemoryStream stream = await client.GenerateSpeechAsync(voice, dto.Text);
+        var bytes = stream.ToArray();
         WaveFormat waveFormat = new WaveFormat(22050, 16, 1);
         BufferedWaveProvider bufferedWaveProvider = new BufferedWaveProvider(waveFormat);
-        bufferedWaveProvider.BufferLength = di.Length;
+        bufferedWaveProvider.BufferLength = bytes.Length;
         bufferedWaveProvider.ReadFully = false;
-        bufferedWaveProvider.AddSamples(di, 0, (int)stream.Length);
+        bufferedWaveProvider.AddSamples(bytes, 0, (int)stream.Length);
         dto.AudioFormat = waveFormat;
-        dto.AudioData = di;
+        dto.AudioData = bytes;
         base.PlayOnDefaultDevice(bufferedWaveProvider, VoiceType.UberDuck, dto.DeviceId, dto.Volume);
         stream.Dispose();
     }
 
-    private bool IsOkToSpeak(VoiceModel v) => v.Quality >= speakPriority;
+    private bool IsOkToSpeak(VoiceModel v) => v.Quality >= minimumQuality;
 
     internal static UberduckClient CreateClient(string keyId, string keySecret)
     {

@@ -7,13 +7,13 @@ using Speaker.Models;
 
 public partial class VoiceSpeaker
 {
-	public async Task<bool> AddTtsMonsterAsync(string? endpoint, string? apiKey)
+	public async Task<bool> AddTtsMonsterAsync(string? apiKey, string? apiSecret)
 	{
 		if (activeVoices.ContainsKey(Speaker.Enums.VoiceType.TtsMonster))
 		{
 			throw new InvalidVoiceException(Speaker.Enums.VoiceType.TtsMonster);
 		}
-		TtsMonsterSpeaker engine = new TtsMonsterSpeaker(endpoint, apiKey);
+		TtsMonsterSpeaker engine = new TtsMonsterSpeaker(apiKey, apiSecret);
 		engine.VoiceStart += OnVoiceStarted;
 		engine.VoiceCompleted += OnVoiceCompleted;
 		activeVoices.Add(Speaker.Enums.VoiceType.TtsMonster, engine);
@@ -32,13 +32,13 @@ public partial class VoiceSpeaker
 		return true;
 	}
 
-	public async Task<bool> AddUberDuckAsync(string? endpoint, string? apiKey, int timeout)
+	public async Task<bool> AddUberDuckAsync(string? apiKey, string? apiSecret, int minimumQuality)
 	{
 		if (activeVoices.ContainsKey(Speaker.Enums.VoiceType.UberDuck))
 		{
 			throw new InvalidVoiceException(Speaker.Enums.VoiceType.UberDuck);
 		}
-		UberDuckProvider engine = new UberDuckProvider(endpoint, apiKey, timeout);
+		UberDuckProvider engine = new UberDuckProvider(apiKey, apiSecret, minimumQuality);
 		engine.VoiceStart += OnVoiceStarted;
 		engine.VoiceCompleted += OnVoiceCompleted;
 		activeVoices.Add(Speaker.Enums.VoiceType.UberDuck, engine);

@@ -19,9 +19,9 @@ public partial class VoiceSpeaker
         return SetupCereVoiceCloudAsync(apiUser, apiKey);
     }
 
-    public Task<bool> LoadUberDuckAsync(string endpoint, string apiKey, int timeout)
+    public Task<bool> LoadUberDuckAsync(string apiKey, string apiSecret, int minimumQuality)
     {
-        return AddUberDuckAsync(endpoint, apiKey, timeout);
+        return AddUberDuckAsync(apiKey, apiSecret, minimumQuality);
     }
 
     public Task<bool> SetupServiceAsync(string account, string apiKey)
