@@ -14,8 +14,8 @@ public partial class VoiceSpeaker
 			throw new InvalidVoiceException(VoiceType.AmazonPolly);
 		}
 		PollySpeechService amazonPolly = new PollySpeechService(accessKeyId, secretAccessKey);
-		amazonPolly.VoiceStart += new EventHandler<VoiceType>(this.OnVoiceStarted);
-		amazonPolly.VoiceCompleted += new EventHandler<VoiceType>(this.OnVoiceCompleted);
+		amazonPolly.VoiceStart += OnVoiceStarted;
+		amazonPolly.VoiceCompleted += OnVoiceCompleted;
 		this.activeVoices.Add(VoiceType.AmazonPolly, amazonPolly);
 		try
 		{
@@ -25,8 +25,8 @@ public partial class VoiceSpeaker
 		{
 			Log.Error(ex, Module.s<string>(-812287468));
 			this.activeVoices.Remove(VoiceType.AmazonPolly);
-			amazonPolly.VoiceStart -= new EventHandler<VoiceType>(this.OnVoiceStarted);
-			amazonPolly.VoiceCompleted -= new EventHandler<VoiceType>(this.OnVoiceCompleted);
+			amazonPolly.VoiceStart -= OnVoiceStarted;
+			amazonPolly.VoiceCompleted -= OnVoiceCompleted;
 			return false;
 		}
 		return true;
@@ -39,8 +39,8 @@ public partial class VoiceSpeaker
 			throw new InvalidVoiceException(VoiceType.WelderiaCloud);
 		}
 		WelderiaCloudSpeaker welderiaCloudSpeaker = new WelderiaCloudSpeaker(apiUser, apiKey);
-		welderiaCloudSpeaker.VoiceStart += new EventHandler<VoiceType>(this.OnVoiceStarted);
-		welderiaCloudSpeaker.VoiceCompleted += new EventHandler<VoiceType>(this.OnVoiceCompleted);
+		welderiaCloudSpeaker.VoiceStart += OnVoiceStarted;
+		welderiaCloudSpeaker.VoiceCompleted += OnVoiceCompleted;
 		activeVoices.Add(VoiceType.WelderiaCloud, welderiaCloudSpeaker);
 		try
 		{
@@ -51,8 +51,8 @@ public partial class VoiceSpeaker
 		{
 			Log.Error(ex, Module.o<string>(1273990071));
 			activeVoices.Remove(VoiceType.WelderiaCloud);
-			welderiaCloudSpeaker.VoiceStart -= new EventHandler<VoiceType>(this.OnVoiceStarted);
-			welderiaCloudSpeaker.VoiceCompleted -= new EventHandler<VoiceType>(this.OnVoiceCompleted);
+			welderiaCloudSpeaker.VoiceStart -= OnVoiceStarted;
+			welderiaCloudSpeaker.VoiceCompleted -= OnVoiceCompleted;
 			return false;
 		}
 		return true;
@@ -64,8 +64,8 @@ public partial class VoiceSpeaker
 			throw new InvalidVoiceException(VoiceType.CereVoiceCloud);
 		}
 		CloudSpeechEngine cloudSpeechEngine = new CloudSpeechEngine(apiUser, apiKey);
-		cloudSpeechEngine.VoiceStart += new EventHandler<VoiceType>(this.OnVoiceStarted);
-		cloudSpeechEngine.VoiceCompleted += new EventHandler<VoiceType>(this.OnVoiceCompleted);
+		cloudSpeechEngine.VoiceStart += OnVoiceStarted;
+		cloudSpeechEngine.VoiceCompleted += OnVoiceCompleted;
 		activeVoices.Add(VoiceType.CereVoiceCloud, cloudSpeechEngine);
 		try
 		{
@@ -76,8 +76,8 @@ public partial class VoiceSpeaker
 		{
 			Log.Error(ex, Module.o<string>(-497260611));
 			activeVoices.Remove(VoiceType.CereVoiceCloud);
-			cloudSpeechEngine.VoiceStart -= new EventHandler<VoiceType>(this.OnVoiceStarted);
-			cloudSpeechEngine.VoiceCompleted -= new EventHandler<VoiceType>(this.OnVoiceCompleted);
+			cloudSpeechEngine.VoiceStart -= OnVoiceStarted;
+			cloudSpeechEngine.VoiceCompleted -= OnVoiceCompleted;
 			return false;
 		}
 		return true;
