@@ -46,8 +46,8 @@ public class CerevoiceClient:IDisposable
 				return false;
 			}
 			_timerTokenCheck.Interval = _tokenRenewalTimeDelay;
-			_timerTokenCheck.Elapsed -= new ElapsedEventHandler(TokenCheckTimerEvent);
-			_timerTokenCheck.Elapsed += new ElapsedEventHandler(TokenCheckTimerEvent);
+			_timerTokenCheck.Elapsed -= TokenCheckTimerEvent;
+			_timerTokenCheck.Elapsed += TokenCheckTimerEvent;
 			_timerTokenCheck.Start();
 			return true;
 		}
@@ -59,11 +59,11 @@ public class CerevoiceClient:IDisposable
 
 			try
 			{
-				var requestParameters = new Dictionary<string, string>()
+				var headers = new Dictionary<string, string>()
 				{
 				    {"Authorization","Basic " + _userCredentials}
 				};
-				HttpResponseMessage response = await AsyncExt.SendWithHeadersAsync(_client, command, requestParameters, method);
+				HttpResponseMessage response = await AsyncExt.SendWithHeadersAsync(_client, command, headers, method);
 
 				if (response == null)
 				{
@@ -71,13 +71,13 @@ public class CerevoiceClient:IDisposable
 				}
 				if (response.IsSuccessStatusCode)
 				{
-					JObject o = (JObject)await response.ReadJsonAsync();
-					if (!o.ContainsKey("access_token"))
+					JObject json = (JObject)await response.ReadJsonAsync();
+					if (!json.ContainsKey("access_token"))
 					{
 						return false;
 					}
-					_bearerToken = o.Value<string>("access_token").Trim();
-					_tokenExpiresAt = o.Value<string>("expires_at").Trim();
+					_bearerToken = json.Value<string>("access_token").Trim();
+					_tokenExpiresAt = json.Value<string>("expires_at").Trim();
 					_client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _bearerToken);
 					return true;
 				}
@@ -134,7 +134,7 @@ public class CerevoiceClient:IDisposable
 
 			try
 			{
-				_timerTokenCheck.Elapsed -= new ElapsedEventHandler(TokenCheckTimerEvent);
+				_timerTokenCheck.Elapsed -= TokenCheckTimerEvent;
 				_timerTokenCheck.Stop();
 
 				HttpResponseMessage response = await AsyncExt.SendWithHeadersAsync(_client, command, null, method);
@@ -286,7 +286,7 @@ public class CerevoiceClient:IDisposable
 
 		public void Dispose()
 		{
-			_timerTokenCheck.Elapsed -= new ElapsedEventHandler(TokenCheckTimerEvent);
+			_timerTokenCheck.Elapsed -= TokenCheckTimerEvent;
 			_timerTokenCheck.Stop();
 			_client?.Dispose();
 		}

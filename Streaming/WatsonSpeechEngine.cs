@@ -35,9 +35,7 @@ class WatsonSpeechEngine : SpeechPlayer {
     /// <remarks>See https://cloud.ibm.com/apidocs/text-to-speech#list-voices for documentation</remarks>
     /// <returns>List of all voices</returns>
     public override async Task<List<VoiceDescriptor>> GetVoicesAsync() {
-        TextToSpeechService service = Service;
-
-        DetailedResponse<IBM.Watson.TextToSpeech.v1.Model.Voices> result = service.ListVoices();
+        DetailedResponse<IBM.Watson.TextToSpeech.v1.Model.Voices> result = Service.ListVoices();
         AllVoices = new List<IBMVoice>();
 
         foreach (IBMVoice voice in result.Result._Voices) {
