@@ -57,11 +57,11 @@ internal class PollySpeechService : SpeechPlayer
 
         internal async Task SpeakAsync(SpeechItem speakRequest)
         {
-            var baseSpeakRequest = speakRequest.VoiceSource as VoiceConfiguration;
+            var voiceConfiguration = speakRequest.VoiceSource as VoiceConfiguration;
 
             var request = new SynthesizeSpeechRequest();
-            request.VoiceId = baseSpeakRequest.SelectedVoice.Id;
-            request.Engine = baseSpeakRequest.SelectedEngine;
+            request.VoiceId = voiceConfiguration.SelectedVoice.Id;
+            request.Engine = voiceConfiguration.SelectedEngine;
             request.OutputFormat = OutputFormat.Pcm;
             request.SampleRate = "16000";
 

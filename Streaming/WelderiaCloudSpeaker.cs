@@ -51,37 +51,37 @@ internal class WelderiaCloudSpeaker : SpeechPlayer
     internal async Task SynthesizeAsync(SpeechItem request)
     {
         var voice = request.VoiceSource as VoiceInfo;
-        var delayMs = (request.Pitch - 1d) * 10d + 100d;
-        if (delayMs != 0d)
+        var speed = (request.Pitch - 1d) * 10d + 100d;
+        if (speed != 0d)
         {
-            if (delayMs < 30d)
+            if (speed < 30d)
             {
-                delayMs = 30d;
+                speed = 30d;
             }
 
-            if (delayMs > 300d)
+            if (speed > 300d)
             {
-                delayMs = 300d;
+                speed = 300d;
             }
         }
 
-        var delayPunctutationMs = request.Rate * 5d + 100d;
-        if (delayPunctutationMs != 0d)
+        var volume = request.Rate * 5d + 100d;
+        if (volume != 0d)
         {
-            if (delayPunctutationMs < 50d)
+            if (volume < 50d)
             {
-                delayPunctutationMs = 50d;
+                volume = 50d;
             }
 
-            if (delayPunctutationMs > 150d)
+            if (volume > 150d)
             {
-                delayPunctutationMs = 150d;
+                volume = 150d;
             }
         }
 
         request.Priority = request.Text.Length;
 
-        var outputStream = await _client.SynthesizeAsync(voice, request.Text, (int)delayMs, (int)delayPunctutationMs);
+        var outputStream = await _client.SynthesizeAsync(voice, request.Text, (int)speed, (int)volume);
 
         var outData = outputStream.ToArray();
 
