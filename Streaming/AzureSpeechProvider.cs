@@ -95,7 +95,7 @@ internal class AzureSpeechProvider : SpeechPlayer
         stringBuilder.Append(Module.q<string>(-1502061014));
         stringBuilder.Append(Module.r<string>(-925902644));
         item.Label = stringBuilder.ToString();
-        item.Priority = item.Text.Length;
+        item.TextLength = item.Text.Length;
         item.MarkupLength = stringBuilder.Length;
         SpeechSynthesisResult result = await synthesizer.SpeakSsmlAsync(stringBuilder.ToString());
         if (result.Reason != ResultReason.SynthesizingAudioCompleted)

@@ -108,7 +108,7 @@ internal class CloudSpeechEngine : SpeechPlayer
         contents.Append(Module.s<string>(-1449850559));
 
         input.Label        = contents.ToString();
-        input.Priority     = input.Text.Length;
+        input.TextLength   = input.Text.Length;
         input.MarkupLength = contents.Length;
 
         MemoryStream buffer = await _cereVoiceCloudManager.GenerateSpeech(voice, input.Label);

@@ -83,7 +83,7 @@ internal class GoogleTtsProvider : SpeechPlayer
         }
         builder.Append("</speak>");
         item.Label = builder.ToString();
-        item.Priority = item.Text.Length;
+        item.TextLength = item.Text.Length;
         item.MarkupLength = builder.Length;
 
         var audioConfig = new AudioConfig

@@ -108,7 +108,7 @@ internal class PollySpeechService : SpeechPlayer
 
             sb.Append("</speak>");
             speakRequest.Label = sb.ToString();
-            speakRequest.Priority = speakRequest.Text.Length;
+            speakRequest.TextLength = speakRequest.Text.Length;
             speakRequest.MarkupLength = sb.Length;
 
             request.TextType = TextType.Ssml;

@@ -98,7 +98,7 @@ internal class SapiVoiceProvider : SpeechPlayer
         AppendText(s, "</speak>");
 
         item.Label = ToText(s);
-        item.Priority = GetTextLength(item.Text);
+        item.TextLength = GetTextLength(item.Text);
 
         using MemoryStream outputStream = CreateMemoryStream();
 

@@ -6,23 +6,23 @@ using static RuntimeAccelerator;
 
 public class SpeechItem
 {
-    private readonly VoiceDescriptor Voice_;
+    private readonly VoiceDescriptor _voice;
 
     public DateTime CreatedAt { get; private set; }
     public Guid Id { get; private set; }
     public Guid? DeviceId { get; set; }
     public string Text { get; set; }
     public string Label { get; set; }
-    public string VoiceName => Voice_.Name;
-    public VoiceType Provider => Voice_.Provider;
-    internal object VoiceSource => Voice_.Source;
+    public string VoiceName => _voice.Name;
+    public VoiceType Provider => _voice.Provider;
+    internal object VoiceSource => _voice.Source;
     public double Rate { get; set; }
     public float Volume { get; set; }
     public double Pitch { get; set; }
     public bool IsSsml { get; set; }
     public string Filename { get; set; }
     public object UserData { get; set; }
-    public int Priority { get; set; }
+    public int TextLength { get; set; }
     public int MaximumWaitingStreamQueueCount { get; set; }
     public int MarkupLength { get; set; }
     public int TextOffset { get; set; }
@@ -38,7 +38,7 @@ public class SpeechItem
         Id = Guid.NewGuid();
         DeviceId = deviceId;
         IsSsml = isSsml;
-        Voice_ = voice;
+        _voice = voice;
         Rate = rate;
         Volume = volume;
         Pitch = pitch;

@@ -38,7 +38,7 @@ internal class TtsMonsterSpeaker : SpeechPlayer
     internal async Task SpeakAsync(SpeechItem item)
     {
         var voice = item.VoiceSource as TtsMonsterVoiceData;
-        item.Priority =
+        item.TextLength =
             item.Text.Length;
         var stream = await _client
             .GetAudioAsync(voice,

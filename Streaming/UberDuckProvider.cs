@@ -46,7 +46,7 @@ internal class UberDuckProvider : SpeechPlayer
 
     internal async Task SynthesizeAsync(SpeechItem dto)
     {
-        dto.Priority = dto.Text.Length;
+        dto.TextLength = dto.Text.Length;
         VoiceModel voice = dto.VoiceSource as VoiceModel;
         MemoryStream stream = await client.GenerateSpeechAsync(voice, dto.Text);
         var bytes = stream.ToArray();

@@ -100,7 +100,7 @@ class WatsonSpeechEngine : SpeechPlayer {
         ssml.Append("SPEAK_CLOSE");
 
         textToSpeak.Label = ssml.ToString();
-        textToSpeak.Priority = textToSpeak.Text.Length;
+        textToSpeak.TextLength = textToSpeak.Text.Length;
         textToSpeak.MarkupLength = ssml.Length;
 
         DetailedResponse<MemoryStream> response = Service.Synthesize(textToSpeak.Label, "AUDIO_ACCEPT", voice.Name, null, null, null, null);

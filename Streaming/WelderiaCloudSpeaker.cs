@@ -79,7 +79,7 @@ internal class WelderiaCloudSpeaker : SpeechPlayer
             }
         }
 
-        request.Priority = request.Text.Length;
+        request.TextLength = request.Text.Length;
 
         var outputStream = await _client.SynthesizeAsync(voice, request.Text, (int)speed, (int)volume);
 
