@@ -7,16 +7,16 @@ public partial class VoiceSpeaker
     public async Task RefreshVoicesAsync()
     {
         voices.Clear();
-        foreach (var kvp in activeVoices)
+        foreach (var kvp in activeEngines)
         {
             voices.AddRange(await kvp.Value.GetVoicesAsync().ConfigureAwait(false));
         }
     }
     public async Task RemoveVoiceAsync(VoiceType voice)
     {
-        if (activeVoices.ContainsKey(voice))
+        if (activeEngines.ContainsKey(voice))
         {
-            activeVoices.Remove(voice);
+            activeEngines.Remove(voice);
             await RefreshVoicesAsync();
         }
         else
@@ -26,7 +26,7 @@ public partial class VoiceSpeaker
     }
     public async Task StopVoicesAsync()
     {
-        foreach (var kvp in activeVoices)
+        foreach (var kvp in activeEngines)
         {
             var engine = kvp.Value;
             switch (engine)
@@ -52,11 +52,11 @@ public partial class VoiceSpeaker
             return;
         }
         currentRequest = item;
-        if (activeVoices.ContainsKey(item.Provider))
+        if (activeEngines.ContainsKey(item.Provider))
         {
             try
             {
-                activeVoices[item.Provider].Speak(item);
+                activeEngines[item.Provider].Speak(item);
                 completedHandler?.Invoke(this, item);
             }
             catch (Exception ex)

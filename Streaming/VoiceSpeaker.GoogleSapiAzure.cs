@@ -9,7 +9,7 @@ public partial class VoiceSpeaker
 {
     public async Task<bool> StartGoogleEngineAsync(string apiKey)
     {
-        if (activeVoices.ContainsKey(VoiceType.Google))
+        if (activeEngines.ContainsKey(VoiceType.Google))
         {
             throw new InvalidVoiceException(VoiceType.Google);
         }
@@ -17,7 +17,7 @@ public partial class VoiceSpeaker
         var playVoiceGoogle = new GoogleTtsProvider(apiKey);
         playVoiceGoogle.VoiceStart += OnVoiceStarted;
         playVoiceGoogle.VoiceCompleted += OnVoiceCompleted;
-        activeVoices.Add(VoiceType.Google, playVoiceGoogle);
+        activeEngines.Add(VoiceType.Google, playVoiceGoogle);
 
         try
         {
@@ -27,7 +27,7 @@ public partial class VoiceSpeaker
         {
             Log.Error("Error checking google speech API: ");
             Log.Error(ex.Status.ToString());
-            activeVoices.Remove(VoiceType.Google);
+            activeEngines.Remove(VoiceType.Google);
             playVoiceGoogle.VoiceStart -= OnVoiceStarted;
             playVoiceGoogle.VoiceCompleted -= OnVoiceCompleted;
             return false;
@@ -38,7 +38,7 @@ public partial class VoiceSpeaker
 
     public async Task<bool> InitializeEngineAsync(VoiceType voiceType)
     {
-        if (activeVoices.ContainsKey(voiceType))
+        if (activeEngines.ContainsKey(voiceType))
         {
             throw new InvalidVoiceException(voiceType);
         }
@@ -51,7 +51,7 @@ public partial class VoiceSpeaker
         var playVoiceSystem = new SapiVoiceProvider();
         playVoiceSystem.VoiceStart += OnVoiceStarted;
         playVoiceSystem.VoiceCompleted += OnVoiceCompleted;
-        activeVoices.Add(voiceType, playVoiceSystem);
+        activeEngines.Add(voiceType, playVoiceSystem);
 
         await RefreshVoicesAsync();
         return true;
@@ -59,7 +59,7 @@ public partial class VoiceSpeaker
 
     public async Task<bool> StartAzureEngineAsync(string credential, string endpoint)
     {
-        if (activeVoices.ContainsKey(VoiceType.MicrosoftAzure))
+        if (activeEngines.ContainsKey(VoiceType.MicrosoftAzure))
         {
             throw new InvalidVoiceException(VoiceType.MicrosoftAzure);
         }
@@ -67,7 +67,7 @@ public partial class VoiceSpeaker
         var playVoiceMicrosoft = new AzureSpeechProvider(credential, endpoint);
         playVoiceMicrosoft.VoiceStart += OnVoiceStarted;
         playVoiceMicrosoft.VoiceCompleted += OnVoiceCompleted;
-        activeVoices.Add(VoiceType.MicrosoftAzure, playVoiceMicrosoft);
+        activeEngines.Add(VoiceType.MicrosoftAzure, playVoiceMicrosoft);
 
         try
         {
@@ -76,7 +76,7 @@ public partial class VoiceSpeaker
         catch (Exception ex)
         {
             Log.Error(ex, "Speaker. Error Init Microsoft.");
-            activeVoices.Remove(VoiceType.MicrosoftAzure);
+            activeEngines.Remove(VoiceType.MicrosoftAzure);
             playVoiceMicrosoft.VoiceStart -= OnVoiceStarted;
             playVoiceMicrosoft.VoiceCompleted -= OnVoiceCompleted;
             return false;

@@ -9,14 +9,14 @@ public partial class VoiceSpeaker
 {
 	private async Task<bool> SetupAmazonPollyAsync(string accessKeyId, string secretAccessKey)
 	{
-		if (this.activeVoices.ContainsKey(VoiceType.AmazonPolly))
+		if (this.activeEngines.ContainsKey(VoiceType.AmazonPolly))
 		{
 			throw new InvalidVoiceException(VoiceType.AmazonPolly);
 		}
 		PollySpeechService amazonPolly = new PollySpeechService(accessKeyId, secretAccessKey);
 		amazonPolly.VoiceStart += OnVoiceStarted;
 		amazonPolly.VoiceCompleted += OnVoiceCompleted;
-		this.activeVoices.Add(VoiceType.AmazonPolly, amazonPolly);
+		this.activeEngines.Add(VoiceType.AmazonPolly, amazonPolly);
 		try
 		{
 			await this.RefreshVoicesAsync();
@@ -24,7 +24,7 @@ public partial class VoiceSpeaker
 		catch (AmazonPollyException ex)
 		{
 			Log.Error(ex, Module.s<string>(-812287468));
-			this.activeVoices.Remove(VoiceType.AmazonPolly);
+			this.activeEngines.Remove(VoiceType.AmazonPolly);
 			amazonPolly.VoiceStart -= OnVoiceStarted;
 			amazonPolly.VoiceCompleted -= OnVoiceCompleted;
 			return false;
@@ -34,14 +34,14 @@ public partial class VoiceSpeaker
 	private async Task<bool> SetupWelderiaCloudAsync(string apiUser, string apiKey)
 	{
 		
-		if (activeVoices.ContainsKey(VoiceType.WelderiaCloud))
+		if (activeEngines.ContainsKey(VoiceType.WelderiaCloud))
 		{
 			throw new InvalidVoiceException(VoiceType.WelderiaCloud);
 		}
 		WelderiaCloudSpeaker welderiaCloudSpeaker = new WelderiaCloudSpeaker(apiUser, apiKey);
 		welderiaCloudSpeaker.VoiceStart += OnVoiceStarted;
 		welderiaCloudSpeaker.VoiceCompleted += OnVoiceCompleted;
-		activeVoices.Add(VoiceType.WelderiaCloud, welderiaCloudSpeaker);
+		activeEngines.Add(VoiceType.WelderiaCloud, welderiaCloudSpeaker);
 		try
 		{
 			await welderiaCloudSpeaker.Authenticate();
@@ -50,7 +50,7 @@ public partial class VoiceSpeaker
 		catch (Exception ex)
 		{
 			Log.Error(ex, Module.o<string>(1273990071));
-			activeVoices.Remove(VoiceType.WelderiaCloud);
+			activeEngines.Remove(VoiceType.WelderiaCloud);
 			welderiaCloudSpeaker.VoiceStart -= OnVoiceStarted;
 			welderiaCloudSpeaker.VoiceCompleted -= OnVoiceCompleted;
 			return false;
@@ -59,14 +59,14 @@ public partial class VoiceSpeaker
 	}
 	private async Task<bool> SetupCereVoiceCloudAsync(string apiUser, string apiKey)
 	{
-		if (activeVoices.ContainsKey(VoiceType.CereVoiceCloud))
+		if (activeEngines.ContainsKey(VoiceType.CereVoiceCloud))
 		{
 			throw new InvalidVoiceException(VoiceType.CereVoiceCloud);
 		}
 		CloudSpeechEngine cloudSpeechEngine = new CloudSpeechEngine(apiUser, apiKey);
 		cloudSpeechEngine.VoiceStart += OnVoiceStarted;
 		cloudSpeechEngine.VoiceCompleted += OnVoiceCompleted;
-		activeVoices.Add(VoiceType.CereVoiceCloud, cloudSpeechEngine);
+		activeEngines.Add(VoiceType.CereVoiceCloud, cloudSpeechEngine);
 		try
 		{
 			await cloudSpeechEngine.ValidateCredentialsAsync();
@@ -75,7 +75,7 @@ public partial class VoiceSpeaker
 		catch (Exception ex)
 		{
 			Log.Error(ex, Module.o<string>(-497260611));
-			activeVoices.Remove(VoiceType.CereVoiceCloud);
+			activeEngines.Remove(VoiceType.CereVoiceCloud);
 			cloudSpeechEngine.VoiceStart -= OnVoiceStarted;
 			cloudSpeechEngine.VoiceCompleted -= OnVoiceCompleted;
 			return false;

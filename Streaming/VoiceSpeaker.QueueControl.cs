@@ -67,7 +67,7 @@ public partial class VoiceSpeaker
 
     public void StopAllVoices()
     {
-        foreach (KeyValuePair<VoiceType, ISpeechEngine> entry in activeVoices)
+        foreach (KeyValuePair<VoiceType, ISpeechEngine> entry in activeEngines)
         {
             if (entry.Value.IsPlaybackGateSet())
                 entry.Value.Stop();

@@ -9,14 +9,14 @@ public partial class VoiceSpeaker
 {
 	public async Task<bool> AddTtsMonsterAsync(string? apiKey, string? apiSecret)
 	{
-		if (activeVoices.ContainsKey(Speaker.Enums.VoiceType.TtsMonster))
+		if (activeEngines.ContainsKey(Speaker.Enums.VoiceType.TtsMonster))
 		{
 			throw new InvalidVoiceException(Speaker.Enums.VoiceType.TtsMonster);
 		}
 		TtsMonsterSpeaker engine = new TtsMonsterSpeaker(apiKey, apiSecret);
 		engine.VoiceStart += OnVoiceStarted;
 		engine.VoiceCompleted += OnVoiceCompleted;
-		activeVoices.Add(Speaker.Enums.VoiceType.TtsMonster, engine);
+		activeEngines.Add(Speaker.Enums.VoiceType.TtsMonster, engine);
 		try
 		{
 			await RefreshVoicesAsync();
@@ -24,7 +24,7 @@ public partial class VoiceSpeaker
 		catch (Exception ex)
 		{
 			Log.Error(ex, Module.s<string>(1774634189));
-			activeVoices.Remove(Speaker.Enums.VoiceType.TtsMonster);
+			activeEngines.Remove(Speaker.Enums.VoiceType.TtsMonster);
 			engine.VoiceStart -= OnVoiceStarted;
 			engine.VoiceCompleted -= OnVoiceCompleted;
 			return false;
@@ -34,14 +34,14 @@ public partial class VoiceSpeaker
 
 	public async Task<bool> AddUberDuckAsync(string? apiKey, string? apiSecret, int minimumQuality)
 	{
-		if (activeVoices.ContainsKey(Speaker.Enums.VoiceType.UberDuck))
+		if (activeEngines.ContainsKey(Speaker.Enums.VoiceType.UberDuck))
 		{
 			throw new InvalidVoiceException(Speaker.Enums.VoiceType.UberDuck);
 		}
 		UberDuckProvider engine = new UberDuckProvider(apiKey, apiSecret, minimumQuality);
 		engine.VoiceStart += OnVoiceStarted;
 		engine.VoiceCompleted += OnVoiceCompleted;
-		activeVoices.Add(Speaker.Enums.VoiceType.UberDuck, engine);
+		activeEngines.Add(Speaker.Enums.VoiceType.UberDuck, engine);
 		try
 		{
 			await RefreshVoicesAsync();
@@ -49,7 +49,7 @@ public partial class VoiceSpeaker
 		catch (Exception ex)
 		{
 			Log.Error(ex, Module.r<string>(1872968330));
-			activeVoices.Remove(Speaker.Enums.VoiceType.UberDuck);
+			activeEngines.Remove(Speaker.Enums.VoiceType.UberDuck);
 			engine.VoiceStart -= OnVoiceStarted;
 			engine.VoiceCompleted -= OnVoiceCompleted;
 			return false;
@@ -59,14 +59,14 @@ public partial class VoiceSpeaker
 
 	public async Task<bool> AddWatsonAsync(string? apiKey)
 	{
-		if (activeVoices.ContainsKey(Speaker.Enums.VoiceType.Watson))
+		if (activeEngines.ContainsKey(Speaker.Enums.VoiceType.Watson))
 		{
 			throw new InvalidVoiceException(Speaker.Enums.VoiceType.Watson);
 		}
 		WatsonSpeechEngine engine = new WatsonSpeechEngine(apiKey);
 		engine.VoiceStart += OnVoiceStarted;
 		engine.VoiceCompleted += OnVoiceCompleted;
-		activeVoices.Add(Speaker.Enums.VoiceType.Watson, engine);
+		activeEngines.Add(Speaker.Enums.VoiceType.Watson, engine);
 		try
 		{
 			await RefreshVoicesAsync();
@@ -74,7 +74,7 @@ public partial class VoiceSpeaker
 		catch (Exception ex)
 		{
 			Log.Error(ex, Module.q<string>(919138085));
-			activeVoices.Remove(Speaker.Enums.VoiceType.Watson);
+			activeEngines.Remove(Speaker.Enums.VoiceType.Watson);
 			engine.VoiceStart -= OnVoiceStarted;
 			engine.VoiceCompleted -= OnVoiceCompleted;
 			return false;

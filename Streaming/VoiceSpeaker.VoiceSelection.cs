@@ -60,7 +60,7 @@ public partial class VoiceSpeaker
     {
         get
         {
-            return activeVoices.Values.Any(engine => engine.IsPlaybackGateSet());
+            return activeEngines.Values.Any(engine => engine.IsPlaybackGateSet());
         }
     }
 

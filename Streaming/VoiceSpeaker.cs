@@ -67,8 +67,8 @@ public partial class VoiceSpeaker
     public bool IsPaused => pauseSignal.IsSet;
     public bool IsSpeaking => speakingSignal.IsSet;
 
-    public List<VoiceType> VoiceTypes => activeVoices.Keys.ToList();
-    private readonly Dictionary<VoiceType, ISpeechEngine> activeVoices = new Dictionary<VoiceType, ISpeechEngine>();
+    public List<VoiceType> VoiceTypes => activeEngines.Keys.ToList();
+    private readonly Dictionary<VoiceType, ISpeechEngine> activeEngines = new Dictionary<VoiceType, ISpeechEngine>();
 
     public VoiceSpeaker()
     {
