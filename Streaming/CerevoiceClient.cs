@@ -192,13 +192,13 @@ public class CerevoiceClient:IDisposable
 				JArray voicesArray = jResponse.Value<JArray>("Voices");
 				var voices = new List<ClsVoicesInfo>();
 
-				IEnumerator<JToken> ie = voicesArray.GetEnumerator();
+				IEnumerator<JToken> enumerator = voicesArray.GetEnumerator();
 
 				try
 				{
-					while (ie.MoveNext())
+					while (enumerator.MoveNext())
 					{
-						JToken voice = ie.Current;
+						JToken voice = enumerator.Current;
 						ClsVoicesInfo result = new ClsVoicesInfo()
 						{
 							Name = voice.Value<string>("name"),
@@ -228,8 +228,8 @@ public class CerevoiceClient:IDisposable
 				}
 				finally
 				{
-					if (ie != null)
-						ie.Dispose();
+					if (enumerator != null)
+						enumerator.Dispose();
 				}
 
 				return voices;
