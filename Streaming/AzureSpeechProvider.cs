@@ -95,7 +95,7 @@ internal class AzureSpeechProvider : SpeechPlayer
         stringBuilder.Append(Module.q<string>(-1502061014));
         stringBuilder.Append(Module.r<string>(-925902644));
         item.Label = stringBuilder.ToString();
-        item.Priority = item.Text.Length;
+        item.TextLength = item.Text.Length;
         item.MarkupLength = stringBuilder.Length;
         SpeechSynthesisResult result = await synthesizer.SpeakSsmlAsync(stringBuilder.ToString());
         if (result.Reason != ResultReason.SynthesizingAudioCompleted)
@@ -134,7 +134,7 @@ internal class AzureSpeechProvider : SpeechPlayer
                 item.AudioFormat = waveFormat;
                 item.AudioData = audioBytes;
                 bufferedWaveProvider.AddSamples(memoryStream.GetBuffer(), 0, (int)memoryStream.Length);
-                PlayOnDefaultDevice(bufferedWaveProvider, VoiceType.MicrosoftAzure, item.GroupId, item.Volume);
+                PlayOnDefaultDevice(bufferedWaveProvider, VoiceType.MicrosoftAzure, item.DeviceId, item.Volume);
             }
         }
     }

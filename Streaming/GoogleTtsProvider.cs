@@ -83,7 +83,7 @@ internal class GoogleTtsProvider : SpeechPlayer
         }
         builder.Append("</speak>");
         item.Label = builder.ToString();
-        item.Priority = item.Text.Length;
+        item.TextLength = item.Text.Length;
         item.MarkupLength = builder.Length;
 
         var audioConfig = new AudioConfig
@@ -116,7 +116,7 @@ internal class GoogleTtsProvider : SpeechPlayer
             provider.BufferLength = (int)ms.Length;
             provider.AddSamples(bytes, 0, (int)ms.Length);
 
-            PlayOnDefaultDevice(provider, VoiceType.Google, item.GroupId, item.Volume);
+            PlayOnDefaultDevice(provider, VoiceType.Google, item.DeviceId, item.Volume);
         }
     }
 }

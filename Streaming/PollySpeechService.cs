@@ -57,11 +57,11 @@ internal class PollySpeechService : SpeechPlayer
 
         internal async Task SpeakAsync(SpeechItem speakRequest)
         {
-            var baseSpeakRequest = speakRequest.VoiceSource as VoiceConfiguration;
+            var voiceConfiguration = speakRequest.VoiceSource as VoiceConfiguration;
 
             var request = new SynthesizeSpeechRequest();
-            request.VoiceId = baseSpeakRequest.SelectedVoice.Id;
-            request.Engine = baseSpeakRequest.SelectedEngine;
+            request.VoiceId = voiceConfiguration.SelectedVoice.Id;
+            request.Engine = voiceConfiguration.SelectedEngine;
             request.OutputFormat = OutputFormat.Pcm;
             request.SampleRate = "16000";
 
@@ -108,7 +108,7 @@ internal class PollySpeechService : SpeechPlayer
 
             sb.Append("</speak>");
             speakRequest.Label = sb.ToString();
-            speakRequest.Priority = speakRequest.Text.Length;
+            speakRequest.TextLength = speakRequest.Text.Length;
             speakRequest.MarkupLength = sb.Length;
 
             request.TextType = TextType.Ssml;
@@ -125,7 +125,7 @@ internal class PollySpeechService : SpeechPlayer
                 waveProvider.AddSamples(memoryStream.GetBuffer(), 0, (int)memoryStream.Length);
                 speakRequest.AudioFormat = waveFormat;
                 speakRequest.AudioData = audioData;
-                PlayOnDefaultDevice(waveProvider, VoiceType.AmazonPolly, speakRequest.GroupId, speakRequest.Volume);
+                PlayOnDefaultDevice(waveProvider, VoiceType.AmazonPolly, speakRequest.DeviceId, speakRequest.Volume);
             }
         }
     }

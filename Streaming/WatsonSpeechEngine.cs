@@ -35,9 +35,7 @@ class WatsonSpeechEngine : SpeechPlayer {
     /// <remarks>See https://cloud.ibm.com/apidocs/text-to-speech#list-voices for documentation</remarks>
     /// <returns>List of all voices</returns>
     public override async Task<List<VoiceDescriptor>> GetVoicesAsync() {
-        TextToSpeechService service = Service;
-
-        DetailedResponse<IBM.Watson.TextToSpeech.v1.Model.Voices> result = service.ListVoices();
+        DetailedResponse<IBM.Watson.TextToSpeech.v1.Model.Voices> result = Service.ListVoices();
         AllVoices = new List<IBMVoice>();
 
         foreach (IBMVoice voice in result.Result._Voices) {
@@ -102,7 +100,7 @@ class WatsonSpeechEngine : SpeechPlayer {
         ssml.Append("SPEAK_CLOSE");
 
         textToSpeak.Label = ssml.ToString();
-        textToSpeak.Priority = textToSpeak.Text.Length;
+        textToSpeak.TextLength = textToSpeak.Text.Length;
         textToSpeak.MarkupLength = ssml.Length;
 
         DetailedResponse<MemoryStream> response = Service.Synthesize(textToSpeak.Label, "AUDIO_ACCEPT", voice.Name, null, null, null, null);
@@ -122,6 +120,6 @@ class WatsonSpeechEngine : SpeechPlayer {
         textToSpeak.AudioFormat = waveFormat;
         textToSpeak.AudioData = audio;
 
-        PlayOnDefaultDevice(bufferedWaveProvider, Speaker.Enums.VoiceType.Watson, textToSpeak.GroupId, textToSpeak.Volume);
+        PlayOnDefaultDevice(bufferedWaveProvider, Speaker.Enums.VoiceType.Watson, textToSpeak.DeviceId, textToSpeak.Volume);
     }
 }

@@ -19,9 +19,9 @@ public partial class VoiceSpeaker
         return SetupCereVoiceCloudAsync(apiUser, apiKey);
     }
 
-    public Task<bool> LoadUberDuckAsync(string endpoint, string apiKey, int timeout)
+    public Task<bool> LoadUberDuckAsync(string apiKey, string apiSecret, int minimumQuality)
     {
-        return AddUberDuckAsync(endpoint, apiKey, timeout);
+        return AddUberDuckAsync(apiKey, apiSecret, minimumQuality);
     }
 
     public Task<bool> SetupServiceAsync(string account, string apiKey)
@@ -40,7 +40,7 @@ public partial class VoiceSpeaker
     {
         PrintLine(ConcatStrings(voiceType.ToString(), ""));
         SetState(State.Speaking);
-        OpenGate(pauseSignal);
+        OpenGate(speakingSignal);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -48,19 +48,19 @@ public partial class VoiceSpeaker
     {
         PrintLine(ConcatStrings(voiceType.ToString(), ""));
         speakingCompletedHandler?.Invoke(this, currentRequest);
-        SetState(IsIdle ? State.Paused : State.Waiting);
-        CloseGate(pauseSignal);
+        SetState(IsPaused ? State.Paused : State.Waiting);
+        CloseGate(speakingSignal);
     }
 
     ~VoiceSpeaker()
     {
     }
 
-    private bool HasEngines
+    private bool IsAnyEngineSpeaking
     {
         get
         {
-            return activeVoices.Values.Any(engine => engine.IsPlaybackGateSet());
+            return activeEngines.Values.Any(engine => engine.IsPlaybackGateSet());
         }
     }
 
@@ -68,7 +68,7 @@ public partial class VoiceSpeaker
     {
         while (!cancelSource.IsCancellationRequested)
         {
-            if (idleSignal.IsSet || !pending.TryDequeue(out SpeechItem item))
+            if (pauseSignal.IsSet || !pending.TryDequeue(out SpeechItem item))
             {
                 await Task.Delay(20);
                 continue;
@@ -111,7 +111,7 @@ public partial class VoiceSpeaker
 
     public void ResetVoices()
     {
-        voices.ForEach(voice => voice.IsDefault = false);
+        voices.ForEach(voice => voice.IsDisabled = false);
     }
 
     public bool SelectVoiceByName(string name)
@@ -119,7 +119,7 @@ public partial class VoiceSpeaker
         VoiceDescriptor voice = voices.FirstOrDefault(item => item.Name == name);
         if (voice != null)
         {
-            voice.IsDefault = true;
+            voice.IsDisabled = true;
             return true;
         }
         return false;
@@ -133,7 +133,7 @@ public partial class VoiceSpeaker
         }
         foreach (VoiceDescriptor item in voices.Where(voice => voice.Detail == id))
         {
-            item.IsDefault = true;
+            item.IsDisabled = true;
         }
         return true;
     }
@@ -149,18 +149,18 @@ public partial class VoiceSpeaker
         {
             return;
         }
-        foreach (string item2 in ids)
+        foreach (string id in ids)
         {
-            foreach (VoiceDescriptor item3 in voices.Where(voice => voice.Detail == item2))
+            foreach (VoiceDescriptor match in voices.Where(voice => voice.Detail == id))
             {
-                item3.IsDefault = true;
+                match.IsDisabled = true;
             }
         }
     }
 
     public List<VoiceDescriptor> GetDisabledVoices()
     {
-        return voices.Where(voice => voice.IsDefault).ToList();
+        return voices.Where(voice => voice.IsDisabled).ToList();
     }
 
     public void QueueSpeech(SpeechItem item)

@@ -9,15 +9,15 @@ public partial class VoiceSpeaker
 {
     public async Task<bool> StartGoogleEngineAsync(string apiKey)
     {
-        if (activeVoices.ContainsKey(VoiceType.Google))
+        if (activeEngines.ContainsKey(VoiceType.Google))
         {
             throw new InvalidVoiceException(VoiceType.Google);
         }
 
         var playVoiceGoogle = new GoogleTtsProvider(apiKey);
         playVoiceGoogle.VoiceStart += OnVoiceStarted;
-        playVoiceGoogle.VoiceUpdated += OnVoiceCompleted;
-        activeVoices.Add(VoiceType.Google, playVoiceGoogle);
+        playVoiceGoogle.VoiceCompleted += OnVoiceCompleted;
+        activeEngines.Add(VoiceType.Google, playVoiceGoogle);
 
         try
         {
@@ -27,9 +27,9 @@ public partial class VoiceSpeaker
         {
             Log.Error("Error checking google speech API: ");
             Log.Error(ex.Status.ToString());
-            activeVoices.Remove(VoiceType.Google);
+            activeEngines.Remove(VoiceType.Google);
             playVoiceGoogle.VoiceStart -= OnVoiceStarted;
-            playVoiceGoogle.VoiceUpdated -= OnVoiceCompleted;
+            playVoiceGoogle.VoiceCompleted -= OnVoiceCompleted;
             return false;
         }
 
@@ -38,7 +38,7 @@ public partial class VoiceSpeaker
 
     public async Task<bool> InitializeEngineAsync(VoiceType voiceType)
     {
-        if (activeVoices.ContainsKey(voiceType))
+        if (activeEngines.ContainsKey(voiceType))
         {
             throw new InvalidVoiceException(voiceType);
         }
@@ -50,8 +50,8 @@ public partial class VoiceSpeaker
 
         var playVoiceSystem = new SapiVoiceProvider();
         playVoiceSystem.VoiceStart += OnVoiceStarted;
-        playVoiceSystem.VoiceUpdated += OnVoiceCompleted;
-        activeVoices.Add(voiceType, playVoiceSystem);
+        playVoiceSystem.VoiceCompleted += OnVoiceCompleted;
+        activeEngines.Add(voiceType, playVoiceSystem);
 
         await RefreshVoicesAsync();
         return true;
@@ -59,15 +59,15 @@ public partial class VoiceSpeaker
 
     public async Task<bool> StartAzureEngineAsync(string credential, string endpoint)
     {
-        if (activeVoices.ContainsKey(VoiceType.MicrosoftAzure))
+        if (activeEngines.ContainsKey(VoiceType.MicrosoftAzure))
         {
             throw new InvalidVoiceException(VoiceType.MicrosoftAzure);
         }
 
         var playVoiceMicrosoft = new AzureSpeechProvider(credential, endpoint);
         playVoiceMicrosoft.VoiceStart += OnVoiceStarted;
-        playVoiceMicrosoft.VoiceUpdated += OnVoiceCompleted;
-        activeVoices.Add(VoiceType.MicrosoftAzure, playVoiceMicrosoft);
+        playVoiceMicrosoft.VoiceCompleted += OnVoiceCompleted;
+        activeEngines.Add(VoiceType.MicrosoftAzure, playVoiceMicrosoft);
 
         try
         {
@@ -76,9 +76,9 @@ public partial class VoiceSpeaker
         catch (Exception ex)
         {
             Log.Error(ex, "Speaker. Error Init Microsoft.");
-            activeVoices.Remove(VoiceType.MicrosoftAzure);
+            activeEngines.Remove(VoiceType.MicrosoftAzure);
             playVoiceMicrosoft.VoiceStart -= OnVoiceStarted;
-            playVoiceMicrosoft.VoiceUpdated -= OnVoiceCompleted;
+            playVoiceMicrosoft.VoiceCompleted -= OnVoiceCompleted;
             return false;
         }
 

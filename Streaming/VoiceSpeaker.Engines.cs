@@ -7,16 +7,16 @@ public partial class VoiceSpeaker
     public async Task RefreshVoicesAsync()
     {
         voices.Clear();
-        foreach (var kvp in activeVoices)
+        foreach (var kvp in activeEngines)
         {
             voices.AddRange(await kvp.Value.GetVoicesAsync().ConfigureAwait(false));
         }
     }
     public async Task RemoveVoiceAsync(VoiceType voice)
     {
-        if (activeVoices.ContainsKey(voice))
+        if (activeEngines.ContainsKey(voice))
         {
-            activeVoices.Remove(voice);
+            activeEngines.Remove(voice);
             await RefreshVoicesAsync();
         }
         else
@@ -26,16 +26,16 @@ public partial class VoiceSpeaker
     }
     public async Task StopVoicesAsync()
     {
-        foreach (var kvp in activeVoices)
+        foreach (var kvp in activeEngines)
         {
             var engine = kvp.Value;
             switch (engine)
             {
                 case WelderiaCloudSpeaker welderia:
-                    await welderia.Connect();
+                    await welderia.ValidateSessionAsync();
                     break;
                 case CloudSpeechEngine cloud:
-                    await cloud.ConnectAsync();
+                    await cloud.LogoutAsync();
                     break;
                 default:
                     break;
@@ -46,17 +46,17 @@ public partial class VoiceSpeaker
     }
     async Task PlayVoiceAsync(SpeechItem item)
     {
-        if (item.IsCached)
+        if (item.IsCancelled)
         {
             cancelledHandler?.Invoke(this, item);
             return;
         }
         currentRequest = item;
-        if (activeVoices.ContainsKey(item.Provider))
+        if (activeEngines.ContainsKey(item.Provider))
         {
             try
             {
-                activeVoices[item.Provider].Speak(item);
+                activeEngines[item.Provider].Speak(item);
                 completedHandler?.Invoke(this, item);
             }
             catch (Exception ex)
