@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public static class UnfoldExtensions
 {
-    public static IEnumerable<T0> Unfold<T0>(this T0 seed, Func<T0, T0> step, Func<T0, bool> condition)
+    public static IEnumerable<T> Unfold<T>(this T seed, Func<T, T> step, Func<T, bool> condition)
     {
         for (var current = seed; condition(current); current = step(current))
         {
@@ -11,7 +11,7 @@ public static class UnfoldExtensions
         }
     }
 
-    public static IEnumerable<T0> UnfoldWhileNotNull<T0>(this T0 seed, Func<T0, T0> step) where T0 : class
+    public static IEnumerable<T> UnfoldWhileNotNull<T>(this T seed, Func<T, T> step) where T : class
     {
         return Unfold(seed, step, item => item != null);
     }
