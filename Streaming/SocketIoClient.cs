@@ -67,11 +67,11 @@ public class SocketIoClient
 
 	public event EventHandler Failed;
 
-	public event EventHandler<EventReceivedArgs> EventReceived;
+	public event EventHandler<LinkingOpenedArgs> LinkingOpened;
 
-	public event EventHandler<AckReceivedArgs> AckReceived;
+	public event EventHandler<LinkingOpenedByMultistreamArgs> LinkingOpenedByMultistream;
 
-	public event EventHandler<BinaryEventArgs> BinaryEventReceived;
+	public event EventHandler<MultistreamChatSentArgs> MultistreamChatSent;
 
 	public void SetQuery(string value)
 	{
@@ -389,20 +389,20 @@ public class SocketIoClient
 		if (eventType == "linking_opened")
 		{
 			Log.Debug("Streamlabs Frame Event: \"" + eventType + "\" " + payload.ToString(Formatting.None) + ".\r\n");
-			List<EventPacket> packets = JsonConvert.DeserializeObject<List<EventPacket>>(payload.ToString());
-			foreach (EventPacket packet in packets)
+			List<LinkingOpenedPacket> packets = JsonConvert.DeserializeObject<List<LinkingOpenedPacket>>(payload.ToString());
+			foreach (LinkingOpenedPacket packet in packets)
 			{
-				EventReceived?.Invoke(this, new EventReceivedArgs(packet));
+				LinkingOpened?.Invoke(this, new LinkingOpenedArgs(packet));
 			}
 			return;
 		}
 		if (eventType == "linking_opened_by_multistream")
 		{
 			Log.Debug("Streamlabs Frame Event: \"" + eventType + "\" " + payload.ToString(Formatting.None) + ".\r\n");
-			List<AckPacket> acks = JsonConvert.DeserializeObject<List<AckPacket>>(payload.ToString());
-			foreach (AckPacket ack in acks)
+			List<LinkingOpenedByMultistreamPacket> packets = JsonConvert.DeserializeObject<List<LinkingOpenedByMultistreamPacket>>(payload.ToString());
+			foreach (LinkingOpenedByMultistreamPacket packet in packets)
 			{
-				AckReceived?.Invoke(this, new AckReceivedArgs(ack));
+				LinkingOpenedByMultistream?.Invoke(this, new LinkingOpenedByMultistreamArgs(packet));
 			}
 			return;
 		}
@@ -415,10 +415,10 @@ public class SocketIoClient
 		if (eventType == "multistream_chat_send")
 		{
 			Log.Debug("Streamlabs Frame EventExternal: \"" + eventType + "\" " + payload.ToString(Formatting.None) + ".\r\n");
-			List<BinaryEventPacket> packets = JsonConvert.DeserializeObject<List<BinaryEventPacket>>(payload.ToString());
-			foreach (BinaryEventPacket packet in packets)
+			List<MultistreamChatPacket> packets = JsonConvert.DeserializeObject<List<MultistreamChatPacket>>(payload.ToString());
+			foreach (MultistreamChatPacket packet in packets)
 			{
-				BinaryEventReceived?.Invoke(this, new BinaryEventArgs(packet));
+				MultistreamChatSent?.Invoke(this, new MultistreamChatSentArgs(packet));
 			}
 			return;
 		}

@@ -9,38 +9,38 @@ public class SocketPacket
 	[JsonExtensionData]
 	public IDictionary<string, JToken> Fields { get; set; }
 }
-public class EventPacket : SocketPacket
+public class LinkingOpenedPacket : SocketPacket
 {
 }
-public class AckPacket : SocketPacket
+public class LinkingOpenedByMultistreamPacket : SocketPacket
 {
 }
-public class BinaryEventPacket : SocketPacket
+public class MultistreamChatPacket : SocketPacket
 {
 }
-public class EventReceivedArgs : EventArgs
+public class LinkingOpenedArgs : EventArgs
 {
-	public EventPacket Packet { get; }
+	public LinkingOpenedPacket Packet { get; }
 
-	public EventReceivedArgs(EventPacket packet)
+	public LinkingOpenedArgs(LinkingOpenedPacket packet)
 	{
 		Packet = packet;
 	}
 }
-public class AckReceivedArgs : EventArgs
+public class LinkingOpenedByMultistreamArgs : EventArgs
 {
-	public AckPacket Packet { get; }
+	public LinkingOpenedByMultistreamPacket Packet { get; }
 
-	public AckReceivedArgs(AckPacket packet)
+	public LinkingOpenedByMultistreamArgs(LinkingOpenedByMultistreamPacket packet)
 	{
 		Packet = packet;
 	}
 }
-public class BinaryEventArgs : EventArgs
+public class MultistreamChatSentArgs : EventArgs
 {
-	public BinaryEventPacket Packet { get; }
+	public MultistreamChatPacket Packet { get; }
 
-	public BinaryEventArgs(BinaryEventPacket packet)
+	public MultistreamChatSentArgs(MultistreamChatPacket packet)
 	{
 		Packet = packet;
 	}

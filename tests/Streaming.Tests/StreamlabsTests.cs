@@ -75,12 +75,12 @@ public class StreamlabsTests
     public async Task EventFramesAreRoutedBySourceAndTypeWithTheirPackets()
     {
         var client = await ConnectAsync("events");
-        var received = new TaskCompletionSource<EventPacket>();
-        var ack = new TaskCompletionSource<AckPacket>();
-        var binary = new TaskCompletionSource<BinaryEventPacket>();
-        client.EventReceived += (_, e) => received.TrySetResult(e.Packet);
-        client.AckReceived += (_, e) => ack.TrySetResult(e.Packet);
-        client.BinaryEventReceived += (_, e) => binary.TrySetResult(e.Packet);
+        var received = new TaskCompletionSource<LinkingOpenedPacket>();
+        var multistream = new TaskCompletionSource<LinkingOpenedByMultistreamPacket>();
+        var chat = new TaskCompletionSource<MultistreamChatPacket>();
+        client.LinkingOpened += (_, e) => received.TrySetResult(e.Packet);
+        client.LinkingOpenedByMultistream += (_, e) => multistream.TrySetResult(e.Packet);
+        client.MultistreamChatSent += (_, e) => chat.TrySetResult(e.Packet);
 
         Server.Value.Push("events", EventFrame("Streamlabs", "LINKING_OPENED", "[{\"id\":7,\"name\":\"a\"}]"));
         Server.Value.Push("events", EventFrame("streamlabs", "linking_opened_by_multistream", "[{\"platform\":\"twitch\"}]"));
@@ -89,8 +89,8 @@ public class StreamlabsTests
         var packet = await received.Task.WaitAsync(Wait);
         Assert.Equal(7, (int)packet.Fields["id"]);
         Assert.Equal("a", (string)packet.Fields["name"]);
-        Assert.Equal("twitch", (string)(await ack.Task.WaitAsync(Wait)).Fields["platform"]);
-        Assert.Equal("hi", (string)(await binary.Task.WaitAsync(Wait)).Fields["text"]);
+        Assert.Equal("twitch", (string)(await multistream.Task.WaitAsync(Wait)).Fields["platform"]);
+        Assert.Equal("hi", (string)(await chat.Task.WaitAsync(Wait)).Fields["text"]);
         client.Disconnect();
     }
 
@@ -101,7 +101,7 @@ public class StreamlabsTests
         var raw = 0;
         var ids = new List<int>();
         client.RawEventReceived += (_, _) => Interlocked.Increment(ref raw);
-        client.EventReceived += (_, e) => { lock (ids) ids.Add((int)e.Packet.Fields["id"]); };
+        client.LinkingOpened += (_, e) => { lock (ids) ids.Add((int)e.Packet.Fields["id"]); };
 
         Server.Value.Push("skip", EventFrame("streamlabs", "", "[{\"id\":1}]"));
         Server.Value.Push("skip", "42[\"event\",{}]");
