@@ -40,11 +40,11 @@ public class StreamElementsClient
 
     public event EventHandler Errored;
 
-    public event EventHandler<DonationEvent> StreamEvent;
+    public event EventHandler<DonationEvent> DonationReceived;
 
-    public event EventHandler<MerchEvent> EventReceived;
+    public event EventHandler<MerchEvent> MerchReceived;
 
-    public event EventHandler<RedemptionEvent> Authenticated;
+    public event EventHandler<RedemptionEvent> RedemptionReceived;
 
     public const string StreamElementsWebsocketServerURI = "wss://realtime.streamelements.com/socket.io/?EIO=3&transport=websocket";
 
@@ -474,12 +474,12 @@ public class StreamElementsClient
         if (eventType == Module.s<string>(-1598562418))
         {
             var donation = data.ToObject<DonationPayload>();
-            StreamEvent?.Invoke(this, new DonationEvent(donation, Module.s<string>(26487359)));
+            DonationReceived?.Invoke(this, new DonationEvent(donation, Module.s<string>(26487359)));
         }
         else if (eventType == Module.p<string>(-87066768))
         {
-            var response = data.ToObject<ResponseData>();
-            EventReceived?.Invoke(this, new MerchEvent(response, Module.r<string>(1803383023)));
+            var response = data.ToObject<MerchPayload>();
+            MerchReceived?.Invoke(this, new MerchEvent(response, Module.r<string>(1803383023)));
         }
     }
 
@@ -489,17 +489,17 @@ public class StreamElementsClient
         if (eventType == Module.s<string>(-1598562418))
         {
             var donation = data.ToObject<DonationPayload>();
-            StreamEvent?.Invoke(this, new DonationEvent(donation, Module.p<string>(-1318609658)));
+            DonationReceived?.Invoke(this, new DonationEvent(donation, Module.p<string>(-1318609658)));
         }
         else if (eventType == Module.q<string>(1900092486))
         {
-            var response = data.ToObject<ResponseData>();
-            EventReceived?.Invoke(this, new MerchEvent(response, Module.r<string>(-311992614)));
+            var response = data.ToObject<MerchPayload>();
+            MerchReceived?.Invoke(this, new MerchEvent(response, Module.r<string>(-311992614)));
         }
         else if (eventType == Module.p<string>(289495226))
         {
             var redemption = data.ToObject<RedemptionPayload>();
-            Authenticated?.Invoke(this, new RedemptionEvent(redemption));
+            RedemptionReceived?.Invoke(this, new RedemptionEvent(redemption));
         }
         else
         {
@@ -513,12 +513,12 @@ public class StreamElementsClient
         if (eventType == Module.r<string>(246531838))
         {
             var donation = data.ToObject<DonationPayload>();
-            StreamEvent?.Invoke(this, new DonationEvent(donation, Module.s<string>(259100252)));
+            DonationReceived?.Invoke(this, new DonationEvent(donation, Module.s<string>(259100252)));
         }
         else if (eventType == Module.q<string>(1900092486))
         {
-            var response = data.ToObject<ResponseData>();
-            EventReceived?.Invoke(this, new MerchEvent(response, Module.p<string>(-2122662100)));
+            var response = data.ToObject<MerchPayload>();
+            MerchReceived?.Invoke(this, new MerchEvent(response, Module.p<string>(-2122662100)));
         }
         else
         {

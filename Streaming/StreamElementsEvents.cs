@@ -26,7 +26,7 @@ public class MerchEvent : TestableEventArgs
     private decimal _amount;
     private string _message;
     private int _quantity;
-    private List<TipItem> _items;
+    private List<MerchItem> _items;
     private string _avatar;
     [JsonProperty("provider")]
     public string Provider
@@ -101,7 +101,7 @@ public class MerchEvent : TestableEventArgs
         }
     }
     [JsonProperty("items")]
-    public List<TipItem> Items
+    public List<MerchItem> Items
     {
         get
         {
@@ -127,7 +127,7 @@ public class MerchEvent : TestableEventArgs
     public MerchEvent()
     {
     }
-    public MerchEvent(ResponseData data, string provider)
+    public MerchEvent(MerchPayload data, string provider)
     {
         this.Provider = provider;
         this.Username = data.Username;

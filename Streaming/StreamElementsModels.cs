@@ -50,7 +50,7 @@ public class DonationPayload
     public string Message { get; set; }
 }
 
-public class ResponseData
+public class MerchPayload
 {
     public string Username { get; set; }
 
@@ -62,12 +62,12 @@ public class ResponseData
 
     public int Quantity { get; set; }
 
-    public List<TipItem> Items { get; set; }
+    public List<MerchItem> Items { get; set; }
 
     public string Avatar { get; set; }
 }
 
-public class TipItem
+public class MerchItem
 {
     [JsonExtensionData]
     public IDictionary<string, JToken> Fields { get; set; }
