@@ -52,7 +52,7 @@ public class StreamElementsClient
 
     private readonly string _jwtToken;
     private readonly ApiClient _apiClient;
-    protected readonly List<string> topics;
+    protected readonly List<string> scopes;
 
     protected OAuthToken Tokens;
 
@@ -67,10 +67,10 @@ public class StreamElementsClient
     private Timer _pingTimer;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public StreamElementsClient(string jwtToken, List<string> topics, OAuthToken tokens, string oAuthRedirectUri = OAuthRedirectURI)
+    public StreamElementsClient(string jwtToken, List<string> scopes, OAuthToken tokens, string oAuthRedirectUri = OAuthRedirectURI)
     {
         _jwtToken = jwtToken;
-        this.topics = topics;
+        this.scopes = scopes;
 
         Tokens = tokens;
 
@@ -83,7 +83,7 @@ public class StreamElementsClient
         builder.SetClientSecret(Module.p<string>(1693886294));
         builder.SetAuthorizeUrl(Module.p<string>(-1420466566));
         builder.SetTokenUrl(Module.q<string>(1302316898));
-        builder.SetScopes(this.topics);
+        builder.SetScopes(this.scopes);
         _apiClient = new ApiClient(builder);
     }
 
@@ -379,9 +379,9 @@ public class StreamElementsClient
 
     public async Task HandleIncomingAsync(string message)
     {
-        var communicationType = (EnginePacketType)Convert.ToInt32(message.Substring(0, 1));
+        var packetType = (EnginePacketType)Convert.ToInt32(message.Substring(0, 1));
 
-        switch (communicationType)
+        switch (packetType)
         {
             case EnginePacketType.Open:
                 var openData = message.Substring(1);
@@ -393,9 +393,9 @@ public class StreamElementsClient
                 break;
 
             case EnginePacketType.Message:
-                var responseType = (SocketPacketType)Convert.ToInt32(message.Substring(1, 1));
+                var socketPacketType = (SocketPacketType)Convert.ToInt32(message.Substring(1, 1));
 
-                switch (responseType)
+                switch (socketPacketType)
                 {
                     case SocketPacketType.Disconnected:
                         CloseWebsocket();
