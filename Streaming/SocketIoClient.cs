@@ -119,7 +119,7 @@ public class SocketIoClient
 			{
 				if (IsAlive)
 				{
-					((IDisposable)socket)?.Dispose();
+					socket?.Dispose();
 					socket = null;
 				}
 				else
@@ -156,7 +156,7 @@ public class SocketIoClient
 					Failed?.Invoke(this, EventArgs.Empty);
 					return false;
 				}
-				((IDisposable)socket)?.Dispose();
+				socket?.Dispose();
 				socket = null;
 				if (pingTimer != null)
 				{
