@@ -40,11 +40,11 @@ public class StreamElementsClient
 
     public event EventHandler Errored;
 
-    public event EventHandler<DonationEvent> StreamEvent;
+    public event EventHandler<DonationEvent> DonationReceived;
 
-    public event EventHandler<MerchEvent> EventReceived;
+    public event EventHandler<MerchEvent> MerchReceived;
 
-    public event EventHandler<RedemptionEvent> Authenticated;
+    public event EventHandler<RedemptionEvent> RedemptionReceived;
 
     public const string StreamElementsWebsocketServerURI = "wss://realtime.streamelements.com/socket.io/?EIO=3&transport=websocket";
 
@@ -52,7 +52,7 @@ public class StreamElementsClient
 
     private readonly string _jwtToken;
     private readonly ApiClient _apiClient;
-    protected readonly List<string> topics;
+    protected readonly List<string> scopes;
 
     protected OAuthToken Tokens;
 
@@ -67,10 +67,10 @@ public class StreamElementsClient
     private Timer _pingTimer;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public StreamElementsClient(string jwtToken, List<string> topics, OAuthToken tokens, string oAuthRedirectUri = OAuthRedirectURI)
+    public StreamElementsClient(string jwtToken, List<string> scopes, OAuthToken tokens, string oAuthRedirectUri = OAuthRedirectURI)
     {
         _jwtToken = jwtToken;
-        this.topics = topics;
+        this.scopes = scopes;
 
         Tokens = tokens;
 
@@ -83,7 +83,7 @@ public class StreamElementsClient
         builder.SetClientSecret(Module.p<string>(1693886294));
         builder.SetAuthorizeUrl(Module.p<string>(-1420466566));
         builder.SetTokenUrl(Module.q<string>(1302316898));
-        builder.SetScopes(this.topics);
+        builder.SetScopes(this.scopes);
         _apiClient = new ApiClient(builder);
     }
 
@@ -379,9 +379,9 @@ public class StreamElementsClient
 
     public async Task HandleIncomingAsync(string message)
     {
-        var communicationType = (EnginePacketType)Convert.ToInt32(message.Substring(0, 1));
+        var packetType = (EnginePacketType)Convert.ToInt32(message.Substring(0, 1));
 
-        switch (communicationType)
+        switch (packetType)
         {
             case EnginePacketType.Open:
                 var openData = message.Substring(1);
@@ -393,9 +393,9 @@ public class StreamElementsClient
                 break;
 
             case EnginePacketType.Message:
-                var responseType = (SocketPacketType)Convert.ToInt32(message.Substring(1, 1));
+                var socketPacketType = (SocketPacketType)Convert.ToInt32(message.Substring(1, 1));
 
-                switch (responseType)
+                switch (socketPacketType)
                 {
                     case SocketPacketType.Disconnected:
                         CloseWebsocket();
@@ -474,12 +474,12 @@ public class StreamElementsClient
         if (eventType == Module.s<string>(-1598562418))
         {
             var donation = data.ToObject<DonationPayload>();
-            StreamEvent?.Invoke(this, new DonationEvent(donation, Module.s<string>(26487359)));
+            DonationReceived?.Invoke(this, new DonationEvent(donation, Module.s<string>(26487359)));
         }
         else if (eventType == Module.p<string>(-87066768))
         {
-            var response = data.ToObject<ResponseData>();
-            EventReceived?.Invoke(this, new MerchEvent(response, Module.r<string>(1803383023)));
+            var response = data.ToObject<MerchPayload>();
+            MerchReceived?.Invoke(this, new MerchEvent(response, Module.r<string>(1803383023)));
         }
     }
 
@@ -489,17 +489,17 @@ public class StreamElementsClient
         if (eventType == Module.s<string>(-1598562418))
         {
             var donation = data.ToObject<DonationPayload>();
-            StreamEvent?.Invoke(this, new DonationEvent(donation, Module.p<string>(-1318609658)));
+            DonationReceived?.Invoke(this, new DonationEvent(donation, Module.p<string>(-1318609658)));
         }
         else if (eventType == Module.q<string>(1900092486))
         {
-            var response = data.ToObject<ResponseData>();
-            EventReceived?.Invoke(this, new MerchEvent(response, Module.r<string>(-311992614)));
+            var response = data.ToObject<MerchPayload>();
+            MerchReceived?.Invoke(this, new MerchEvent(response, Module.r<string>(-311992614)));
         }
         else if (eventType == Module.p<string>(289495226))
         {
             var redemption = data.ToObject<RedemptionPayload>();
-            Authenticated?.Invoke(this, new RedemptionEvent(redemption));
+            RedemptionReceived?.Invoke(this, new RedemptionEvent(redemption));
         }
         else
         {
@@ -513,12 +513,12 @@ public class StreamElementsClient
         if (eventType == Module.r<string>(246531838))
         {
             var donation = data.ToObject<DonationPayload>();
-            StreamEvent?.Invoke(this, new DonationEvent(donation, Module.s<string>(259100252)));
+            DonationReceived?.Invoke(this, new DonationEvent(donation, Module.s<string>(259100252)));
         }
         else if (eventType == Module.q<string>(1900092486))
         {
-            var response = data.ToObject<ResponseData>();
-            EventReceived?.Invoke(this, new MerchEvent(response, Module.p<string>(-2122662100)));
+            var response = data.ToObject<MerchPayload>();
+            MerchReceived?.Invoke(this, new MerchEvent(response, Module.p<string>(-2122662100)));
         }
         else
         {
