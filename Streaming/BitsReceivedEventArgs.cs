@@ -167,9 +167,9 @@ public class BitsReceivedEventArgs : EventArgs
     {
     }
 
-    public BitsReceivedEventArgs(BitsMessage b)
+    public BitsReceivedEventArgs(BitsMessage message)
     {
-        BitsMessageData data = b.Data;
+        BitsMessageData data = message.Data;
         Timestamp = data.Time;
         UserId = data.UserId;
         UserName = data.UserName;

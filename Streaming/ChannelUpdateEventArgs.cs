@@ -104,30 +104,30 @@ public class ChannelUpdateEventArgs : EventArgs
     {
     }
 
-    public ChannelUpdateEventArgs(ChannelUpdateEvent b)
+    public ChannelUpdateEventArgs(ChannelUpdateEvent update)
     {
-        ChannelId = b.ChannelId;
-        Channel = b.Channel;
-        Status = b.Status;
-        OldStatus = b.OldStatus;
+        ChannelId = update.ChannelId;
+        Channel = update.Channel;
+        Status = update.Status;
+        OldStatus = update.OldStatus;
 
         GameInfo oldGame = CreateGameInfo();
-        SetGameId(oldGame, b.OldGameId);
-        SetGameName(oldGame, b.OldGame);
+        SetGameId(oldGame, update.OldGameId);
+        SetGameName(oldGame, update.OldGame);
         OldGame = oldGame;
 
         GameInfo game = CreateGameInfo();
-        SetGameId(game, b.GameId);
-        SetGameName(game, b.Game);
+        SetGameId(game, update.GameId);
+        SetGameName(game, update.Game);
         Game = game;
     }
     internal static GameInfo CreateGameInfo() {
         return new GameInfo();
     }
-    internal static void SetGameId(GameInfo b, string @as) {
-        b.Id = @as;
+    internal static void SetGameId(GameInfo game, string id) {
+        game.Id = id;
     }
-    internal static void SetGameName(GameInfo b, string @as) {
-        b.Name = @as;
+    internal static void SetGameName(GameInfo game, string name) {
+        game.Name = name;
     }
 }

@@ -12,9 +12,9 @@ public class ParticipantUser : IEquatable<ParticipantUser>
     [JsonProperty("display_name")]
     public string DisplayName { get; set; }
 
-    public override bool Equals(object b)
+    public override bool Equals(object obj)
     {
-        return Equals(b as ParticipantUser);
+        return Equals(obj as ParticipantUser);
     }
 
     public bool Equals(ParticipantUser other)

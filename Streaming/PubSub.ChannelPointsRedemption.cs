@@ -25,15 +25,15 @@ public class RewardCreatedArgs : EventArgs
 
     }
 
-    public RewardCreatedArgs(CommunityPointsMessage b)
+    public RewardCreatedArgs(CommunityPointsMessage message)
     {
-        DateTime = b.Data.Timestamp;
-       ChannelId = b.Data.Reward.ChannelId;
-      Cost = b.Data.Reward.Cost;
-     RewardId = b.Data.Reward.Id;
-     Title = b.Data.Reward.Title;
-        Prompt = b.Data.Reward.Prompt;
-       InputRequired = b.Data.Reward.IsUserInputRequired;
-      GlobalCooldown = b.Data.Reward.GlobalCooldown?.GlobalCooldownSeconds ?? 0;
+        DateTime = message.Data.Timestamp;
+       ChannelId = message.Data.Reward.ChannelId;
+      Cost = message.Data.Reward.Cost;
+     RewardId = message.Data.Reward.Id;
+     Title = message.Data.Reward.Title;
+        Prompt = message.Data.Reward.Prompt;
+       InputRequired = message.Data.Reward.IsUserInputRequired;
+      GlobalCooldown = message.Data.Reward.GlobalCooldown?.GlobalCooldownSeconds ?? 0;
     }
 }

@@ -44,19 +44,19 @@ public class RewardUpdatedArgs : EventArgs
 
     }
 
-    public RewardUpdatedArgs(CommunityPointsMessage b)
+    public RewardUpdatedArgs(CommunityPointsMessage message)
     {
-        DateTime = b.Data.Timestamp;
-        ChannelId = b.Data.UpdatedReward.ChannelId;
-      Cost = b.Data.UpdatedReward.Cost;
-     RewardId = b.Data.UpdatedReward.Id;
-     Title = b.Data.UpdatedReward.Title;
-        Prompt = b.Data.UpdatedReward.Prompt;
-       InputRequired = b.Data.UpdatedReward.IsUserInputRequired;
-      BackgroundColor = b.Data.UpdatedReward.BackgroundColor;
-     Enabled = b.Data.UpdatedReward.IsEnabled;
-      Paused = b.Data.UpdatedReward.IsPaused;
-         SubOnly = b.Data.UpdatedReward.IsSubOnly;
-      GlobalCooldown = b.Data.UpdatedReward.GlobalCooldown?.GlobalCooldownSeconds ?? 0;
+        DateTime = message.Data.Timestamp;
+        ChannelId = message.Data.UpdatedReward.ChannelId;
+      Cost = message.Data.UpdatedReward.Cost;
+     RewardId = message.Data.UpdatedReward.Id;
+     Title = message.Data.UpdatedReward.Title;
+        Prompt = message.Data.UpdatedReward.Prompt;
+       InputRequired = message.Data.UpdatedReward.IsUserInputRequired;
+      BackgroundColor = message.Data.UpdatedReward.BackgroundColor;
+     Enabled = message.Data.UpdatedReward.IsEnabled;
+      Paused = message.Data.UpdatedReward.IsPaused;
+         SubOnly = message.Data.UpdatedReward.IsSubOnly;
+      GlobalCooldown = message.Data.UpdatedReward.GlobalCooldown?.GlobalCooldownSeconds ?? 0;
     }
 }

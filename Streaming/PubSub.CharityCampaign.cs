@@ -13,9 +13,9 @@ public class TimestampedEvent
 
     }
 
-    public TimestampedEvent(DonationGoalUpdate b)
+    public TimestampedEvent(DonationGoalUpdate update)
     {
         DateTime = DateTime.Now;
-        Id = b.CampaignId;
+        Id = update.CampaignId;
     }
 }

@@ -16,12 +16,12 @@ public class CampaignGoalUpdatedArgs : TimestampedEvent
 
     }
 
-    public CampaignGoalUpdatedArgs(DonationGoalUpdate b)
-        : base(b)
+    public CampaignGoalUpdatedArgs(DonationGoalUpdate update)
+        : base(update)
     {
-        Type = b.Kind;
-        CampaignCurrency = b.CampaignCurrency;
-        DonationTotal = b.DonationTotal;
-        GoalTarget = b.GoalTarget;
+        Type = update.Kind;
+        CampaignCurrency = update.CampaignCurrency;
+        DonationTotal = update.DonationTotal;
+        GoalTarget = update.GoalTarget;
     }
 }

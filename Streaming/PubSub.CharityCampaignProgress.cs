@@ -14,11 +14,11 @@ public class CampaignGoalProgressArgs : TimestampedEvent
 
     }
 
-    public CampaignGoalProgressArgs(DonationGoalUpdate b)
-        : base(b)
+    public CampaignGoalProgressArgs(DonationGoalUpdate update)
+        : base(update)
     {
-        CampaignCurrency = b.CampaignCurrency;
-        DonationTotal = b.DonationTotal;
-        GoalTarget = b.GoalTarget;
+        CampaignCurrency = update.CampaignCurrency;
+        DonationTotal = update.DonationTotal;
+        GoalTarget = update.GoalTarget;
     }
 }

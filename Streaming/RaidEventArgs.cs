@@ -14,17 +14,17 @@ public class RaidEventArgs : EventArgs
   public RaidEventArgs() { }
 
   [MethodImpl(MethodImplOptions.NoInlining)]
-  public RaidEventArgs(RaidPayload b, bool bwHasValue)
+  public RaidEventArgs(RaidPayload raid, bool isTest)
   {
     EventDateTime = DateTime.Now;
-    Id = Guid.Parse(b.data.event_id);
-    Kind = b.type;
-    Viewers = b.data.Viewers;
-    TargetUserId = b.data.user_id;
-    TargetUsername = b.data.user_name;
-    TargetDisplayName = b.data.display_name;
-    TargetProfileImage = ReplaceText(ReplaceText(b.data.image_url, "300x300", "150x150"), "5eeb9f98-9bcb-43bf-9bc1-95cee08fb41b", "3bcf1df6-a5c6-4dae-a703-eec2ee4bb5fe");
-    IsTest = bwHasValue;
+    Id = Guid.Parse(raid.data.event_id);
+    Kind = raid.type;
+    Viewers = raid.data.Viewers;
+    TargetUserId = raid.data.user_id;
+    TargetUsername = raid.data.user_name;
+    TargetDisplayName = raid.data.display_name;
+    TargetProfileImage = ReplaceText(ReplaceText(raid.data.image_url, "300x300", "150x150"), "5eeb9f98-9bcb-43bf-9bc1-95cee08fb41b", "3bcf1df6-a5c6-4dae-a703-eec2ee4bb5fe");
+    IsTest = isTest;
   }
 
   /// <summary>
